@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class BackendTest : MonoBehaviour {
+
+    private void Start() {
+    }
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+using UnityEngine.Advertisements;
+
+public partial class LocalData : MonoBehaviour
+{
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class StartScreenLogoAnimationHandler : MonoBehaviour
+{
+	public void OnAnimationEvent()
+	{
+	}
+}

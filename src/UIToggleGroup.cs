@@ -1,0 +1,65 @@
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class UIToggleGroup : UIElement
+{
+    public Toggle events;
+    public Toggle news;
+    public Toggle tech;
+    public Toggle store;
+
+    /// <summary>
+    /// Keys not listed below are ignored, and a value that is not "True" or "False" makes
+    /// bool.Parse throw.
+    /// </summary>
+    public void Configure(Dictionary<string, object> tags)
+    {
+        foreach(var pair in tags)
+        {
+            switch(pair.Key)
+            {
+                case "events":
+                {
+                    events.isOn = bool.Parse(pair.Value.ToString());
+                }
+                break;
+
+                case "news":
+                {
+                    news.isOn = bool.Parse(pair.Value.ToString());
+                }
+                break;
+
+                // The "store" key drives the tech toggle and "technical" drives the store toggle;
+                // GetConfiguration uses the same pairing, so a round trip keeps each value.
+                case "store":
+                {
+                    tech.isOn = bool.Parse(pair.Value.ToString());
+                }
+                break;
+
+                case "technical":
+                {
+                    store.isOn = bool.Parse(pair.Value.ToString());
+                }
+                break;
+            }
+        }
+    }
+
+    /// <summary>
+    /// Writes the same four keys, with the same toggle for each, that Configure reads.
+    /// </summary>
+    public Dictionary<string, string> GetConfiguration()
+    {
+        Dictionary<string, string> config = new Dictionary<string, string>();
+
+        config.Add("events", events.isOn.ToString());
+        config.Add("news", news.isOn.ToString());
+        config.Add("store", tech.isOn.ToString());
+        config.Add("technical", store.isOn.ToString());
+
+        return config;
+    }
+}
