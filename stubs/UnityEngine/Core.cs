@@ -287,6 +287,12 @@ namespace UnityEngine.SceneManagement
 
 		public static Scene GetActiveScene() { return s_active; }
 
+		internal static void Reset()
+		{
+			s_loads.Clear();
+			s_active = new Scene { name = "" };
+		}
+
 		public static void LoadScene(string sceneName)
 		{
 			s_loads.Add(new AsyncOperation { m_scene = sceneName, progress = 0.9f });

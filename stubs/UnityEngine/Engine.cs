@@ -67,6 +67,24 @@ namespace UnityEngine
 			}
 		}
 
+		/// Destroys every object, drops every coroutine, pending Destroy and scene load, and sets the
+		/// clock back to zero; each test starts from it.
+		public static void Reset()
+		{
+			foreach (GameObject go in Live()) {
+				if (!go.m_destroyed && go.transform.m_parent == null) {
+					DestroyNow(go);
+				}
+			}
+			s_coroutines.Clear();
+			s_destroys.Clear();
+			SceneManagement.SceneManager.Reset();
+			quitRequested = false;
+			Time.time = Time.fixedTime = 0f;
+			Time.frameCount = 0;
+			Time.timeScale = 1f;
+		}
+
 		/// Live scene objects, in the order they were made.
 		internal static GameObject[] Live() { return s_objects.ToArray(); }
 

@@ -1,0 +1,29 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// Drives the engine stand-in's frame loop for the tests: a fresh world and PlayerPrefs folder per
+/// test, and stepping until a condition holds.
+public static class Play
+{
+	public static void Reset()
+	{
+		Engine.Reset();
+		PlayerPrefs.folder = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+	}
+
+	/// Steps frames until the condition holds or the game time runs out; says whether it held.
+	public static bool Until(Func<bool> condition, float seconds)
+	{
+		for (float end = Time.time + seconds; !condition(); ) {
+			if (Time.time >= end) {
+				return false;
+			}
+			Engine.Step(Engine.frameTime);
+		}
+		return true;
+	}
+}
