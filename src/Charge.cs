@@ -142,10 +142,10 @@ public class Charge : NetworkBehaviour {
 
         NetworkIdentity iden = hit.transform.GetComponent<NetworkIdentity>();
         if (iden != null) {
-            networkOwner.CallCmdHit(iden.netId, obj.transform.localPosition, obj.transform.localRotation, hit.collider.material.name, index, internalId);
+            networkOwner.CmdHit(iden.netId, obj.transform.localPosition, obj.transform.localRotation, hit.collider.material.name, index, internalId);
         }
         else {
-            networkOwner.CallCmdHit(default(NetworkInstanceId), obj.transform.localPosition, obj.transform.localRotation, hit.collider.material.name, index, internalId);         
+            networkOwner.CmdHit(default(NetworkInstanceId), obj.transform.localPosition, obj.transform.localRotation, hit.collider.material.name, index, internalId);         
         }
         
         

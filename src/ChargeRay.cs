@@ -57,7 +57,7 @@ public class ChargeRay : Charge {
                 receiver = spaceObject.GetComponent<NetworkIdentity>().netId,
                 attacker = owner.netId
             };
-            networkOwner.CallCmdDamage(aa);
+            networkOwner.CmdDamage(aa);
 
             hitChecker = true;
         }

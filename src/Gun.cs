@@ -29,7 +29,7 @@ public class Gun : Weapon
 		
 		projectile.name = charge.name;
 		
-		projectile.NetworkstartRotation = Quaternion.Euler(chargeRotation);
+		projectile.startRotation = Quaternion.Euler(chargeRotation);
 		
 		projectile.StartCharge(projectileStartPoint, owner.GetComponent<NetworkIdentity>());
 

@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using UnityEngine.Networking;
 
 public class Projectile : Charge {
 
@@ -37,7 +38,7 @@ public class Projectile : Charge {
                 receiver = spaceObject.GetComponent<NetworkIdentity>().netId,
                 attacker = owner.netId
             };
-            networkOwner.CallCmdDamage(aa);
+            networkOwner.CmdDamage(aa);
 
             hitChecker = true;
         }

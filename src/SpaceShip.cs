@@ -214,7 +214,7 @@ public class SpaceShip : SpaceObject
 			// that is roughly 10 to 20 ticks, or 50% to 100% of full hull.
 			args.damage = ApplyStructureDamage (hullArmor * 0.05f);
 			Debug.LogFormat ("{0} {1} - {2}: receive fire damage {3}", DateTime.Now.ToString ("MM/dd/yy H:mm:ss zzz"), GetType ().Name, name, args.damage);
-			networkBehaviour.CallCmdFireDamage (0f, args.damage, args);
+			networkBehaviour.CmdFireDamage (0f, args.damage, args);
 			yield return new WaitForSeconds (onBoardFireTickTime);
 		}
 		Debug.LogFormat ("{0} {1} - {2}: fire on board is localized", DateTime.Now.ToString ("MM/dd/yy H:mm:ss zzz"), GetType ().Name, name);

@@ -143,7 +143,7 @@ public class SpaceShipNetworkBehaviour : NetworkBehaviour
         if (!isServer)
         {
             Charge charge = owner.weapons[moduleId].Shoot().GetComponent<Charge>();
-            charge.NetworkinternalId = chargeId;
+            charge.internalId = chargeId;
             charge.local = true;
 
             owner.weapons[moduleId].ForceActivateWeapon(moduleId);
@@ -165,8 +165,8 @@ public class SpaceShipNetworkBehaviour : NetworkBehaviour
         {
             charge.local = isLocalPlayer;
         }
-        charge.NetworkstartRotation = rotation;
-        charge.NetworkinternalId = inputChargeId;
+        charge.startRotation = rotation;
+        charge.internalId = inputChargeId;
         owner.weapons[moduleId].ForceActivateWeapon(moduleId);
         RpcActivateWeapon(moduleId);
         NetworkServer.Spawn(charge.gameObject);

@@ -288,7 +288,7 @@ public class Radar : Subsystem
             {
                 try
                 {
-                    owner.networkBehaviour.CallCmdLocking(false, inputTarget.GetComponent<NetworkIdentity>().netId);
+                    owner.networkBehaviour.CmdLocking(false, inputTarget.GetComponent<NetworkIdentity>().netId);
                 }
                 catch
                 {
@@ -318,7 +318,7 @@ public class Radar : Subsystem
 
         // The lock state is sent to the network only when this instance is the server.
         if (ApplicationManager.Instance.isServer)
-            owner.networkBehaviour.CallCmdLocking(false, inputTarget.GetComponent<NetworkIdentity>().netId);
+            owner.networkBehaviour.CmdLocking(false, inputTarget.GetComponent<NetworkIdentity>().netId);
 
         if (TargetLostEvent != null)
             TargetLostEvent(inputTarget);
@@ -337,7 +337,7 @@ public class Radar : Subsystem
         processedTarget = null;
         // The server-only rule matches OnTargetLost.
         if (ApplicationManager.Instance.isServer)
-            owner.networkBehaviour.CallCmdLocking(true, inputTarget.GetComponent<NetworkIdentity>().netId);
+            owner.networkBehaviour.CmdLocking(true, inputTarget.GetComponent<NetworkIdentity>().netId);
 
         if (TargetLockedEvent != null)
         {

@@ -31,6 +31,8 @@ namespace UnityEngine
 		/// Steps of the stand-in's other parts, run after each FixedUpdate and at each frame's end.
 		internal static event Action fixedStep;
 		internal static event Action frameEnd;
+		/// Run by Reset, for the stand-in's other parts to drop their state.
+		internal static event Action reset;
 
 		public static void Run(float seconds)
 		{
@@ -83,6 +85,9 @@ namespace UnityEngine
 			Time.time = Time.fixedTime = 0f;
 			Time.frameCount = 0;
 			Time.timeScale = 1f;
+			if (reset != null) {
+				reset();
+			}
 		}
 
 		/// Live scene objects, in the order they were made.
