@@ -35,6 +35,8 @@ public class GameServer
 		public string version = "1.0";
 		/// The key of the verification-token, as the game's HttpAuth uses it.
 		public string verifyKey = "YOUR_VERIFY_KEY";
+		/// The key of the sign-in stand-in's auth codes (its PLAYGAMES_AUTH_KEY).
+		public string authKey = "local-auth-key";
 		public double startCredits = 150000;
 		public double startCrystallit = 100;
 		public double sellTax = 0.3;
@@ -144,7 +146,7 @@ public class GameServer
 		app.MapGet("/data/descriptions", (HttpContext c) => Answer(c, false, p => m_descriptions));
 		app.MapGet("/data/game", (HttpContext c) => Answer(c, false, p => m_game));
 		app.MapPost("/guestauth", (HttpContext c) => SignIn(c, "guest:" + c.Request.Form["notificationId"], null));
-		app.MapPost("/auth", (HttpContext c) => SignIn(c, "user:" + c.Request.Form["userName"], c.Request.Form["authCode"]));
+		app.MapPost("/auth", (HttpContext c) => SignIn(c, "user:" + c.Request.Form["userName"], c.Request.Form["authCode"].ToString()));
 		app.MapGet("/character/full", (HttpContext c) => Answer(c, true, p => Json(new { character = p.character, battlestatistic = p.statistic, shipsets = p.shipsets, battles = p.battles, transactions = p.transactions })));
 		app.MapGet("/character", (HttpContext c) => Answer(c, true, p => Json(p.character)));
 		app.MapGet("/battle", (HttpContext c) => Answer(c, true, p => Json(p.battles)));
@@ -208,18 +210,23 @@ public class GameServer
 		return Results.Text(body, "application/json");
 	}
 
-	string VerifyToken(string accessToken)
+	string VerifyToken(string accessToken) { return Hex(m_settings.verifyKey, accessToken ?? ""); }
+
+	static string Hex(string key, string data)
 	{
-		using (HMACSHA256 hmac = new HMACSHA256(Encoding.UTF8.GetBytes(m_settings.verifyKey))) {
-			return Convert.ToHexString(hmac.ComputeHash(Encoding.UTF8.GetBytes(accessToken ?? ""))).ToLowerInvariant();
-		}
+		return Convert.ToHexStringLower(HMACSHA256.HashData(Encoding.UTF8.GetBytes(key), Encoding.UTF8.GetBytes(data)));
 	}
 
 	static string NewId() { return Guid.NewGuid().ToString("N").Substring(0, 24); }
 
+	/// A guest by notification id, or a signed-in player whose auth code is the sign-in stand-in's
+	/// for that name: hex HMAC-SHA256 of the name under the shared key.
 	IResult SignIn(HttpContext c, string key, string authCode)
 	{
 		return Answer(c, false, p => {
+			if (authCode != null && authCode != Hex(m_settings.authKey, key.Substring(5))) {
+				throw new Refused("unauthorized", 401);
+			}
 			Player player;
 			if (!m_players.TryGetValue(key, out player)) {
 				player = NewPlayer(key.Substring(key.IndexOf(':') + 1));
@@ -256,7 +263,7 @@ public class GameServer
 	{
 		JsonObject item;
 		if (id == null || !m_items.TryGetValue(id, out item)) {
-			throw new Refused("unknown-item");
+			throw new Refused("not-found");
 		}
 		return item;
 	}
@@ -283,7 +290,7 @@ public class GameServer
 	Shipset Current(Player p)
 	{
 		if (p == null) {
-			throw new Refused("unknown-character");
+			throw new Refused("not-found");
 		}
 		return p.shipsets.First(s => s.active);
 	}
@@ -299,7 +306,7 @@ public class GameServer
 		bool cr = (string)Item(currencyId)["name"] == "CR";
 		double balance = (cr ? p.character.credits : p.character.crystallit) + value;
 		if (balance < 0) {
-			throw new Refused(cr ? "not-enough-cr" : "not-enough-cry");
+			throw new Refused(cr ? "not-enough-credits" : "not-enough-crystallit");
 		}
 		if (cr) {
 			p.character.credits = balance;
@@ -352,7 +359,7 @@ public class GameServer
 	{
 		Shipset chosen = p.shipsets.FirstOrDefault(s => s._id == shipsetId);
 		if (chosen == null) {
-			throw new Refused("unknown-item");
+			throw new Refused("not-found");
 		}
 		foreach (Shipset s in p.shipsets) {
 			s.active = s == chosen;
@@ -436,7 +443,7 @@ public class GameServer
 	/// Payment can't be had here: every purchase is unpaid and credits nothing.
 	string Unpaid(Player p)
 	{
-		throw new Refused("purchase-not-paid");
+		throw new Refused("not-paid");
 	}
 
 	/// Keeps the support request and logs it.
