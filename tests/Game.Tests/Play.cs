@@ -15,7 +15,8 @@ public static class Play
 		PlayerPrefs.folder = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
 	}
 
-	/// Steps frames until the condition holds or the game time runs out; says whether it held.
+	/// Steps frames until the condition holds or the game time runs out; says whether it held. Each
+	/// frame also lets a millisecond of real time pass, so servers on other threads keep up.
 	public static bool Until(Func<bool> condition, float seconds)
 	{
 		for (float end = Time.time + seconds; !condition(); ) {
@@ -23,6 +24,7 @@ public static class Play
 				return false;
 			}
 			Engine.Step(Engine.frameTime);
+			System.Threading.Thread.Sleep(1);
 		}
 		return true;
 	}
