@@ -90,7 +90,7 @@ public class LevelManager : NetworkBehaviour {
     /// Only the first instance becomes Instance and subscribes to destruction events; the
     /// scene-change call runs every time a client exists.
     /// </summary>
-    public void Init() {
+    public void Start() {
         if (Instance == null) {
             Instance = this;
             battleIsComplete = false;
@@ -481,12 +481,12 @@ public class LevelManager : NetworkBehaviour {
                 }
             }
             // Completion is delayed two seconds so the final kill and score update reach clients
-            // first; m_blockTimer stays false meanwhile, so further kills in that window are still
-            // scored.
+            // first; m_blockTimer is set at once, so kills in that window are no longer scored and
+            // the bonus and the stop come once.
+            this.m_blockTimer = true;
             Corousync.Wait(2f, () => {
                 this.CallRpcCompleteBattle();
                 GameNetworking.Instance.StopMatch();
-                this.m_blockTimer = true;
             });
         }
         // Only the victim, killer and assisting attackers are sent; an attacker hitting several

@@ -9,6 +9,8 @@ using System.Collections.Generic;
 /// </summary>
 public class SpaceObject : MonoBehaviour
 {
+    public enum ObjectGroup { None }
+
     public static Hashtable spaceObjects = new Hashtable();
 
     public static event Action<SpaceObject> CreateSpaceObjectEvent;
@@ -122,10 +124,12 @@ public class SpaceObject : MonoBehaviour
         var shieldDamage = ApplyShieldDamage(damage);
         var structureDamage = 0f;
 
-        // Hull damage applies only once the shield has dropped to exactly 0.
+        // Hull damage applies only once the shield has dropped to exactly 0. The hull is lowered
+        // here, not by ApplyStructureDamage, whose disable would come before the attack is kept.
         if (currentShieldCapacity == 0f)
         {
-            structureDamage = ApplyStructureDamage(damage - shieldDamage);
+            structureDamage = (damage - shieldDamage / shieldDamageFactor) * hullArmorDamageFactor;
+            currentHullArmor -= structureDamage;
         }
 
         if (attackCallback != null)
@@ -167,7 +171,7 @@ public class SpaceObject : MonoBehaviour
             {
                 var structureDamage = (damage - currentShieldCapacity) / shieldDamageFactor;
                 currentShieldCapacity = 0f;
-                damage -= structureDamage;
+                damage -= structureDamage * shieldDamageFactor;
             }
             else
             {

@@ -98,6 +98,8 @@ public class GameServer
 	public int port { get; private set; }
 	/// What was sent to the support address: each field's text, and each file's bytes by its name.
 	public readonly List<Dictionary<string, byte[]>> supports = new List<Dictionary<string, byte[]>>();
+	/// Each push of battle results, as the battles it held.
+	public readonly List<Battle[]> pushedBattles = new List<Battle[]>();
 
 	public GameServer(Settings settings)
 	{
@@ -405,7 +407,8 @@ public class GameServer
 	/// The battle server's results: each adds a battle to its character, counts it and pays it.
 	string AddBattles(string battles)
 	{
-		foreach (Battle battle in JsonSerializer.Deserialize<Battle[]>(battles, s_json)) {
+		pushedBattles.Add(JsonSerializer.Deserialize<Battle[]>(battles, s_json));
+		foreach (Battle battle in pushedBattles[pushedBattles.Count - 1]) {
 			Player p = Find(battle.characterId);
 			if (p == null) {
 				continue;
