@@ -164,7 +164,7 @@ public class HUDMarkersController : MonoBehaviour {
 	}
 	
 	public void DestroyMarker() {
-		DestroyMarker ();
+		DestroyAllMarkers ();
 	}
 	
 	/// <summary>
