@@ -139,7 +139,7 @@ public class GameNetworking : NetworkManager
                     }
                     hangarui.SetActive(false);
                     UIGlobalLoadingScreen.SetLoadingState(BackendManager.GetDescriptionByCode("connecting-process"));
-                    UIGlobalLoadingScreen.ShowScreen(callback_action: callback);
+                    UIGlobalLoadingScreen.ShowScreen(1f, callback);
                 },
                 (callback) =>
                 {
@@ -714,7 +714,7 @@ public class GameNetworking : NetworkManager
                             }
                             hangarui.SetActive(true);
                             UIGlobalLoadingScreen.SetLoadingState(BackendManager.GetDescriptionByCode("connecting-process"));
-                            UIGlobalLoadingScreen.HideScreen(callback_action: callback);
+                            UIGlobalLoadingScreen.HideScreen(1f, callback);
                         },
                         (callback) =>
                         {
@@ -737,7 +737,7 @@ public class GameNetworking : NetworkManager
                 UIGlobalLoadingScreen.HideScreen();
                 UIGlobalDialogWindow.GlobalNotify(BackendManager.GetDescriptionByCode("connection-error").ToUpper(), BackendManager.GetDescriptionByCode("connection-is-lost"), BackendManager.GetDescriptionByCode("to-hangar").ToUpper(), () =>
                 {
-                    UIGlobalLoadingScreen.HideScreen(callback_action: null);
+                    UIGlobalLoadingScreen.HideScreen(1f, null);
                     LeaveGame();
                 });
             }

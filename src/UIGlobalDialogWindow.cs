@@ -27,7 +27,7 @@ public class UIGlobalDialogWindow : UIDialogWindow
     /// <summary>
     /// Throws if no instance exists in the scene yet.
     /// </summary>
-    public static void GlobalNotify(string label, string content, string buttonLabel, Action callback)
+    public static void GlobalNotify(string label, string content, string buttonLabel, Action callback = null)
     {
         if (UIGlobalDialogWindow.m_instance == null)
         {

@@ -60,14 +60,14 @@ public class UIGlobalOverlayProcessing : UIObject
         UIGlobalOverlayProcessing.Show(text, alpha, 0.5f, callback);
     }
 
-    public static void Show(string text, float alpha, float time, Action callback)
+    public static void Show(string text = "", float alpha = 0f, float fillTime = 0.5f, Action finishCallback = null)
     {
         // Null or empty text leaves the previous message showing.
         if (!string.IsNullOrEmpty(text))
         {
             UIGlobalOverlayProcessing.ChangeText(text);
         }
-        UIGlobalOverlayProcessing.FadeTo(alpha, time, callback);
+        UIGlobalOverlayProcessing.FadeTo(alpha, fillTime, finishCallback);
     }
 
     public static void FadeTo(float alpha, float time, Action callback)

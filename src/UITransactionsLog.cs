@@ -1,0 +1,6 @@
+/// <summary>
+/// The transactions tab of the messages window.
+/// </summary>
+public class UITransactionsLog : UIObject
+{
+}
