@@ -1,0 +1,162 @@
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.Networking;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+public class BattleTests
+{
+	/// Lays the map as its scene holds it: a LevelManager with ten spawn points, the odd
+	/// connections' team facing the even ones'.
+	static void LayMap(Scene scene, LoadSceneMode mode)
+	{
+		LevelManager level = new GameObject("level-manager").AddComponent<LevelManager>();
+		level.spawnPoints = new Transform[10];
+		for (int i = 0; i < 10; i++) {
+			level.spawnPoints[i] = new GameObject("spawn-point " + (i + 1)).transform;
+			level.spawnPoints[i].position = new Vector3(i * 60f - 270f, 0f, i % 2 == 0 ? -400f : 400f);
+			level.spawnPoints[i].rotation = Quaternion.LookRotation(i % 2 == 0 ? Vector3.forward : Vector3.back);
+		}
+	}
+
+	/// Starts the game as the dedicated battle server does, on "damaged-station", until its five
+	/// bots are in.
+	static void StartServer(GameServer server, int battleTime, int maxKillsPerRound)
+	{
+		Play.Reset();
+		GameObject application = new GameObject("application");
+		application.AddComponent<GameNetworking>();
+		ApplicationManager manager = application.AddComponent<ApplicationManager>();
+		manager.isServer = true;
+		manager.battleTime = battleTime;
+		manager.maxKillsPerRound = maxKillsPerRound;
+		ApplicationManager.currentMap = "damaged-station";
+		application.AddComponent<BackendManager>().host = "http://127.0.0.1:" + server.port;
+		application.AddComponent<ResourceManager>();
+		application.AddComponent<ResourceBuildManager>();
+		application.AddComponent<GoogleServiceManager>();
+		application.AddComponent<CanvasGroup>();
+		application.AddComponent<UIGlobalScreenFade>();
+		Assert.True(UntilAnswered(() => LevelManager.Instance != null && LevelManager.Instance.clientsInfo.Count == 5));
+	}
+
+	/// Steps frames slowly enough for the game server's answer to come within the game's timeout.
+	static bool UntilAnswered(System.Func<bool> condition)
+	{
+		return Play.Until(() => { System.Threading.Thread.Sleep(4); return condition(); }, 30f);
+	}
+
+	static SpaceShipFighter Bot(int connectionId)
+	{
+		return ((GameObject)AIShipFighter.bots[connectionId]).GetComponent<SpaceShipFighter>();
+	}
+
+	static ClientInfo Info(int connectionId)
+	{
+		return LevelManager.Instance.GetClientInfo(NetworkHash128.Parse("player-ship " + connectionId));
+	}
+
+	[Fact]
+	public void BotsFightARoundOnTheServerUntilTheTimerEnds()
+	{
+		GameServer server = GameServer.Start(new GameServer.Settings { port = 0 });
+		SceneManager.sceneLoaded += LayMap;
+		try {
+			StartServer(server, 45, 20);
+			Dictionary<int, GameObject> spawned = new Dictionary<int, GameObject>();
+			foreach (int id in AIShipFighter.bots.Keys) {
+				spawned[id] = Bot(id).gameObject;
+				Assert.Equal(LevelManager.Instance.spawnPoints[id - 1].position, spawned[id].transform.position);
+			}
+
+			bool flown = false, locked = false, fired = false, hit = false, respawned = false;
+			Assert.True(Play.Until(() => {
+				foreach (int id in AIShipFighter.bots.Keys) {
+					SpaceShipFighter ship = Bot(id);
+					if (ship == null) {
+						continue;
+					}
+					flown |= Vector3.Distance(ship.transform.position, LevelManager.Instance.spawnPoints[id - 1].position) > 100f;
+					locked |= ship.currentTarget != null;
+					fired |= ship.weapons.Exists(w => w != null && w.currentChargeCount < w.chargeCount);
+					hit |= ship.currentHullArmor < ship.hullArmor;
+					respawned |= ship.gameObject != spawned[id] && ship.enabled;
+				}
+				return LevelManager.battleIsComplete;
+			}, 60f));
+
+			Assert.True(flown && locked && fired && hit && respawned);
+			Assert.True(LevelManager.Instance.clientsInfo.Values.Sum(c => c.kills) > 0);
+			Assert.True(LevelManager.Instance.firstTeamKills + LevelManager.Instance.secondTeamKills > 0);
+			Assert.Equal(0, LevelManager.Instance.timer);
+			Assert.True(UntilAnswered(() => Engine.quitRequested));
+			Assert.Empty(server.pushedBattles.Single());
+		} finally {
+			SceneManager.sceneLoaded -= LayMap;
+			server.Stop();
+		}
+	}
+
+	[Fact]
+	public void DamageGoesToTheShieldFirstAndItsOverflowToTheHull()
+	{
+		Play.Reset();
+		HttpFullGameData data = ShipTests.LayBuilders();
+		SpaceShipFighter ship = ResourceBuildManager.Instance.BuildFullConstructionSpaceShipFighter(new HttpShipset(data.ships.First(s => s.name == "hawk")), ResourceBuildManager.BuildType.network);
+		ship.Init();
+		ship.onBoardFireResist = 1f;
+		float shield = ship.shieldCapacity - 100f * ship.shieldDamageFactor;
+
+		ship.ApplyDamage(new AttackArgs { damage = 100f });
+		Assert.Equal(shield, ship.currentShieldCapacity, 3);
+		Assert.Equal(ship.hullArmor, ship.currentHullArmor);
+
+		ship.ApplyDamage(new AttackArgs { damage = 1000f });
+		Assert.Equal(0f, ship.currentShieldCapacity);
+		Assert.Equal(ship.hullArmor - (1000f - shield / ship.shieldDamageFactor) * ship.hullArmorDamageFactor, ship.currentHullArmor, 3);
+	}
+
+	/// Bots with their AI off; the hits go through the server's damage command as a charge sends it.
+	[Fact]
+	public void KillsAndTeamKillsScoreTheKillLimitGivesTheBonusOnceAndARejoinerGetsHisRecordBack()
+	{
+		GameServer server = GameServer.Start(new GameServer.Settings { port = 0 });
+		SceneManager.sceneLoaded += LayMap;
+		try {
+			StartServer(server, 600, 1);
+			foreach (int id in AIShipFighter.bots.Keys) {
+				Bot(id).GetComponent<AIShipFighter>().enabled = false;
+			}
+			System.Action<int, int, float> hit = (attacker, receiver, damage) => Bot(attacker).networkBehaviour.CmdDamage(new AttackArgs { damage = damage, attacker = Bot(attacker).networkBehaviour.netId, receiver = Bot(receiver).networkBehaviour.netId });
+
+			hit(10, 8, 5000f);
+			Assert.Equal(new[] { -1, 1, -1 }, new[] { Info(10).kills, Info(8).deaths, LevelManager.Instance.secondTeamKills });
+			Assert.True(Info(10).exp < 0);
+
+			hit(9, 6, 800f);
+			hit(7, 6, 800f);
+			Assert.Equal(new[] { 1, 0, 1 }, new[] { Info(7).kills, Info(9).kills, LevelManager.Instance.firstTeamKills });
+			Assert.InRange(Info(7).points, (int)(Info(9).points * 1.5f), (int)((Info(9).points + 1) * 1.5f));
+			Assert.True(Info(9).points > 0);
+
+			hit(9, 10, 5000f);
+			Assert.True(UntilAnswered(() => Engine.quitRequested));
+			foreach (int id in new[] { 7, 9 }) {
+				Assert.True(Info(id).win);
+				Assert.Equal((int)((Info(id).points + 250f) * 1.3f), Info(id).exp);
+			}
+			Assert.False(Info(6).win);
+			Assert.Single(server.pushedBattles);
+
+			ClientInfo record = Info(7);
+			LevelManager.Instance.RemoveClientInfo(7);
+			LevelManager.Instance.AddClientInfo(new ClientInfo { assetId = record.assetId, connectionId = 7, userId = record.userId, group = 1, shipConfig = record.shipConfig });
+			Assert.Equal(new[] { record.kills, record.deaths, record.points, record.exp, record.credits }, new[] { Info(7).kills, Info(7).deaths, Info(7).points, Info(7).exp, Info(7).credits });
+		} finally {
+			SceneManager.sceneLoaded -= LayMap;
+			server.Stop();
+		}
+	}
+}
