@@ -38,13 +38,7 @@ public class BattleTests
 		application.AddComponent<GoogleServiceManager>();
 		application.AddComponent<CanvasGroup>();
 		application.AddComponent<UIGlobalScreenFade>();
-		Assert.True(UntilAnswered(() => LevelManager.Instance != null && LevelManager.Instance.clientsInfo.Count == 5));
-	}
-
-	/// Steps frames slowly enough for the game server's answer to come within the game's timeout.
-	static bool UntilAnswered(System.Func<bool> condition)
-	{
-		return Play.Until(() => { System.Threading.Thread.Sleep(4); return condition(); }, 30f);
+		Assert.True(Play.UntilAnswered(() => LevelManager.Instance != null && LevelManager.Instance.clientsInfo.Count == 5));
 	}
 
 	static SpaceShipFighter Bot(int connectionId)
@@ -90,7 +84,7 @@ public class BattleTests
 			Assert.True(LevelManager.Instance.clientsInfo.Values.Sum(c => c.kills) > 0);
 			Assert.True(LevelManager.Instance.firstTeamKills + LevelManager.Instance.secondTeamKills > 0);
 			Assert.Equal(0, LevelManager.Instance.timer);
-			Assert.True(UntilAnswered(() => Engine.quitRequested));
+			Assert.True(Play.UntilAnswered(() => Engine.quitRequested));
 			Assert.Empty(server.pushedBattles.Single());
 		} finally {
 			SceneManager.sceneLoaded -= LayMap;
@@ -141,7 +135,7 @@ public class BattleTests
 			Assert.True(Info(9).points > 0);
 
 			hit(9, 10, 5000f);
-			Assert.True(UntilAnswered(() => Engine.quitRequested));
+			Assert.True(Play.UntilAnswered(() => Engine.quitRequested));
 			foreach (int id in new[] { 7, 9 }) {
 				Assert.True(Info(id).win);
 				Assert.Equal((int)((Info(id).points + 250f) * 1.3f), Info(id).exp);

@@ -28,4 +28,11 @@ public static class Play
 		}
 		return true;
 	}
+
+	/// The same, slowly enough (5 ms of real time a frame) for a server's answer to come within
+	/// the game's request timeout of 30 s of game time.
+	public static bool UntilAnswered(Func<bool> condition, float seconds = 30f)
+	{
+		return Until(() => { System.Threading.Thread.Sleep(4); return condition(); }, seconds);
+	}
 }
