@@ -2,9 +2,9 @@
 // 127.0.0.1 speaking what the game's BattlesClient speaks (whole JSON messages, RC4-encoded under a
 // shared key, one RC4 per direction and connection). A connection's first message must be a verify
 // message whose tokens the game-server stand-in accepts, else it is closed. It keeps the verified
-// players, sends each the counts whenever they change, answers each queued join with the battle
-// server of its settings (the game's own program in server mode, which the host runs) and drops a
-// player from the queue or battle on leave or disconnect.
+// players, sends each the counts whenever they change, answers each join, after the queue time of
+// its settings, with the battle server of its settings (the game's own program in server mode,
+// which the host runs) and drops a player from the queue or battle on leave or disconnect.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -33,6 +33,8 @@ public class BattlesServer
 		public string battleHost = "127.0.0.1";
 		public int battlePort = 7777;
 		public string map = "damaged-station";
+		/// How long a join waits in the queue for its battle before it is answered.
+		public double queueSeconds = 1;
 	}
 
 	enum Place { Online, Queue, Battle }
@@ -42,6 +44,7 @@ public class BattlesServer
 		public TcpClient client;
 		public RC4 encoder;
 		public Place place;
+		public int joins;
 	}
 
 	static readonly HttpClient s_http = new HttpClient();
@@ -121,11 +124,9 @@ public class BattlesServer
 							SendStatus();
 						}
 					} else if (type == Join) {
-						// The battle server of the settings takes each queued player at once.
 						lock (m_players) {
 							Move(player, Place.Queue);
-							Send(player, new { messageType = Join, host = m_settings.battleHost, port = m_settings.battlePort, map = m_settings.map });
-							Move(player, Place.Battle);
+							Answer(player, ++player.joins);
 						}
 					} else if (type == Leave) {
 						lock (m_players) {
@@ -155,6 +156,18 @@ public class BattlesServer
 		request.Headers.Add("verification-token", (string)message["verifyToken"]);
 		request.Headers.Add("version", (string)message["version"]);
 		return s_http.Send(request).IsSuccessStatusCode;
+	}
+
+	/// After the queue time, sends a player still queued on the same join to the battle server.
+	async void Answer(Player player, int join)
+	{
+		await System.Threading.Tasks.Task.Delay(TimeSpan.FromSeconds(m_settings.queueSeconds));
+		lock (m_players) {
+			if (player.place == Place.Queue && player.joins == join && m_players.Contains(player)) {
+				Send(player, new { messageType = Join, host = m_settings.battleHost, port = m_settings.battlePort, map = m_settings.map });
+				Move(player, Place.Battle);
+			}
+		}
 	}
 
 	void Move(Player player, Place place)

@@ -4,6 +4,9 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using UnityEngine;
+using UnityEngine.Networking;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using Xunit;
 
 public class BattlesTests
@@ -18,6 +21,78 @@ public class BattlesTests
 		client.port = port;
 		client.key = Key;
 		return client;
+	}
+
+	static UIDynamicDescriptionLoader Label()
+	{
+		GameObject label = new GameObject("label");
+		label.AddComponent<Text>();
+		UIDynamicDescriptionLoader loader = label.AddComponent<UIDynamicDescriptionLoader>();
+		loader.descriptionCode = "players";
+		return loader;
+	}
+
+	[Fact]
+	public void SignedInPlayerIsCountedJoinsTheBattleServerOfTheSettingsAndLeaves()
+	{
+		Play.Reset();
+		GameServer game = GameServer.Start(new GameServer.Settings { port = 0 });
+		BattlesServer battles = BattlesServer.Start(new BattlesServer.Settings { port = 0, key = Key, gameServer = "http://127.0.0.1:" + game.port, battlePort = 7801, map = "federal-logistic", queueSeconds = 0.5 });
+		List<BattlesStatusMessage> statuses = new List<BattlesStatusMessage>();
+		Action<BattlesStatusMessage> onStatus = statuses.Add;
+		BattlesClient.statusEvent += onStatus;
+		Func<Func<bool>, bool> until = condition => Play.Until(() => { System.Threading.Thread.Sleep(4); return condition(); }, 30f);
+		try {
+			// The client as it starts: past the tutorial, signed in as a guest, then the hangar.
+			PlayerPrefs.SetString("tutorial", "true");
+			GameObject application = new GameObject("application");
+			application.AddComponent<GameNetworking>();
+			application.AddComponent<ApplicationManager>().isGuest = true;
+			application.AddComponent<BackendManager>().host = "http://127.0.0.1:" + game.port;
+			application.AddComponent<UserManager>().notificationId = "battles-test";
+			application.AddComponent<ResourceManager>();
+			application.AddComponent<GoogleServiceManager>();
+			application.AddComponent<CanvasGroup>().alpha = 0f;
+			application.AddComponent<UIGlobalScreenFade>();
+			BattlesClient client = Lay(battles.port);
+			Assert.True(until(() => SceneManager.GetActiveScene().name == "start-screen"));
+			bool signedIn = false;
+			BackendManager.ServerSideAuthentication(e => throw e, () => BackendManager.FetchFullCharacterData(e => throw e, character => signedIn = true));
+			Assert.True(until(() => signedIn));
+
+			GameObject window = new GameObject("game-search-window");
+			window.AddComponent<CanvasGroup>().alpha = 0f;
+			UIGameSearchWindow search = window.AddComponent<UIGameSearchWindow>();
+			search.rankLabel = Label();
+			search.playersOnlineLabel = Label();
+			search.battlesOnlineLabel = Label();
+			search.playersInBattlesLabel = Label();
+			search.playersInQeueLabel = Label();
+			Placeholders.Fill(window);
+			client.Connect();
+			Assert.True(until(() => statuses.Count == 1));
+			Assert.Equal(1, statuses[0].playersOnline);
+			Assert.EndsWith(">1</color>", search.playersOnlineLabel.currentText.text);
+
+			search.Search();
+			Assert.True(until(() => NetworkManager.singleton.networkPort == 7801));
+			Assert.Equal("127.0.0.1", NetworkManager.singleton.networkAddress);
+			Assert.Equal("federal-logistic", ApplicationManager.currentMap);
+			Assert.True(until(() => statuses.Count == 3));
+			Assert.Equal(new[] { 0, 1, 0 }, statuses.ConvertAll(s => s.playersInQueue));
+			Assert.Equal(new[] { 0, 0, 1 }, statuses.ConvertAll(s => s.playersInBattles));
+
+			BattlesClient.Instance.Leave();
+			Assert.True(until(() => statuses.Count == 4));
+			Assert.Equal(1, statuses[3].playersOnline);
+			Assert.Equal(0, statuses[3].playersInQueue + statuses[3].playersInBattles + statuses[3].battlesOnline);
+		} finally {
+			BattlesClient.statusEvent -= onStatus;
+			battles.Stop();
+			game.Stop();
+			// The link's end goes through the dispatcher before the next test resets the world.
+			Play.Until(() => BattlesClient.Instance == null || !BattlesClient.Instance.Connected, 30f);
+		}
 	}
 
 	[Fact]
