@@ -227,7 +227,7 @@ public class UISettings : UIWindow {
 
 	/// <summary>
 	/// Audio levels are stored by AudioManager; this window only reads them back under the
-	/// "master", "ship-systems", "music" and "SFX" keys.
+	/// "master", "ship-systems", "music" and "sfx" keys.
 	/// </summary>
 	public void ApplyMasterLevel(float level) {
 		AudioManager.SetMasterLevel(level);
@@ -251,7 +251,7 @@ public class UISettings : UIWindow {
 
 	public void ReadSFXLevel()
 	{
-		sfxSlider.value = PlayerPrefs.GetFloat("SFX", 1f);
+		sfxSlider.value = PlayerPrefs.GetFloat("sfx", 1f);
 	}
 	
 	public void ApplySFXLevel(float level) {

@@ -1,0 +1,411 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.Networking;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+/// The hangar's screens as a signed-in player lands in the hangar: the first scene's objects and
+/// the hangar's windows laid as the scenes hold them, against the game-server and battles-server
+/// stand-ins, driven through the game's own code from Hangar.Start on.
+public class HangarTests : IDisposable
+{
+	readonly GameServer m_server;
+	readonly BattlesServer m_battles;
+	readonly string m_characterId;
+
+	Hangar hangar;
+	Transform mount;
+	UICharacterPanel panel;
+	UIBattleStatistics statistics;
+	UIMessages messages;
+	UIBattlesLog log;
+	UIDetailedBattleResult result;
+	UICharacter character;
+	UIPilotsCommunity pilots;
+	UISettings settings;
+	UIPilotLicense license;
+	UIExit exit;
+	UIGameSearchWindow search;
+	UIGlobalDialogWindow dialog;
+
+	public HangarTests()
+	{
+		Play.Reset();
+		// A fresh run of the program: the hangar has not been loaded yet and no window is open.
+		typeof(Hangar).GetField("isFirstLaunch", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, true);
+		UIWindow.openedWindows = 0;
+		PlayerPrefs.SetInt("lang", 2);
+		m_server = GameServer.Start(new GameServer.Settings { port = 0 });
+		m_battles = BattlesServer.Start(new BattlesServer.Settings { port = 0, gameServer = "http://127.0.0.1:" + m_server.port });
+		LayFirstScene();
+		SceneManager.sceneLoaded += OnSceneLoaded;
+
+		bool ready = false;
+		ApplicationManager.Instance.isGuest = true;
+		UserManager.Instance.notificationId = "pilot-1";
+		BackendManager.FetchDescriptionData(Fail, d => BackendManager.FetchFullGameData(Fail, g =>
+			BackendManager.ServerSideAuthentication(Fail, () => BackendManager.FetchCharacter(Fail, c => ready = true))));
+		Assert.True(Play.Until(() => ready, 30f));
+		m_characterId = UserManager.Instance.userInfo.userId;
+	}
+
+	public void Dispose()
+	{
+		SceneManager.sceneLoaded -= OnSceneLoaded;
+		// The link to the battles server is dropped before the dispatcher it reports through goes.
+		m_battles.Stop();
+		Play.Until(() => BattlesClient.Instance == null || !BattlesClient.Instance.Connected, 2f);
+		Engine.Reset();
+		m_server.Stop();
+	}
+
+	static void Fail(Exception ex) { throw ex; }
+
+	/// The first scene: the services and the global overlays, kept across scenes.
+	void LayFirstScene()
+	{
+		GameObject root = new GameObject("application");
+		root.SetActive(false);
+		Add<GameNetworking>(root.transform);
+		Add<ApplicationManager>(root.transform);
+		Add<BackendManager>(root.transform).host = "http://127.0.0.1:" + m_server.port;
+		BattlesClient battlesClient = Add<BattlesClient>(root.transform);
+		battlesClient.host = "127.0.0.1";
+		battlesClient.port = m_battles.port;
+		battlesClient.key = new BattlesServer.Settings().key;
+		Add<UserManager>(root.transform);
+		Add<ResourceManager>(root.transform);
+		Add<ResourceBuildManager>(root.transform);
+		Add<UnityMainThreadDispatcher>(root.transform);
+		Add<AudioManager>(root.transform).volumeCurve = new AnimationCurve(new Keyframe(0f, -80f), new Keyframe(1f, 0f));
+		Add<AdsController>(root.transform);
+		Add<StoreManager>(root.transform);
+		Ui<UIGlobalScreenFade>(root.transform);
+		new GameObject("label").AddComponent<Text>().transform.SetParent(Ui<UIGlobalOverlayProcessing>(root.transform).transform, false);
+		dialog = Ui<UIGlobalDialogWindow>(root.transform);
+		Placeholders.Fill(root);
+		UnityEngine.Object.DontDestroyOnLoad(root);
+		root.SetActive(true);
+		// The start's InitAsClient is the start-screen's way here; the test signs in itself.
+		ApplicationManager.Instance.enabled = false;
+		ResourceManager.Instance.Init();
+	}
+
+	void OnSceneLoaded(Scene scene, LoadSceneMode mode)
+	{
+		if (scene.name == "hangar") {
+			LayHangar();
+		}
+	}
+
+	/// The hangar scene: Hangar, the ship's mounting point and the windows with their fields wired.
+	void LayHangar()
+	{
+		GameObject root = new GameObject("hangar");
+		root.SetActive(false);
+		hangar = Add<Hangar>(root.transform);
+		HangarShipBuilder builder = Add<HangarShipBuilder>(root.transform);
+		mount = builder.shipMountingPoint = new GameObject("mount").transform;
+		mount.SetParent(root.transform, false);
+
+		panel = Add<UICharacterPanel>(root.transform);
+		panel.crLabel = Label(panel.transform, "cr");
+		panel.cryLabel = Label(panel.transform, "cry");
+		panel.expLabel = Label(panel.transform, "exp");
+		panel.animationSpeed = 0.5f;
+		panel.animationCurve = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f));
+		statistics = Ui<UIBattleStatistics>(root.transform);
+
+		result = Ui<UIDetailedBattleResult>(root.transform);
+		messages = Ui<UIMessages>(root.transform);
+		messages.hangarNotification = Ui<UIHangarNotification>(root.transform);
+		messages.chatContainer = Ui<UIChat>(messages.transform);
+		messages.transactionsLogContainer = Ui<UITransactionsLog>(messages.transform);
+		log = messages.battlesLogContainer = Ui<UIBattlesLog>(messages.transform);
+		new GameObject("rows").transform.SetParent(log.transform, false);
+		log.detailedBattleResult = result;
+		log.template = Add<UIBattlesLogButton>(root.transform);
+
+		character = Ui<UICharacter>(root.transform);
+		character.mainContainer = Ui<UIObject>(character.transform);
+		character.statisticsContainer = Ui<UIObject>(character.transform);
+		character.achievementsContainer = Ui<UIObject>(character.transform);
+		pilots = Ui<UIPilotsCommunity>(root.transform);
+		pilots.squadContainer = Ui<UIObject>(pilots.transform);
+		pilots.friendsContainer = Ui<UIObject>(pilots.transform);
+		pilots.pilotsContainer = Ui<UIObject>(pilots.transform);
+		pilots.weeklyTopContainer = Ui<UIObject>(pilots.transform);
+		pilots.clansContainer = Ui<UIObject>(pilots.transform);
+
+		settings = Ui<UISettings>(root.transform);
+		settings.basicContainer = Ui<UIObject>(settings.transform);
+		settings.audioContainer = Ui<UIObject>(settings.transform);
+		settings.notificationsContainer = Ui<UIObject>(settings.transform);
+		settings.notificationSettins = Ui<UINotificationSettings>(settings.transform);
+
+		license = Add<UIPilotLicense>(root.transform);
+		license.licenseTypeLabel = Label(license.transform, "license");
+		license.licenseValidityLabel = Label(license.transform, "validity");
+		exit = Add<UIExit>(root.transform);
+		search = Ui<UIGameSearchWindow>(root.transform);
+		search.rankLabel = Label(search.transform, "rank");
+		search.playersOnlineLabel = Label(search.transform, "online");
+		search.battlesOnlineLabel = Label(search.transform, "battles");
+		search.playersInBattlesLabel = Label(search.transform, "in-battles");
+		search.playersInQeueLabel = Label(search.transform, "in-queue");
+		search.color = "white";
+		Placeholders.Fill(root);
+
+		// The inspector's event wiring of the settings' controls.
+		settings.langDropDown.onValueChanged.AddListener(settings.ApplyLang);
+		settings.masterSlider.onValueChanged.AddListener(settings.ApplyMasterLevel);
+		settings.sfxSlider.onValueChanged.AddListener(settings.ApplySFXLevel);
+		settings.controlSensivitySlider.onValueChanged.AddListener(settings.ApplyControlSensivity);
+		root.SetActive(true);
+	}
+
+	static T Add<T>(Transform parent) where T : Component
+	{
+		GameObject go = new GameObject(typeof(T).Name);
+		go.transform.SetParent(parent, false);
+		return go.AddComponent<T>();
+	}
+
+	/// A faded UI object: a CanvasGroup at alpha 0 under it.
+	static T Ui<T>(Transform parent) where T : Component
+	{
+		GameObject go = new GameObject(typeof(T).Name);
+		go.transform.SetParent(parent, false);
+		go.AddComponent<CanvasGroup>().alpha = 0f;
+		return go.AddComponent<T>();
+	}
+
+	static UIDynamicDescriptionLoader Label(Transform parent, string code)
+	{
+		UIDynamicDescriptionLoader label = Add<Text>(parent).gameObject.AddComponent<UIDynamicDescriptionLoader>();
+		label.descriptionCode = code;
+		return label;
+	}
+
+	static string Shown(UIDynamicDescriptionLoader label) { return label.currentText.text; }
+
+	/// The player's battles, as the battle server pushes them when a battle ends.
+	void Fought(params bool[] wins)
+	{
+		List<ClientInfo> results = new List<ClientInfo>();
+		foreach (bool win in wins) {
+			results.Add(new ClientInfo { userId = m_characterId, win = win, kills = win ? 3 : 1, deaths = 1, exp = 100, credits = 1000 });
+		}
+		bool done = false;
+		BackendManager.PushBattles(results.ToArray(), new ClientInfo[0], Fail, () => done = true);
+		Assert.True(Play.Until(() => done, 30f));
+	}
+
+	/// Loads the hangar and waits until its data is in and the processing overlay has gone.
+	void Land()
+	{
+		bool complete = false;
+		Action onComplete = () => complete = true;
+		Hangar.onDataProcessComplete += onComplete;
+		SceneManager.LoadScene("hangar");
+		Assert.True(Play.Until(() => complete, 30f));
+		Hangar.onDataProcessComplete -= onComplete;
+		Engine.Run(1f);
+	}
+
+	[Fact]
+	public void HangarShowsThePlayersCharacterStatisticsAndShip()
+	{
+		Fought(true);
+		Land();
+
+		Assert.Equal("pilot-1", panel.nameLabel.text);
+		Assert.Equal("1", panel.rankLabel.text);
+		HttpRank rank = BackendManager.GetRank(100);
+		int toNext = BackendManager.GetNextRank(rank).exp - rank.exp;
+		Assert.EndsWith(string.Format("{0} / {1}", 100 - rank.exp, toNext.ToString("N0", System.Globalization.CultureInfo.CreateSpecificCulture("ru"))), Shown(panel.expLabel));
+		Assert.Equal((float)(100 - rank.exp) / toNext, panel.expRadialLabel.fillAmount, 3);
+		Assert.EndsWith("151\u00a0000", Shown(panel.crLabel));
+		Assert.EndsWith(" 100", Shown(panel.cryLabel));
+
+		Assert.Equal("1", statistics.battlesCountLabel.text);
+		Assert.Equal("1", statistics.winsCountLabel.text);
+		Assert.Equal("0", statistics.defeatsCountLabel.text);
+		Assert.Equal("3", statistics.shipsDestroyedLabel.text);
+		Assert.Equal("1", statistics.shipsLostLabel.text);
+		Assert.Equal("75.00", statistics.battleEfficiencyLabel.text);
+
+		Assert.NotNull(HangarShipBuilder.loadedShip);
+		Assert.Same(mount, HangarShipBuilder.loadedShip.transform.parent);
+		Assert.Equal(BackendManager.GetShip(UserManager.Instance.GetCurrentShipSet().shipId).name, HangarShipBuilder.loadedShip.name);
+	}
+
+	[Fact]
+	public void BattleLogOpensTheResultAndTheAdsBonusIsTakenOnce()
+	{
+		Fought(true, false);
+		Land();
+		Transform rows = log.transform.GetChild(0);
+		Assert.Equal(2, rows.childCount);
+		UIBattlesLogButton won = rows.GetChild(0).GetComponent<UIBattlesLogButton>();
+		Assert.Equal("VICTORY", won.statusLabel.text);
+		Assert.Equal("DEFEAT", rows.GetChild(1).GetComponent<UIBattlesLogButton>().statusLabel.text);
+		Assert.Equal(BackendManager.GetDescriptionByCode("bonus-inactive").ToUpper(), won.bonusLabel.text);
+
+		messages.ShowBattlesLog();
+		won.OpenBattleInfo();
+		Assert.True(Play.Until(() => result.isOpen, 2f));
+		Assert.True(result.victoryLabel.activeSelf);
+		Assert.Equal("3", result.shipsDestroyedLabel.text);
+		Assert.Equal("75%", result.efficiencyLabel.text);
+		Assert.True(result.standardBonusButton.interactable);
+
+		int credits = UserManager.Instance.userInfo.credits;
+		result.GetBonus();
+		Assert.True(Play.Until(() => !result.standardBonusButton.interactable, 30f));
+		Assert.Equal(credits + 300, UserManager.Instance.userInfo.credits);
+		Assert.EndsWith("1\u00a0500 CR", result.standardCRLabel.text);
+		Assert.Equal(BackendManager.GetDescriptionByCode("bonus-is-active").ToUpper(), log.transform.GetChild(0).GetChild(0).GetComponent<UIBattlesLogButton>().bonusLabel.text);
+	}
+
+	[Fact]
+	public void BattleResultNotificationInTheHangarOpensThatBattle()
+	{
+		Land();
+		Assert.Equal(0, log.transform.GetChild(0).childCount);
+		Fought(false);
+		string battleId = null;
+		UnityEngine.Object.FindObjectOfType<BackendManager>().BattlesRequest(BackendManager.auth, Fail, b => battleId = b.battles[0]._id);
+		Assert.True(Play.Until(() => battleId != null, 30f));
+
+		OneSignal.Deliver(new Dictionary<string, object> { { "battleId", battleId } }, false);
+		Assert.True(Play.Until(() => result.isOpen, 30f));
+		Assert.True(result.defeatLabel.activeSelf);
+		Assert.Equal("1", statistics.battlesCountLabel.text);
+		Assert.Equal(1, log.transform.GetChild(0).childCount);
+	}
+
+	[Fact]
+	public void SettingsKeepTheirValuesSendTheTagsAndALanguageChangeReloadsTheHangar()
+	{
+		PlayerPrefs.SetFloat("control-sensivity", 0.3f);
+		UserManager.Instance.tags = new Dictionary<string, string> { { "events", "True" }, { "news", "False" } };
+		Land();
+		settings.ShowSettingsFromHangar();
+		Assert.True(Play.Until(() => settings.isOpen, 2f));
+		Assert.Equal(0.3f, settings.controlSensivitySlider.value);
+		Assert.True(settings.notificationSettins.events.isOn);
+		Assert.Equal(1, settings.langDropDown.value);
+
+		settings.masterSlider.value = 0.4f;
+		settings.sfxSlider.value = 0.6f;
+		settings.notificationSettins.news.isOn = true;
+		settings.Hide();
+		Assert.True(Play.Until(() => !settings.isOpen && UIWindow.openedWindows == 0, 2f));
+		Assert.Equal(0.4f, PlayerPrefs.GetFloat("master", 0f));
+		Assert.Equal("True", OneSignal.tags["news"]);
+		settings.Show();
+		Assert.True(Play.Until(() => settings.isOpen, 2f));
+		Assert.Equal(0.6f, settings.sfxSlider.value);
+		Assert.Equal(0.6f, PlayerPrefs.GetFloat("sfx", 0f));
+
+		Hangar before = hangar;
+		settings.langDropDown.value = 0;
+		dialog.OnActionButton();
+		Assert.True(Play.Until(() => hangar != before && UIWindow.openedWindows == 0 && panel.nameLabel.text == "pilot-1", 10f));
+		Assert.Equal(Locale.Lang.RU, Locale.currentLanguage);
+		Assert.Equal(1, PlayerPrefs.GetInt("lang", 0));
+	}
+
+	[Fact]
+	public void WindowsOpenOnTheirFirstTabAndSwitchTabs()
+	{
+		Land();
+		messages.ShowChatFromHangar();
+		Assert.True(Play.Until(() => messages.chatContainer.alpha == 1f, 2f));
+		Assert.False(messages.chatButton.interactable);
+		messages.ShowBattlesLog();
+		Assert.True(Play.Until(() => log.alpha == 1f && messages.chatContainer.alpha == 0f, 2f));
+		Assert.Equal(1, UIWindow.openedWindows);
+		messages.Hide();
+
+		pilots.ShowPilotsCommunityFromHangar();
+		Assert.True(Play.Until(() => pilots.squadContainer.alpha == 1f, 2f));
+		pilots.ShowClans();
+		Assert.True(Play.Until(() => pilots.clansContainer.alpha == 1f && pilots.squadContainer.alpha == 0f, 2f));
+		Assert.False(pilots.clansButton.interactable);
+
+		character.ShowCharacterFormHangar();
+		Assert.True(Play.Until(() => character.mainContainer.alpha == 1f, 2f));
+		character.ShowStatistics();
+		Assert.True(Play.Until(() => character.statisticsContainer.alpha == 1f && character.mainContainer.alpha == 0f, 2f));
+		Assert.Equal(2, UIWindow.openedWindows);
+		character.Hide();
+		pilots.Hide();
+		Assert.True(Play.Until(() => UIWindow.openedWindows == 0 && character.statisticsContainer.alpha == 0f, 2f));
+	}
+
+	[Fact]
+	public void PilotLicenseShowsTheBasicLicenceAndExitAsksBeforeQuitting()
+	{
+		Land();
+		Assert.True(license.activateButton.activeSelf);
+		Assert.False(license.extendButton.activeSelf);
+		Assert.EndsWith(BackendManager.GetDescriptionByCode("unlimited-license").ToLower(), Shown(license.licenseValidityLabel));
+		license.ActivateAdvancedLicense();
+		Assert.True(Play.Until(() => dialog.isOpen, 2f));
+		Assert.Equal(BackendManager.GetDescriptionByCode("alpha-not-available").ToUpper(), dialog.labelText.text);
+		dialog.OnActionButton();
+		Assert.True(Play.Until(() => dialog.alpha == 0f, 2f));
+
+		exit.OnExit();
+		Assert.True(Play.Until(() => dialog.isOpen, 2f));
+		Assert.Equal("EXIT", dialog.labelText.text);
+		dialog.OnCloseButton();
+		Assert.True(Play.Until(() => !exit.isOpen && dialog.alpha == 0f, 2f));
+		Assert.False(Engine.quitRequested);
+		exit.OnExit();
+		Assert.True(Play.Until(() => dialog.isOpen, 2f));
+		dialog.OnActionButton();
+		Assert.True(Play.Until(() => Engine.quitRequested, 3f));
+	}
+
+	[Fact]
+	public void SearchShowsTheCountsAsksToJoinAndCancelLeaves()
+	{
+		Land();
+		Assert.True(Play.Until(() => Shown(search.playersOnlineLabel).EndsWith("<color=white>1</color>"), 30f));
+		search.Search();
+		// The stand-in answers the join at once: the answer comes while the window is still fading
+		// in, which the game takes as a search already left.
+		System.Threading.Thread.Sleep(300);
+		Assert.True(Play.Until(() => search.isOpen && Shown(search.playersInBattlesLabel).EndsWith(">1</color>"), 30f));
+		Assert.EndsWith("RANK 1</color>", Shown(search.rankLabel));
+		search.Cancel();
+		Assert.True(Play.Until(() => !search.isOpen && Shown(search.playersInBattlesLabel).EndsWith(">0</color>"), 30f));
+
+		bool sold = false;
+		UserManager.Instance.SellShip(() => sold = true);
+		Assert.True(Play.Until(() => sold, 30f));
+		search.Search();
+		Assert.True(Play.Until(() => dialog.isOpen, 2f));
+		Assert.Equal(BackendManager.GetDescriptionByCode("ship is not selected").ToUpper(), dialog.labelText.text);
+		Assert.False(search.isOpen);
+	}
+
+	[Fact]
+	public void SupportEmailPostsTheLogAndAPngScreenshot()
+	{
+		bool? sent = null;
+		BackendManager.SendEmail("pilot@example.org", "crash", "it crashed", "the log", new Texture2D(4, 4), ok => sent = ok);
+		Assert.True(Play.Until(() => sent.HasValue, 30f));
+		Assert.True(sent.Value);
+		Dictionary<string, byte[]> kept = m_server.supports[0];
+		Assert.Equal("crash", System.Text.Encoding.UTF8.GetString(kept["subject"]));
+		Assert.Equal("the log", System.Text.Encoding.UTF8.GetString(kept["log"]));
+		Assert.Equal("PNG", System.Text.Encoding.ASCII.GetString(kept["screenshot"], 1, 3));
+	}
+}
