@@ -204,6 +204,15 @@ public class HangarTests : IDisposable
 		Assert.True(Play.Until(() => done, 30f));
 	}
 
+	/// The id the game server gave the player's last battle.
+	string LastBattleId()
+	{
+		string battleId = null;
+		UnityEngine.Object.FindObjectOfType<BackendManager>().BattlesRequest(BackendManager.auth, Fail, b => battleId = b.battles[b.battles.Length - 1]._id);
+		Assert.True(Play.Until(() => battleId != null, 30f));
+		return battleId;
+	}
+
 	/// Loads the hangar and waits until its data is in and the processing overlay has gone.
 	void Land()
 	{
@@ -277,15 +286,27 @@ public class HangarTests : IDisposable
 		Land();
 		Assert.Equal(0, log.transform.GetChild(0).childCount);
 		Fought(false);
-		string battleId = null;
-		UnityEngine.Object.FindObjectOfType<BackendManager>().BattlesRequest(BackendManager.auth, Fail, b => battleId = b.battles[0]._id);
-		Assert.True(Play.Until(() => battleId != null, 30f));
+		string battleId = LastBattleId();
 
 		OneSignal.Deliver(new Dictionary<string, object> { { "battleId", battleId } }, false);
 		Assert.True(Play.Until(() => result.isOpen, 30f));
 		Assert.True(result.defeatLabel.activeSelf);
 		Assert.Equal("1", statistics.battlesCountLabel.text);
 		Assert.Equal(1, log.transform.GetChild(0).childCount);
+	}
+
+	[Fact]
+	public void TasksScheduledBeforeTheHangarOpenTheBattleAndCheckThePurchaseOnceItsDataIsIn()
+	{
+		Fought(true);
+		OneSignal.Deliver(new Dictionary<string, object> { { "battleId", LastBattleId() } }, true);
+		ApplicationManager.Instance.scheduledTasks.Add("1400cry", new UnityEngine.Purchasing.PurchaseEventArgs("1400cry"));
+		Land();
+		Assert.True(Play.Until(() => result.isOpen && dialog.isOpen, 30f));
+		Assert.True(result.victoryLabel.activeSelf);
+		Assert.Equal(BackendManager.GetDescriptionByCode("not-paid"), dialog.contentText.text);
+		Assert.Empty(ApplicationManager.Instance.scheduledTasks);
+		Assert.Equal(100, UserManager.Instance.userInfo.crystallit);
 	}
 
 	[Fact]
