@@ -30,6 +30,7 @@ public class HangarTests : IDisposable
 	UIExit exit;
 	UIGameSearchWindow search;
 	UIGlobalDialogWindow dialog;
+	UIGlobalOverlayProcessing overlay;
 
 	public HangarTests()
 	{
@@ -84,7 +85,8 @@ public class HangarTests : IDisposable
 		Add<AdsController>(root.transform);
 		Add<StoreManager>(root.transform);
 		Ui<UIGlobalScreenFade>(root.transform);
-		new GameObject("label").AddComponent<Text>().transform.SetParent(Ui<UIGlobalOverlayProcessing>(root.transform).transform, false);
+		overlay = Ui<UIGlobalOverlayProcessing>(root.transform);
+		new GameObject("label").AddComponent<Text>().transform.SetParent(overlay.transform, false);
 		dialog = Ui<UIGlobalDialogWindow>(root.transform);
 		Placeholders.Fill(root);
 		UnityEngine.Object.DontDestroyOnLoad(root);
@@ -231,6 +233,7 @@ public class HangarTests : IDisposable
 		Fought(true);
 		Land();
 
+		Assert.Equal(0f, overlay.alpha);
 		Assert.Equal("pilot-1", panel.nameLabel.text);
 		Assert.Equal("1", panel.rankLabel.text);
 		HttpRank rank = BackendManager.GetRank(100);
