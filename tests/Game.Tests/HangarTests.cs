@@ -49,7 +49,7 @@ public class HangarTests : IDisposable
 		UserManager.Instance.notificationId = "pilot-1";
 		BackendManager.FetchDescriptionData(Fail, d => BackendManager.FetchFullGameData(Fail, g =>
 			BackendManager.ServerSideAuthentication(Fail, () => BackendManager.FetchCharacter(Fail, c => ready = true))));
-		Assert.True(Play.Until(() => ready, 30f));
+		Assert.True(Play.UntilAnswered(() => ready));
 		m_characterId = UserManager.Instance.userInfo.userId;
 	}
 
@@ -203,7 +203,7 @@ public class HangarTests : IDisposable
 		}
 		bool done = false;
 		BackendManager.PushBattles(results.ToArray(), new ClientInfo[0], Fail, () => done = true);
-		Assert.True(Play.Until(() => done, 30f));
+		Assert.True(Play.UntilAnswered(() => done));
 	}
 
 	/// The id the game server gave the player's last battle.
@@ -211,7 +211,7 @@ public class HangarTests : IDisposable
 	{
 		string battleId = null;
 		UnityEngine.Object.FindObjectOfType<BackendManager>().BattlesRequest(BackendManager.auth, Fail, b => battleId = b.battles[b.battles.Length - 1]._id);
-		Assert.True(Play.Until(() => battleId != null, 30f));
+		Assert.True(Play.UntilAnswered(() => battleId != null));
 		return battleId;
 	}
 
@@ -222,7 +222,7 @@ public class HangarTests : IDisposable
 		Action onComplete = () => complete = true;
 		Hangar.onDataProcessComplete += onComplete;
 		SceneManager.LoadScene("hangar");
-		Assert.True(Play.Until(() => complete, 30f));
+		Assert.True(Play.UntilAnswered(() => complete));
 		Hangar.onDataProcessComplete -= onComplete;
 		Engine.Run(1f);
 	}
@@ -277,7 +277,7 @@ public class HangarTests : IDisposable
 
 		int credits = UserManager.Instance.userInfo.credits;
 		result.GetBonus();
-		Assert.True(Play.Until(() => !result.standardBonusButton.interactable, 30f));
+		Assert.True(Play.UntilAnswered(() => !result.standardBonusButton.interactable));
 		Assert.Equal(credits + 300, UserManager.Instance.userInfo.credits);
 		Assert.EndsWith("1\u00a0500 CR", result.standardCRLabel.text);
 		Assert.Equal(BackendManager.GetDescriptionByCode("bonus-is-active").ToUpper(), log.transform.GetChild(0).GetChild(0).GetComponent<UIBattlesLogButton>().bonusLabel.text);
@@ -292,7 +292,7 @@ public class HangarTests : IDisposable
 		string battleId = LastBattleId();
 
 		OneSignal.Deliver(new Dictionary<string, object> { { "battleId", battleId } }, false);
-		Assert.True(Play.Until(() => result.isOpen, 30f));
+		Assert.True(Play.UntilAnswered(() => result.isOpen));
 		Assert.True(result.defeatLabel.activeSelf);
 		Assert.Equal("1", statistics.battlesCountLabel.text);
 		Assert.Equal(1, log.transform.GetChild(0).childCount);
@@ -305,7 +305,7 @@ public class HangarTests : IDisposable
 		OneSignal.Deliver(new Dictionary<string, object> { { "battleId", LastBattleId() } }, true);
 		ApplicationManager.Instance.scheduledTasks.Add("1400cry", new UnityEngine.Purchasing.PurchaseEventArgs("1400cry"));
 		Land();
-		Assert.True(Play.Until(() => result.isOpen && dialog.isOpen, 30f));
+		Assert.True(Play.UntilAnswered(() => result.isOpen && dialog.isOpen));
 		Assert.True(result.victoryLabel.activeSelf);
 		Assert.Equal(BackendManager.GetDescriptionByCode("not-paid"), dialog.contentText.text);
 		Assert.Empty(ApplicationManager.Instance.scheduledTasks);
@@ -401,19 +401,19 @@ public class HangarTests : IDisposable
 	public void SearchShowsTheCountsAsksToJoinAndCancelLeaves()
 	{
 		Land();
-		Assert.True(Play.Until(() => Shown(search.playersOnlineLabel).EndsWith("<color=white>1</color>"), 30f));
+		Assert.True(Play.UntilAnswered(() => Shown(search.playersOnlineLabel).EndsWith("<color=white>1</color>")));
 		search.Search();
 		// The stand-in answers the join at once: the answer comes while the window is still fading
 		// in, which the game takes as a search already left.
 		System.Threading.Thread.Sleep(300);
-		Assert.True(Play.Until(() => search.isOpen && Shown(search.playersInBattlesLabel).EndsWith(">1</color>"), 30f));
+		Assert.True(Play.UntilAnswered(() => search.isOpen && Shown(search.playersInBattlesLabel).EndsWith(">1</color>")));
 		Assert.EndsWith("RANK 1</color>", Shown(search.rankLabel));
 		search.Cancel();
-		Assert.True(Play.Until(() => !search.isOpen && Shown(search.playersInBattlesLabel).EndsWith(">0</color>"), 30f));
+		Assert.True(Play.UntilAnswered(() => !search.isOpen && Shown(search.playersInBattlesLabel).EndsWith(">0</color>")));
 
 		bool sold = false;
 		UserManager.Instance.SellShip(() => sold = true);
-		Assert.True(Play.Until(() => sold, 30f));
+		Assert.True(Play.UntilAnswered(() => sold));
 		search.Search();
 		Assert.True(Play.Until(() => dialog.isOpen, 2f));
 		Assert.Equal(BackendManager.GetDescriptionByCode("ship is not selected").ToUpper(), dialog.labelText.text);
@@ -425,7 +425,7 @@ public class HangarTests : IDisposable
 	{
 		bool? sent = null;
 		BackendManager.SendEmail("pilot@example.org", "crash", "it crashed", "the log", new Texture2D(4, 4), ok => sent = ok);
-		Assert.True(Play.Until(() => sent.HasValue, 30f));
+		Assert.True(Play.UntilAnswered(() => sent.HasValue));
 		Assert.True(sent.Value);
 		Dictionary<string, byte[]> kept = m_server.supports[0];
 		Assert.Equal("crash", System.Text.Encoding.UTF8.GetString(kept["subject"]));
