@@ -40,7 +40,7 @@ public class HangarTests : IDisposable
 		UIWindow.openedWindows = 0;
 		PlayerPrefs.SetInt("lang", 2);
 		m_server = GameServer.Start(new GameServer.Settings { port = 0 });
-		m_battles = BattlesServer.Start(new BattlesServer.Settings { port = 0, gameServer = "http://127.0.0.1:" + m_server.port });
+		m_battles = BattlesServer.Start(new BattlesServer.Settings { port = 0, gameServer = "http://127.0.0.1:" + m_server.port, queueSeconds = 600 });
 		LayFirstScene();
 		SceneManager.sceneLoaded += OnSceneLoaded;
 
@@ -403,13 +403,11 @@ public class HangarTests : IDisposable
 		Land();
 		Assert.True(Play.UntilAnswered(() => Shown(search.playersOnlineLabel).EndsWith("<color=white>1</color>")));
 		search.Search();
-		// The stand-in answers the join at once: the answer comes while the window is still fading
-		// in, which the game takes as a search already left.
-		System.Threading.Thread.Sleep(300);
-		Assert.True(Play.UntilAnswered(() => search.isOpen && Shown(search.playersInBattlesLabel).EndsWith(">1</color>")));
+		// The stand-in keeps the player in its queue until he leaves.
+		Assert.True(Play.UntilAnswered(() => search.isOpen && Shown(search.playersInQeueLabel).EndsWith(">1</color>")));
 		Assert.EndsWith("RANK 1</color>", Shown(search.rankLabel));
 		search.Cancel();
-		Assert.True(Play.UntilAnswered(() => !search.isOpen && Shown(search.playersInBattlesLabel).EndsWith(">0</color>")));
+		Assert.True(Play.UntilAnswered(() => !search.isOpen && Shown(search.playersInQeueLabel).EndsWith(">0</color>")));
 
 		bool sold = false;
 		UserManager.Instance.SellShip(() => sold = true);
