@@ -129,7 +129,7 @@ public class HangarUIManager : MonoBehaviour
 
     public void OnRequestError(HttpError error)
     {
-        UIInfoWindow.Instance.Init(error.error);
+        UIGlobalDialogWindow.GlobalNotify(string.Empty, error.error, BackendManager.GetDescriptionByCode("ok").ToUpper());
     }
 
     public void OnRequestComplete(WWW request)
@@ -143,22 +143,14 @@ public class HangarUIManager : MonoBehaviour
     /// </summary>
     public void ShowLoader(string descriptionCode)
     {
-        SceneFadeInOut.Instance.FadeTo(new Color(0, 0, 0, 0.8f));
-        UILoader.Instance.SetLabelText(BackendManager.GetDescriptionByCode(descriptionCode));
-        UILoader.Instance.ShowLoader(true);
+        UIGlobalScreenFade.FadeTo(0.8f);
+        UIGlobalOverlayProcessing.Show(BackendManager.GetDescriptionByCode(descriptionCode), 1f, 0f);
     }
 
-    /// <summary>
-    /// The fade texture is turned off only once the fade to clear ends, so input is not blocked by
-    /// an invisible overlay afterwards.
-    /// </summary>
     public void HideLoader()
     {
-        SceneFadeInOut.Instance.FadeTo(Color.clear, () =>
-        {
-            SceneFadeInOut.Instance.EnableTexture(false);
-        });
-        UILoader.Instance.ShowLoader(false);
+        UIGlobalScreenFade.FadeTo(0f);
+        UIGlobalOverlayProcessing.Show(string.Empty, 0f, 0f);
     }
     #endregion
 
@@ -168,11 +160,11 @@ public class HangarUIManager : MonoBehaviour
     /// </summary>
     public void OpenShipyardWindow()
     {
-        SceneFadeInOut.Instance.FadeTo(new Color(0, 0, 0, 0.8f));
+        UIGlobalScreenFade.FadeTo(0.8f);
         uIShipyardWindow.Init(BackendManager.GetAllShips(), () =>
         {
             uIShipyardWindow.Open();
-            SceneFadeInOut.Instance.FadeTo(Color.clear, () => { SceneFadeInOut.Instance.EnableTexture(false); });
+            UIGlobalScreenFade.FadeTo(0f);
         });
     }
 
@@ -185,21 +177,21 @@ public class HangarUIManager : MonoBehaviour
     #region Modules
     public void OpenWeaponsWindow(int weaponSlotId, bool enableSellButton)
     {
-        SceneFadeInOut.Instance.FadeTo(new Color(0, 0, 0, 0.8f));
+        UIGlobalScreenFade.FadeTo(0.8f);
         uIModulesWindow.Init(weaponSlotId, BackendManager.GetWeaponModules(), UIModulesWindow.WindowType.wepons, enableSellButton, () =>
         {
             uIModulesWindow.Open();
-            SceneFadeInOut.Instance.FadeTo(Color.clear, () => { SceneFadeInOut.Instance.EnableTexture(false); });
+            UIGlobalScreenFade.FadeTo(0f);
         });
     }
 
     public void OpenSubsystemsWindow(int subsystemSlotId, bool enableSellButton)
     {
-        SceneFadeInOut.Instance.FadeTo(new Color(0, 0, 0, 0.8f));
+        UIGlobalScreenFade.FadeTo(0.8f);
         uIModulesWindow.Init(subsystemSlotId, BackendManager.GetSubsystemModules(), UIModulesWindow.WindowType.subsystems, enableSellButton, () =>
         {
             uIModulesWindow.Open();
-            SceneFadeInOut.Instance.FadeTo(Color.clear, () => { SceneFadeInOut.Instance.EnableTexture(false); });
+            UIGlobalScreenFade.FadeTo(0f);
         });
     }
 
@@ -225,11 +217,11 @@ public class HangarUIManager : MonoBehaviour
             return;
         }
 
-        SceneFadeInOut.Instance.FadeTo(new Color(0, 0, 0, 0.8f));
+        UIGlobalScreenFade.FadeTo(0.8f);
         uIOutfittingWindow.Init(shipSetInfo, enableSellButton, () =>
         {
             uIOutfittingWindow.Open();
-            SceneFadeInOut.Instance.FadeTo(Color.clear, () => { SceneFadeInOut.Instance.EnableTexture(false); });
+            UIGlobalScreenFade.FadeTo(0f);
         });
     }
 
@@ -252,14 +244,11 @@ public class HangarUIManager : MonoBehaviour
             return;
         }
 
-        SceneFadeInOut.Instance.FadeTo(new Color(0, 0, 0, 0.8f));
+        UIGlobalScreenFade.FadeTo(0.8f);
         uIModuleWindow.Init(moduleSlotId, moduleInfo, wType, enableSellButton);
         uIModuleWindow.Open();
 
-        SceneFadeInOut.Instance.FadeTo(Color.clear, () =>
-        {
-            SceneFadeInOut.Instance.EnableTexture(false);
-        });
+        UIGlobalScreenFade.FadeTo(0f);
     }
 
     public void CloseModuleWindow()
@@ -302,7 +291,7 @@ public class HangarUIManager : MonoBehaviour
                 GetType().Name,
                 name);
             string message = BackendManager.GetDescriptionByCode("selected_slot_already_in_use");
-            UIInfoWindow.Instance.Init(message);
+            UIGlobalDialogWindow.GlobalNotify(string.Empty, message, BackendManager.GetDescriptionByCode("ok").ToUpper());
             return;
         }
 
@@ -343,7 +332,7 @@ public class HangarUIManager : MonoBehaviour
                 GetType().Name,
                 name);
             string message = BackendManager.GetDescriptionByCode("selected_slot_is_empty");
-            UIInfoWindow.Instance.Init(message);
+            UIGlobalDialogWindow.GlobalNotify(string.Empty, message, BackendManager.GetDescriptionByCode("ok").ToUpper());
             return;
         }
 
@@ -372,11 +361,11 @@ public class HangarUIManager : MonoBehaviour
         bool hasOldModule = false;
         if (moduleInfo.isWeapon)
         {
-            hasOldModule = !BackendManager.GetModule(UserManager.Instance.userInfo.GetShipSet(shipSetId).weapons[moduleSlotId]).Equals("empty-weapon");
+            hasOldModule = !BackendManager.GetModule(UserManager.Instance.userInfo.GetShipSet(shipSetId).weapons[moduleSlotId]).name.Equals("empty-weapon");
         }
         else
         {
-            hasOldModule = !BackendManager.GetModule(UserManager.Instance.userInfo.GetShipSet(shipSetId).subsystems[moduleSlotId]).Equals("empty-subsystem");
+            hasOldModule = !BackendManager.GetModule(UserManager.Instance.userInfo.GetShipSet(shipSetId).subsystems[moduleSlotId]).name.Equals("empty-subsystem");
         }
 
         if (hasOldModule)
@@ -386,7 +375,7 @@ public class HangarUIManager : MonoBehaviour
                 GetType().Name,
                 name);
             string message = BackendManager.GetDescriptionByCode("selected_slot_already_in_use");
-            UIInfoWindow.Instance.Init(message);
+            UIGlobalDialogWindow.GlobalNotify(string.Empty, message, BackendManager.GetDescriptionByCode("ok").ToUpper());
             return;
         }
 

@@ -107,7 +107,7 @@ public class UIMainMenuController : UIMenuController {
 
         logsMenu.UpdateInfo();
 
-		shipsMenu.Init(OnAddSlotButtonPressed, OnShipButtonPressed);
+		shipsMenu.Init(OnAddSlotButtonPressed, OnShipButtonPressed, null);
 	}
 	
 	public void OnModulesButtonPressed(UIModuleActionButton.ButtonType buttonType, Hashtable buttonParams) {
@@ -155,7 +155,7 @@ public class UIMainMenuController : UIMenuController {
 			moduleInfo.Configure(buttonType, module, true, () => {
 				// Removes whatever is in the slot before fitting the previewed module into it.
 				HangarManager.Instance.hangarShipManager.RemoveModuleFormSlot(module, m_moduleSlotId);
-				HangarManager.Instance.hangarShipManager.SetModuleToSlot(module, m_moduleSlotId);
+				HangarManager.Instance.hangarShipManager.SetModuleToSlot(module, m_moduleSlotId, null);
 				moduleInfo.Show();
 			});
 		});
@@ -332,7 +332,7 @@ public class UIMainMenuController : UIMenuController {
                     HangarManager.Instance.hangarShipManager.RemoveModuleFormSlot(module, m_moduleSlotId);
                 } else {
                     HttpModule ts = BackendManager.GetModule(httpModule);
-                    HangarManager.Instance.hangarShipManager.ResetModule(ts, m_moduleSlotId);
+                    HangarManager.Instance.hangarShipManager.ResetModule(ts, m_moduleSlotId, null);
                 }
             }
         }

@@ -33,7 +33,10 @@ public class UIMenuController : UIWidget {
 		shipViewer			= 1048576,
 		weaponViewer		= 2097152,
         devMissions         = 4194304,
-        polygonMissions     = 8388608
+        polygonMissions     = 8388608,
+        loadingMenu         = 16777216,
+        hangar              = 33554432,
+        notification        = 67108864
 	}
 
 	public MenuState currentMenuState;

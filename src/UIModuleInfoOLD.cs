@@ -452,7 +452,7 @@ public class UIModuleInfoOLD : UIWidget {
         description.gameObject.SetActive(true);
     }
 
-    public void SetMass(float inputMass)
+    public void SetMass(double inputMass)
     {
         if (mass != null) {
             mass.SetValueText(Math.Round(inputMass, 1).ToString());
@@ -471,7 +471,7 @@ public class UIModuleInfoOLD : UIWidget {
         }
     }
 
-    public void SetTracking(float inputTracking)
+    public void SetTracking(double inputTracking)
     {
         if (tracking != null) {
             tracking.SetValueText(Math.Round(inputTracking, 1).ToString());
@@ -487,7 +487,7 @@ public class UIModuleInfoOLD : UIWidget {
         }
     }
 
-    public void SetReload(float inputReload)
+    public void SetReload(double inputReload)
     {
         if (reload != null) {
             reload.SetValueText(Math.Round(inputReload, 1).ToString());
@@ -495,7 +495,7 @@ public class UIModuleInfoOLD : UIWidget {
         }
     }
 
-    public void SetDispersion(float inputDispersion)
+    public void SetDispersion(double inputDispersion)
     {
         if (dispersion != null) {
             dispersion.SetValueText(Math.Round(inputDispersion, 1).ToString());
@@ -538,7 +538,7 @@ public class UIModuleInfoOLD : UIWidget {
         }
     }
 
-    public void SetTempOfFire(float inputTempOfFire)
+    public void SetTempOfFire(double inputTempOfFire)
     {
         if (tempOfFire != null) {
             tempOfFire.SetValueText(Math.Round(inputTempOfFire, 1).ToString());
@@ -546,7 +546,7 @@ public class UIModuleInfoOLD : UIWidget {
         }
     }
 
-    public void SetLocking(float inputLocking)
+    public void SetLocking(double inputLocking)
     {
         if (locking != null) {
             locking.SetValueText(Math.Round(inputLocking, 1).ToString());
@@ -554,7 +554,7 @@ public class UIModuleInfoOLD : UIWidget {
         }
     }
 
-    public void SetRange(float inputRange)
+    public void SetRange(double inputRange)
     {
         if (range != null) {
             range.SetValueText(Math.Round(inputRange, 1).ToString());
@@ -590,7 +590,7 @@ public class UIModuleInfoOLD : UIWidget {
         }
     }
 
-    public void SetForsagePercentBonus(float inputForsage)
+    public void SetForsagePercentBonus(double inputForsage)
     {
         if (forsage != null) {
             forsage.SetValueText("+" + Math.Round(inputForsage * 100, 1).ToString() + "%");
@@ -633,7 +633,7 @@ public class UIModuleInfoOLD : UIWidget {
         }
     }
 
-    public void SetAngle(float inputAngle)
+    public void SetAngle(double inputAngle)
     {
         if (angle != null) {
             angle.SetValueText(Math.Round(inputAngle, 0).ToString());

@@ -82,6 +82,8 @@ public class UIObject : MonoBehaviour
 					onDone();
 				}
 			}));
+			// A zero time reaches the target within StartCoroutine, before showProcess is set.
+			if (canvasGroup.alpha == alpha) { showProcess = null; }
 		}
 	}
 	

@@ -31,13 +31,12 @@ public class UIPlayerStatistic : MonoBehaviour
             {
                 // While reconnecting, the loader and a dark fade block the UI. Both are cleared in
                 // the Connect callback whatever its result.
-                UILoader.Instance.ShowLoader(true);
-                SceneFadeInOut.Instance.FadeTo(new Color(0, 0, 0, 0.8f));
-                UILoader.Instance.SetLabelText(BackendManager.GetDescriptionByCode("connecting-process"));
+                UIGlobalScreenFade.FadeTo(0.8f);
+                UIGlobalOverlayProcessing.Show(BackendManager.GetDescriptionByCode("connecting-process"), 1f, 0f);
                 BattlesClient.Instance.Connect((connect) =>
                 {
-                    UILoader.Instance.ShowLoader(false);
-                    SceneFadeInOut.Instance.FadeTo(Color.clear);
+                    UIGlobalOverlayProcessing.Show(string.Empty, 0f, 0f);
+                    UIGlobalScreenFade.FadeTo(0f);
                 });
             }
             else

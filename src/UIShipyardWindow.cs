@@ -62,7 +62,7 @@ public class UIShipyardWindow : UIWindowOld2
         var shipmode = BackendManager.GetShip(inputParams[0]);
         string name = shipmode.name;
 
-        HttpShipset shipset = new HttpShipset(name);
+        HttpShipset shipset = new HttpShipset(shipmode);
 
         HangarUIManager.Instance.OpenOutfittingWindow(shipset, false);
     }

@@ -9,6 +9,6 @@ public class UIToBattleButton : UIActionButton
     {
         base.ButtonAction();
 
-        HangarManager.Instance.StartNetworkGame();
+        GameNetworking.Instance.StartNetworkGame();
     }
 }
