@@ -20,8 +20,7 @@ public class UIShipButton : UIButton
         // userInfo. Otherwise the button shows "empty".
         if (shipSetInfo != null && shipSetInfo.name != emptyWeaponCode && UserManager.Instance.userInfo.GetShipSet(inputButtonParams[0]) != null)
         {
-            // The set's name is used as the ship id for the backend lookup.
-            HttpShip shipInfo = BackendManager.GetShip(UserManager.Instance.GetShipSet(inputButtonParams[0]).name);
+            HttpShip shipInfo = BackendManager.GetShip(UserManager.Instance.GetShipSet(inputButtonParams[0]).shipId);
 
             text.text = BackendManager.GetDescription(shipInfo.nameId);
         }

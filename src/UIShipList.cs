@@ -32,7 +32,7 @@ public class UIShipList : MonoBehaviour
 		{
 			yield return StartCoroutine(ResourceManager.Instance.LoadAsyncProcess("ui/ship-button", "ship-button", (loadedObjectTemplate) =>
 				{
-					AddButton(loadedObjectTemplate, UserManager.Instance.userInfo.shipSets[i].shipId, false);
+					AddButton(loadedObjectTemplate, shipSetsInfo[i]._id, false);
 				}));
 		}
 

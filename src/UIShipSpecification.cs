@@ -39,7 +39,7 @@ public class UIShipSpecification : MonoBehaviour
 			return;
 		}
 
-		HttpShip serverMode = BackendManager.GetShip(shipSet.name);
+		HttpShip serverMode = BackendManager.GetShip(shipSet.shipId);
 		HttpShipFighter shipFighter = BackendManager.GetShipFighter(serverMode.shipFighterId);
 		StringBuilder sb = new StringBuilder();
 
@@ -54,7 +54,7 @@ public class UIShipSpecification : MonoBehaviour
 				, BackendManager.GetDescriptionByCode("slot").ToUpper()
 				, i + 1));
 
-			if (BackendManager.GetModule(shipSet.weapons[i]).name == "empty-weapons")
+			if (BackendManager.GetModule(shipSet.weapons[i]).name == "empty-weapon")
 			{
 				sb.AppendLine(BackendManager.GetDescriptionByCode("empty"));
 			}

@@ -10,7 +10,7 @@ using Xunit;
 /// The hangar's screens as a signed-in player lands in the hangar: the first scene's objects and
 /// the hangar's windows laid as the scenes hold them, against the game-server and battles-server
 /// stand-ins, driven through the game's own code from Hangar.Start on.
-public class HangarTests : IDisposable
+public partial class HangarTests : IDisposable
 {
 	readonly GameServer m_server;
 	readonly BattlesServer m_battles;
