@@ -1,0 +1,85 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+public class PlayerTests
+{
+	/// Lays the training map as its scene holds it: a LevelManager with its spawn point, and the
+	/// battle's own camera with the death message and the results table.
+	static void LayTrainingMap(Scene scene, LoadSceneMode mode)
+	{
+		LevelManager level = new GameObject("level-manager").AddComponent<LevelManager>();
+		level.spawnPoints = new[] { new GameObject("spawn-point 1").transform };
+		Object.Instantiate(Resources.Load<GameObject>("battle/battle-ui"));
+	}
+
+	/// The first scene's objects, started as a first run: the game goes to the training map itself.
+	static void StartFirstRun()
+	{
+		GameObject application = new GameObject("application");
+		application.AddComponent<GameNetworking>();
+		application.AddComponent<ApplicationManager>();
+		application.AddComponent<BackendManager>();
+		application.AddComponent<ResourceManager>();
+		application.AddComponent<ResourceBuildManager>();
+		application.AddComponent<GoogleServiceManager>();
+		application.AddComponent<UserManager>().userInfo = new UserInfo { userId = "pilot-id", name = "pilot" };
+		application.AddComponent<CanvasGroup>();
+		application.AddComponent<UIGlobalScreenFade>();
+		GameObject loading = new GameObject("loading-screen");
+		loading.transform.SetParent(application.transform);
+		loading.AddComponent<CanvasGroup>();
+		loading.AddComponent<UIGlobalLoadingScreen>();
+		Placeholders.Fill(loading);
+	}
+
+	[Fact]
+	public void TheLocalPlayerFliesFiresSeesAnEnemyAndDiesWithHisHud()
+	{
+		Play.Reset();
+		// A ship that another test registered while inactive stays registered: no OnDestroy runs for it.
+		SpaceObject.spaceObjects.Clear();
+		SceneManager.sceneLoaded += LayTrainingMap;
+		try {
+			StartFirstRun();
+			Assert.True(Play.Until(() => HUDController.Instance != null, 10f));
+			SpaceShipFighter ship = PlayerInput.Instance.spaceShip;
+			Assert.Same(SpaceShipNetworkBehaviour.Local.owner, ship);
+			Assert.False(HandheldCameraController.Instance.gameObject.activeSelf);
+			Assert.Equal("training-navigation", SceneManager.GetActiveScene().name);
+
+			Vector3 start = ship.transform.position;
+			PlayerInput.Instance.SetThrottle(1f);
+			PlayerInput.Instance.SetDirection(Vector3.right);
+			Engine.Run(3f);
+			Assert.True(Vector3.Distance(start, ship.transform.position) > 20f);
+			Assert.True(Vector3.Dot(ship.transform.forward, Vector3.right) > 0.3f);
+
+			Weapon gun = ship.weapons[0];
+			HUDWeaponMarker gauge = HUDController.Instance.leftWeaponMarker;
+			Assert.True(Play.Until(() => { PlayerInput.Instance.Fire(); return gun.currentChargeCount < gun.chargeCount; }, 5f));
+			Engine.Step(Engine.frameTime);
+			Assert.True(gun.GetCurrentHeating() > 0f);
+			Assert.Equal(gun.GetCurrentHeating(), gauge.heating.inputValue);
+			Assert.Equal(gun.currentChargeCount.ToString(), gauge.chargeCount.text);
+
+			SpaceShipFighter enemy = GameNetworking.Instance.SpawnBot("target", AIShipFighter.firstRankShipConfig[0], 2, ship.transform.position + ship.transform.forward * 300f, Quaternion.identity);
+			enemy.GetComponent<AIShipFighter>().enabled = false;
+			HUDTargetMarker marker = (HUDTargetMarker)HUDMarkersController.markers[enemy.GetInstanceID()];
+			Assert.Equal(HUDMarkersController.Instance.enemyColor, marker.m_makerTexts[0].color);
+
+			// Kills score (and are told) only in a started battle, which the training never starts.
+			LevelManager.Instance.StartBattle();
+			UIKillLogController killLog = HUDController.Instance.transform.root.GetComponentInChildren<UIKillLogController>();
+			enemy.networkBehaviour.CmdDamage(new AttackArgs { damage = 50000f, attacker = enemy.networkBehaviour.netId, receiver = ship.networkBehaviour.netId });
+			Assert.Contains(killLog.GetComponentsInChildren<UIKillLogText2>(), line => line.actionText.text == BackendManager.GetDescriptionByCode("destroyed-by").ToLower());
+			Assert.True(HandheldCameraController.Instance.gameObject.activeSelf);
+			HUDDeathScreenMessage death = Object.FindObjectOfType<HUDDeathScreenMessage>();
+			Assert.True(Play.Until(() => death.mainMessage.text.StartsWith(BackendManager.GetDescriptionByCode("ship-destroyed-by").ToUpper()), 5f));
+			Assert.True(HUDController.Instance == null);
+		} finally {
+			SceneManager.sceneLoaded -= LayTrainingMap;
+		}
+	}
+}
