@@ -46,6 +46,7 @@ public class HUDDeathScreenMessage : HUDCombatMessage
 
     public void StopShowProcess()
     {
+        StopAllCoroutines();
         Hide();
     }
 

@@ -15,8 +15,8 @@ public class HUDDownEventTrigger : MonoBehaviour, IPointerDownHandler, IPointerU
 	}
 
 	public void OnPointerUp(PointerEventData eventData) {
-		buttonDown = false;
 		Update ();
+		buttonDown = false;
 	}
 
 	public void Update() {
