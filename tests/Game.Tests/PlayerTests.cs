@@ -7,7 +7,7 @@ public class PlayerTests
 {
 	/// Lays the training map as its scene holds it: a LevelManager with its spawn point, and the
 	/// battle's own camera with the death message and the results table.
-	static void LayTrainingMap(Scene scene, LoadSceneMode mode)
+	internal static void LayTrainingMap(Scene scene, LoadSceneMode mode)
 	{
 		LevelManager level = new GameObject("level-manager").AddComponent<LevelManager>();
 		level.spawnPoints = new[] { new GameObject("spawn-point 1").transform };
@@ -15,7 +15,7 @@ public class PlayerTests
 	}
 
 	/// The first scene's objects, started as a first run: the game goes to the training map itself.
-	static void StartFirstRun()
+	internal static void StartFirstRun()
 	{
 		GameObject application = new GameObject("application");
 		application.AddComponent<GameNetworking>();

@@ -1,0 +1,159 @@
+using System;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+public class TutorialTests
+{
+	/// The training map as its scene holds it: the battle's objects, and the mission's panel with its
+	/// action button, helpers, panels (blanks) and triggers, the path points and the firing range.
+	static void LayTrainingMap(Scene scene, LoadSceneMode mode)
+	{
+		PlayerTests.LayTrainingMap(scene, mode);
+		GameObject root = new GameObject("tutorial");
+		root.AddComponent<CanvasGroup>().alpha = 0f;
+		TutorialMission mission = root.AddComponent<TutorialMission>();
+		mission.actionButton = Child<UIActionButton>(root, "action-button", Vector3.zero);
+		mission.helpers = Child<TutorialHelpersContainer>(root, "helpers", Vector3.zero);
+		mission.directionTrigger = Child<TutorialPlayerDirection>(root, "direction-trigger", Vector3.zero);
+		mission.directionTrigger.activationTargets = new SpaceObject[] {
+			Child<SpaceObject>(mission.directionTrigger.gameObject, "point 1", new Vector3(300f, 0f, 300f)),
+			Child<SpaceObject>(mission.directionTrigger.gameObject, "point 2", new Vector3(-300f, 100f, 300f)) };
+		mission.throttleTrigger = Child<ThrottleTrigger>(root, "throttle-trigger", Vector3.zero);
+		mission.forsageTrigger = Child<ForsageTrigger>(root, "forsage-trigger", Vector3.zero);
+		mission.shipDestroyTrigger = Child<ShipDeathTrigger>(root, "ship-death-trigger", Vector3.zero);
+		mission.lockTrigger = Child<LockTargetTrigger>(root, "lock-trigger", Vector3.zero);
+		mission.reloadTrigger = Child<ReloadTrigger>(root, "reload-trigger", Vector3.zero);
+		mission.pathPointController = Child<PathPointController>(root, "path", Vector3.zero);
+		mission.pathPointController.pathPoints = new[] {
+			PathPoint(mission.pathPointController.gameObject, new Vector3(0f, 0f, 120f)),
+			PathPoint(mission.pathPointController.gameObject, new Vector3(80f, 0f, 200f)) };
+		mission.fireRangePoint = PathPoint(root, new Vector3(80f, 0f, 300f));
+		mission.fireRange = mission.fireRangePoint.transform;
+		Placeholders.Fill(root);
+		foreach (Transform blank in root.transform) {
+			// The panels and helpers (blanks here) are hidden until their step.
+			blank.gameObject.SetActive(blank.GetComponents<Component>().Length > 1);
+		}
+		foreach (SpaceObject target in mission.directionTrigger.activationTargets) {
+			target.gameObject.SetActive(false);
+		}
+	}
+
+	static T Child<T>(GameObject parent, string name, Vector3 position) where T : Component
+	{
+		GameObject go = new GameObject(name);
+		go.transform.SetParent(parent.transform);
+		go.transform.position = position;
+		return go.AddComponent<T>();
+	}
+
+	static PathPointTrigger PathPoint(GameObject parent, Vector3 position)
+	{
+		PathPointTrigger point = Child<PathPointTrigger>(parent, "path-point", position);
+		SphereCollider area = point.gameObject.AddComponent<SphereCollider>();
+		area.isTrigger = true;
+		area.radius = 10f;
+		point.gameObject.SetActive(false);
+		return point;
+	}
+
+	static TutorialMission s_mission;
+
+	/// Presses the action button as its onClick would; the next step's panel (or helper) then shows.
+	static void Press(GameObject shown, float alpha = 1f)
+	{
+		s_mission.actionButton.ButtonAction();
+		Assert.True(Play.Until(() => shown.activeSelf && s_mission.alpha == alpha, 10f));
+	}
+
+	/// Steers the player's ship at a point (and on with the given throttle) until done holds.
+	static void FlyAt(Func<Vector3> point, float throttle, Func<bool> done, float seconds = 30f)
+	{
+		Assert.True(Play.Until(() => {
+			PlayerInput.Instance.SetDirection(point() - PlayerInput.Instance.spaceShip.transform.position);
+			PlayerInput.Instance.SetThrottle(throttle);
+			return done();
+		}, seconds));
+	}
+
+	[Fact]
+	public void ANewPlayerWalksTheTrainingMissionFromWelcomeToTheStartScreen()
+	{
+		Play.Reset();
+		SpaceObject.spaceObjects.Clear();
+		SceneManager.sceneLoaded += LayTrainingMap;
+		try {
+			PlayerTests.StartFirstRun();
+			Assert.True(Play.Until(() => UnityEngine.Object.FindObjectOfType<TutorialMission>() != null, 10f));
+			TutorialMission m = s_mission = UnityEngine.Object.FindObjectOfType<TutorialMission>();
+			Assert.True(Play.Until(() => m.welcome.activeSelf && m.alpha == 1f && HUDController.Instance != null, 10f));
+			Assert.True(UnityEngine.Networking.NetworkServer.active && GameNetworking.Instance.selfServer);
+			Assert.Contains(LevelManager.Instance.clientsInfo.Values, info => info.shipConfig.shipId == "57c2b796555c3588345afd95");
+
+			Press(m.device);
+			Press(m.direction);
+			Press(m.directionHelper, 0f);
+			foreach (SpaceObject target in m.directionTrigger.activationTargets) {
+				FlyAt(() => target.transform.position, 0f, () => !target.gameObject.activeSelf);
+			}
+			Assert.True(Play.Until(() => m.throttle.activeSelf && m.alpha == 1f, 5f));
+
+			Press(m.throttleHelper, 0f);
+			PlayerInput.Instance.SetThrottle(1f);
+			Assert.True(Play.Until(() => m.forsage.activeSelf && m.alpha == 1f, 5f));
+
+			Press(m.forsageHelper, 0f);
+			PlayerInput.Instance.ForsageStart();
+			Assert.True(Play.Until(() => m.navigation.activeSelf && m.alpha == 1f, 6f));
+
+			m.actionButton.ButtonAction();
+			foreach (PathPointTrigger point in m.pathPointController.pathPoints) {
+				Assert.True(Play.Until(() => point.gameObject.activeSelf, 2f));
+				FlyAt(() => point.transform.position, 1f, () => !point.gameObject.activeSelf);
+			}
+			Assert.True(Play.Until(() => m.firingRange.activeSelf && m.alpha == 1f, 5f));
+
+			m.actionButton.ButtonAction();
+			FlyAt(() => m.fireRange.position, 1f, () => m.targetLocking.activeSelf && m.alpha == 1f);
+
+			Press(m.aimming);
+			Press(m.lockAndHoldTrainingTarget);
+			Press(m.directionHelper, 0f);
+			SpaceShipFighter bot = ((GameObject)AIShipFighter.bots[10]).GetComponent<SpaceShipFighter>();
+			FlyAt(() => bot.transform.position, 0f, () => m.attackTheTarget.activeSelf && m.alpha == 1f);
+
+			Press(m.attackTheTargetHelper, 0f);
+			FlyAt(() => bot.transform.position, 0f, () => { PlayerInput.Instance.Fire(); return m.weaponsReloading.activeSelf && m.alpha == 1f; }, 60f);
+
+			Press(m.weaponsReloadingHelper, 0f);
+			m.reloadTrigger.OnPointerDown(null);
+			Assert.True(Play.Until(() => m.endTutorial.activeSelf && m.alpha == 1f, 10f));
+
+			Press(m.finish);
+			Assert.Equal(BackendManager.GetDescriptionByCode("to-hangar"), m.actionButton.label.text);
+			m.actionButton.ButtonAction();
+			Assert.True(Play.Until(() => SceneManager.GetActiveScene().name == "start-screen", 10f));
+			Assert.Equal("true", PlayerPrefs.GetString("tutorial"));
+		} finally {
+			SceneManager.sceneLoaded -= LayTrainingMap;
+		}
+	}
+
+	[Fact]
+	public void TheThrottleTriggerCallsBackOnceOnlyWhenTheThrottleIsReached()
+	{
+		Play.Reset();
+		GameObject ship = new GameObject("ship");
+		ship.AddComponent<SpaceShipFighter>().enabled = false;
+		ship.AddComponent<PlayerInput>().Init();
+		int calls = 0;
+		new GameObject("throttle-trigger").AddComponent<ThrottleTrigger>().Init(() => calls++);
+		PlayerInput.Instance.SetThrottle(0.9f);
+		Engine.Run(1f);
+		Assert.Equal(0, calls);
+		PlayerInput.Instance.SetThrottle(1f);
+		Engine.Run(1f);
+		Assert.Equal(1, calls);
+	}
+}
