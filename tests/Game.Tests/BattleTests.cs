@@ -111,6 +111,30 @@ public class BattleTests
 		Assert.Equal(ship.hullArmor - (1000f - shield / ship.shieldDamageFactor) * ship.hullArmorDamageFactor, ship.currentHullArmor, 3);
 	}
 
+	/// A bot's gun fired at another bot placed ahead of it: the charges find its collider by raycast
+	/// and the hit reaches its shield.
+	[Fact]
+	public void ChargesFiredAtAShipHitItsColliderAndDamageIt()
+	{
+		GameServer server = GameServer.Start(new GameServer.Settings { port = 0 });
+		SceneManager.sceneLoaded += LayMap;
+		try {
+			StartServer(server, 600, 20);
+			foreach (int id in AIShipFighter.bots.Keys) {
+				Bot(id).GetComponent<AIShipFighter>().enabled = false;
+			}
+			SpaceShipFighter shooter = Bot(6), target = Bot(7);
+			target.transform.position = shooter.transform.position + shooter.transform.forward * 300f;
+			Assert.True(Play.Until(() => {
+				shooter.ActivateWeapon(0);
+				return target.currentShieldCapacity < target.shieldCapacity;
+			}, 10f));
+		} finally {
+			SceneManager.sceneLoaded -= LayMap;
+			server.Stop();
+		}
+	}
+
 	/// Bots with their AI off; the hits go through the server's damage command as a charge sends it.
 	[Fact]
 	public void KillsAndTeamKillsScoreTheKillLimitGivesTheBonusOnceAndARejoinerGetsHisRecordBack()
