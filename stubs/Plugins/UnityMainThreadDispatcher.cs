@@ -11,10 +11,13 @@ public class UnityMainThreadDispatcher : MonoBehaviour
 
 	readonly Queue<Action> m_queue = new Queue<Action>();
 
+	/// With none in the scene (any more) the error is logged and the action goes nowhere, as the
+	/// engine logs an exception on a background thread and goes on.
 	public static UnityMainThreadDispatcher Instance()
 	{
 		if (s_instance == null) {
-			throw new Exception("UnityMainThreadDispatcher is not in the scene");
+			Debug.LogError("UnityMainThreadDispatcher is not in the scene");
+			return new UnityMainThreadDispatcher();
 		}
 		return s_instance;
 	}
