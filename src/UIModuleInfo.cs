@@ -140,17 +140,17 @@ public class UIModuleInfo : UIObject {
         radialsInfo[8].gameObject.SetActive(true);
         // The true argument is passed for stats where a lower value is shown as better: mass,
         // dispersion, recharge, preparation time and heating.
-        radialsInfo[0].Init(BackendManager.GetDescriptionByCode("mass"), projectile.mass, true);
+        radialsInfo[0].Init(BackendManager.GetDescriptionByCode("mass"), (float) projectile.mass, true);
         radialsInfo[1].Init(BackendManager.GetDescriptionByCode("damage-per-shot"), charge == null ? 0 : (float) charge.damage);
-        radialsInfo[2].Init(BackendManager.GetDescriptionByCode("tracking-speed"), projectile.trackingSpeed);
+        radialsInfo[2].Init(BackendManager.GetDescriptionByCode("tracking-speed"), (float) projectile.trackingSpeed);
         // Rate of fire, taken from tempOfFire as seconds between shots. For example, 0.5 s gives
         // 120 shots per minute. A tempOfFire of 0 divides by zero.
         radialsInfo[3].Init(BackendManager.GetDescriptionByCode("temp-of-fire"), charge == null ? 0 : (float) (1d / projectile.tempOfFire * 60d ));
         // Dispersion is scaled by 10 to suit the gauge range. For example, 0.3 shows as 3.
         radialsInfo[4].Init(BackendManager.GetDescriptionByCode("accuracy-of-fire"), charge == null ? 0 : (float) projectile.dispersion * 10, true);
         radialsInfo[5].Init(BackendManager.GetDescriptionByCode("charge-count"), projectile.chargeCount);
-        radialsInfo[6].Init(BackendManager.GetDescriptionByCode("recharge-time"), projectile.rechargeTime, true);
-        radialsInfo[7].Init(BackendManager.GetDescriptionByCode("preparation-time"), projectile.preparationTime, true);
+        radialsInfo[6].Init(BackendManager.GetDescriptionByCode("recharge-time"), (float) projectile.rechargeTime, true);
+        radialsInfo[7].Init(BackendManager.GetDescriptionByCode("preparation-time"), (float) projectile.preparationTime, true);
         // Heat per shot as a fraction of the overheat limit, multiplied by shots per second. For
         // example, heating 10, overHeating 100 and tempOfFire 0.5 give 0.1 × 2 = 0.2.
         radialsInfo[8].Init(BackendManager.GetDescriptionByCode("heating"), charge == null ? 0 : (float) (projectile.heating / projectile.overHeating * (1d / projectile.tempOfFire)), true );
@@ -170,14 +170,14 @@ public class UIModuleInfo : UIObject {
         radialsInfo[6].gameObject.SetActive(true);
         radialsInfo[7].gameObject.SetActive(true);
         radialsInfo[8].gameObject.SetActive(true);
-        radialsInfo[0].Compare(BackendManager.GetDescriptionByCode("mass"), projectile.mass);
+        radialsInfo[0].Compare(BackendManager.GetDescriptionByCode("mass"), (float) projectile.mass);
         radialsInfo[1].Compare(BackendManager.GetDescriptionByCode("damage-per-shot"), charge == null ? 0 : (float) charge.damage);
-        radialsInfo[2].Compare(BackendManager.GetDescriptionByCode("tracking-speed"), projectile.trackingSpeed);
+        radialsInfo[2].Compare(BackendManager.GetDescriptionByCode("tracking-speed"), (float) projectile.trackingSpeed);
         radialsInfo[3].Compare(BackendManager.GetDescriptionByCode("temp-of-fire"), charge == null ? 0 : (float) (1d / projectile.tempOfFire * 60d ));
         radialsInfo[4].Compare(BackendManager.GetDescriptionByCode("accuracy-of-fire"), charge == null ? 0 : (float) projectile.dispersion * 10);
         radialsInfo[5].Compare(BackendManager.GetDescriptionByCode("charge-count"), projectile.chargeCount);
-        radialsInfo[6].Compare(BackendManager.GetDescriptionByCode("recharge-time"), projectile.rechargeTime);
-        radialsInfo[7].Compare(BackendManager.GetDescriptionByCode("preparation-time"), projectile.preparationTime);
+        radialsInfo[6].Compare(BackendManager.GetDescriptionByCode("recharge-time"), (float) projectile.rechargeTime);
+        radialsInfo[7].Compare(BackendManager.GetDescriptionByCode("preparation-time"), (float) projectile.preparationTime);
         radialsInfo[8].Compare(BackendManager.GetDescriptionByCode("heating"), charge == null ? 0 : (float) (projectile.heating / projectile.overHeating * (1d / projectile.tempOfFire)) );
     }
 
@@ -187,10 +187,10 @@ public class UIModuleInfo : UIObject {
         radialsInfo[1].gameObject.SetActive(true);
         radialsInfo[2].gameObject.SetActive(true);
         radialsInfo[3].gameObject.SetActive(true);
-        radialsInfo[0].Init(BackendManager.GetDescriptionByCode("mass"), radar.mass, true);
-        radialsInfo[1].Init(BackendManager.GetDescriptionByCode("locking-range"), radar.lockingRange);
-        radialsInfo[2].Init(BackendManager.GetDescriptionByCode("locking-speed"), radar.lockingSpeed, true);
-        radialsInfo[3].Init(BackendManager.GetDescriptionByCode("radar-field-of-view"), radar.lockingField);
+        radialsInfo[0].Init(BackendManager.GetDescriptionByCode("mass"), (float) radar.mass, true);
+        radialsInfo[1].Init(BackendManager.GetDescriptionByCode("locking-range"), (float) radar.lockingRange);
+        radialsInfo[2].Init(BackendManager.GetDescriptionByCode("locking-speed"), (float) radar.lockingSpeed, true);
+        radialsInfo[3].Init(BackendManager.GetDescriptionByCode("radar-field-of-view"), (float) radar.lockingField);
     }
 
     public void CompareRadar(HttpRadar radar)
@@ -199,123 +199,123 @@ public class UIModuleInfo : UIObject {
         radialsInfo[1].gameObject.SetActive(true);
         radialsInfo[2].gameObject.SetActive(true);
         radialsInfo[3].gameObject.SetActive(true);
-        radialsInfo[0].Compare(BackendManager.GetDescriptionByCode("mass"), radar.mass);
-        radialsInfo[1].Compare(BackendManager.GetDescriptionByCode("locking-range"), radar.lockingRange);
-        radialsInfo[2].Compare(BackendManager.GetDescriptionByCode("locking-speed"), radar.lockingSpeed);
-        radialsInfo[3].Compare(BackendManager.GetDescriptionByCode("radar-field-of-view"), radar.lockingField);
+        radialsInfo[0].Compare(BackendManager.GetDescriptionByCode("mass"), (float) radar.mass);
+        radialsInfo[1].Compare(BackendManager.GetDescriptionByCode("locking-range"), (float) radar.lockingRange);
+        radialsInfo[2].Compare(BackendManager.GetDescriptionByCode("locking-speed"), (float) radar.lockingSpeed);
+        radialsInfo[3].Compare(BackendManager.GetDescriptionByCode("radar-field-of-view"), (float) radar.lockingField);
     }
 
     public void ShowSightingSystem(HttpSightingSystem sightingSystem)
     {
         radialsInfo[0].gameObject.SetActive(true);
         radialsInfo[1].gameObject.SetActive(true);
-        radialsInfo[0].Init(BackendManager.GetDescriptionByCode("mass"), sightingSystem.mass, true);
-        radialsInfo[1].Init(BackendManager.GetDescriptionByCode("resistance-to-ew"), sightingSystem.accuracy);
+        radialsInfo[0].Init(BackendManager.GetDescriptionByCode("mass"), (float) sightingSystem.mass, true);
+        radialsInfo[1].Init(BackendManager.GetDescriptionByCode("resistance-to-ew"), (float) sightingSystem.accuracy);
     }
 
     public void CompareSightingSystem(HttpSightingSystem sightingSystem)
     {
         radialsInfo[0].gameObject.SetActive(true);
         radialsInfo[1].gameObject.SetActive(true);
-        radialsInfo[0].Compare(BackendManager.GetDescriptionByCode("mass"), sightingSystem.mass);
-        radialsInfo[1].Compare(BackendManager.GetDescriptionByCode("resistance-to-ew"), sightingSystem.accuracy);
+        radialsInfo[0].Compare(BackendManager.GetDescriptionByCode("mass"), (float) sightingSystem.mass);
+        radialsInfo[1].Compare(BackendManager.GetDescriptionByCode("resistance-to-ew"), (float) sightingSystem.accuracy);
     }
 
     public void ShowAfterburnerinjector(HttpAfterburnerInjector afterburnerinjector)
     {
         radialsInfo[0].gameObject.SetActive(true);
         radialsInfo[1].gameObject.SetActive(true);
-        radialsInfo[0].Init(BackendManager.GetDescriptionByCode("mass"), afterburnerinjector.mass, true);
+        radialsInfo[0].Init(BackendManager.GetDescriptionByCode("mass"), (float) afterburnerinjector.mass, true);
         // The boost factor is shown with a "%" suffix, passed through as given.
-        radialsInfo[1].Init(BackendManager.GetDescriptionByCode("afterburner-power"), afterburnerinjector.boostFactor, "%");
+        radialsInfo[1].Init(BackendManager.GetDescriptionByCode("afterburner-power"), (float) afterburnerinjector.boostFactor, "%");
     }
 
     public void CompareAfterburnerinjector(HttpAfterburnerInjector afterburnerinjector)
     {
         radialsInfo[0].gameObject.SetActive(true);
         radialsInfo[1].gameObject.SetActive(true);
-        radialsInfo[0].Compare(BackendManager.GetDescriptionByCode("mass"), afterburnerinjector.mass);
-        radialsInfo[1].Compare(BackendManager.GetDescriptionByCode("afterburner-power"), afterburnerinjector.boostFactor, "%");
+        radialsInfo[0].Compare(BackendManager.GetDescriptionByCode("mass"), (float) afterburnerinjector.mass);
+        radialsInfo[1].Compare(BackendManager.GetDescriptionByCode("afterburner-power"), (float) afterburnerinjector.boostFactor, "%");
     }
 
     public void ShowEngineinjector(HttpEngineInjector engineInjector)
     {
         radialsInfo[0].gameObject.SetActive(true);
         radialsInfo[1].gameObject.SetActive(true);
-        radialsInfo[0].Init(BackendManager.GetDescriptionByCode("mass"), engineInjector.mass, true);
-        radialsInfo[1].Init(BackendManager.GetDescriptionByCode("full-speed"), engineInjector.boostFactor, "%");
+        radialsInfo[0].Init(BackendManager.GetDescriptionByCode("mass"), (float) engineInjector.mass, true);
+        radialsInfo[1].Init(BackendManager.GetDescriptionByCode("full-speed"), (float) engineInjector.boostFactor, "%");
     }
 
     public void CompareEngineinjector(HttpEngineInjector engineInjector)
     {
         radialsInfo[0].gameObject.SetActive(true);
         radialsInfo[1].gameObject.SetActive(true);
-        radialsInfo[0].Compare(BackendManager.GetDescriptionByCode("mass"), engineInjector.mass);
-        radialsInfo[1].Compare(BackendManager.GetDescriptionByCode("full-speed"), engineInjector.boostFactor, "%");
+        radialsInfo[0].Compare(BackendManager.GetDescriptionByCode("mass"), (float) engineInjector.mass);
+        radialsInfo[1].Compare(BackendManager.GetDescriptionByCode("full-speed"), (float) engineInjector.boostFactor, "%");
     }
 
     public void ShowHulloptimization(HttpHullOptimization hulloptimization)
     {
         radialsInfo[0].gameObject.SetActive(true);
         radialsInfo[1].gameObject.SetActive(true);
-        radialsInfo[0].Init(BackendManager.GetDescriptionByCode("mass"), hulloptimization.mass, true);
-        radialsInfo[1].Init(BackendManager.GetDescriptionByCode("hull-optimization"), hulloptimization.massFactor, "%");
+        radialsInfo[0].Init(BackendManager.GetDescriptionByCode("mass"), (float) hulloptimization.mass, true);
+        radialsInfo[1].Init(BackendManager.GetDescriptionByCode("hull-optimization"), (float) hulloptimization.massFactor, "%");
     }
 
     public void CompareHulloptimization(HttpHullOptimization hulloptimization)
     {
         radialsInfo[0].gameObject.SetActive(true);
         radialsInfo[1].gameObject.SetActive(true);
-        radialsInfo[0].Compare(BackendManager.GetDescriptionByCode("mass"), hulloptimization.mass);
-        radialsInfo[1].Compare(BackendManager.GetDescriptionByCode("hull-optimization"), hulloptimization.massFactor, "%");
+        radialsInfo[0].Compare(BackendManager.GetDescriptionByCode("mass"), (float) hulloptimization.mass);
+        radialsInfo[1].Compare(BackendManager.GetDescriptionByCode("hull-optimization"), (float) hulloptimization.massFactor, "%");
     }
 
     public void ShowThrustersinjector(HttpThrustersInjector thrustersinjector)
     {
         radialsInfo[0].gameObject.SetActive(true);
         radialsInfo[1].gameObject.SetActive(true);
-        radialsInfo[0].Init(BackendManager.GetDescriptionByCode("mass"), thrustersinjector.mass, true);
-        radialsInfo[1].Init(BackendManager.GetDescriptionByCode("agility"), thrustersinjector.boostFactor, "%");
+        radialsInfo[0].Init(BackendManager.GetDescriptionByCode("mass"), (float) thrustersinjector.mass, true);
+        radialsInfo[1].Init(BackendManager.GetDescriptionByCode("agility"), (float) thrustersinjector.boostFactor, "%");
     }
 
     public void CompareThrustersinjector(HttpThrustersInjector thrustersinjector)
     {
         radialsInfo[0].gameObject.SetActive(true);
         radialsInfo[1].gameObject.SetActive(true);
-        radialsInfo[0].Compare(BackendManager.GetDescriptionByCode("mass"), thrustersinjector.mass);
-        radialsInfo[1].Compare(BackendManager.GetDescriptionByCode("agility"), thrustersinjector.boostFactor, "%");
+        radialsInfo[0].Compare(BackendManager.GetDescriptionByCode("mass"), (float) thrustersinjector.mass);
+        radialsInfo[1].Compare(BackendManager.GetDescriptionByCode("agility"), (float) thrustersinjector.boostFactor, "%");
     }
 
     public void ShowShieldextender(HttpShieldExtender shieldExtender)
     {
         radialsInfo[0].gameObject.SetActive(true);
         radialsInfo[1].gameObject.SetActive(true);
-        radialsInfo[0].Init(BackendManager.GetDescriptionByCode("mass"), shieldExtender.mass, true);
-        radialsInfo[1].Init(BackendManager.GetDescriptionByCode("shield-capacity"), shieldExtender.shield);
+        radialsInfo[0].Init(BackendManager.GetDescriptionByCode("mass"), (float) shieldExtender.mass, true);
+        radialsInfo[1].Init(BackendManager.GetDescriptionByCode("shield-capacity"), (float) shieldExtender.shield);
     }
 
     public void CompareShieldextender(HttpShieldExtender shieldExtender)
     {
         radialsInfo[0].gameObject.SetActive(true);
         radialsInfo[1].gameObject.SetActive(true);
-        radialsInfo[0].Compare(BackendManager.GetDescriptionByCode("mass"), shieldExtender.mass);
-        radialsInfo[1].Compare(BackendManager.GetDescriptionByCode("shield-capacity"), shieldExtender.shield);
+        radialsInfo[0].Compare(BackendManager.GetDescriptionByCode("mass"), (float) shieldExtender.mass);
+        radialsInfo[1].Compare(BackendManager.GetDescriptionByCode("shield-capacity"), (float) shieldExtender.shield);
     }
 
     public void ShowShieldrecharger(HttpShieldRecharger shieldRecharger)
     {
         radialsInfo[0].gameObject.SetActive(true);
         radialsInfo[1].gameObject.SetActive(true);
-        radialsInfo[0].Init(BackendManager.GetDescriptionByCode("mass"), shieldRecharger.mass, true);
-        radialsInfo[1].Init(BackendManager.GetDescriptionByCode("shield-recharging"), shieldRecharger.boostFactor, "%");
+        radialsInfo[0].Init(BackendManager.GetDescriptionByCode("mass"), (float) shieldRecharger.mass, true);
+        radialsInfo[1].Init(BackendManager.GetDescriptionByCode("shield-recharging"), (float) shieldRecharger.boostFactor, "%");
     }
 
     public void CompareShieldrecharger(HttpShieldRecharger shieldRecharger)
     {
         radialsInfo[0].gameObject.SetActive(true);
         radialsInfo[1].gameObject.SetActive(true);
-        radialsInfo[0].Compare(BackendManager.GetDescriptionByCode("mass"), shieldRecharger.mass);
-        radialsInfo[1].Compare(BackendManager.GetDescriptionByCode("shield-recharging"), shieldRecharger.boostFactor, "%");
+        radialsInfo[0].Compare(BackendManager.GetDescriptionByCode("mass"), (float) shieldRecharger.mass);
+        radialsInfo[1].Compare(BackendManager.GetDescriptionByCode("shield-recharging"), (float) shieldRecharger.boostFactor, "%");
     }
 
 	#endregion
