@@ -7,7 +7,7 @@ using UnityEngine.UI;
 /// A button that hands its parameters to a callback: its Button's onClick calls ButtonAction.
 /// SetParams keeps its string under "params"; AddParams adds further keys.
 /// </summary>
-public class UIActionButton : MonoBehaviour
+public class UIActionButton : UIElement
 {
 	public Button button;
 	public Text label;
