@@ -37,6 +37,8 @@ public partial class HangarTests
 		return c;
 	}
 
+	static float Alpha(Component element) { return element.GetComponent<CanvasGroup>().alpha; }
+
 	[Fact]
 	public void WindowHangarOpensTheShipyardAndBuysAShipThroughTheConfirmation()
 	{
@@ -66,5 +68,39 @@ public partial class HangarTests
 		Assert.Equal(BackendManager.GetDescription(kestrel.nameId), ui.uIShipList.GetComponentInChildren<UIShipButton>().text.text);
 		Assert.Contains(BackendManager.GetDescriptionByCode("slot").ToUpper() + " 1", specification.shipSpecification.text);
 		Assert.Equal(0f, UnityEngine.Object.FindObjectOfType<UIGlobalScreenFade>().alpha);
+	}
+
+	[Fact]
+	public void MenuHangarListsTheShipsetsAndBuysAModuleIntoASlot()
+	{
+		GameObject root = new GameObject("menu-hangar");
+		root.SetActive(false);
+		Add<UISpriteIconCollection>(root.transform);
+		UIMainMenuController menu = Lay<UIMainMenuController>(root.transform);
+		// The hangar camera orbits the ship's mounting point, which the builder holds.
+		Add<HangarShipBuilder>(root.transform).shipMountingPoint = Lay<HangarManager>(root.transform).hangarShipManager.shipMountingPoint;
+		root.SetActive(true);
+		HttpShip sparrow = BackendManager.GetShip("57c2b6cb555c3588345afd92");
+		Assert.True(Play.UntilAnswered(() => menu.shipsMenu.container.GetComponentsInChildren<UIModuleActionButton>().Length == 1));
+		Assert.Equal(BackendManager.GetDescription(sparrow.nameId), menu.shipsMenu.container.GetComponentInChildren<UIModuleActionButton>().label.text);
+		int credits = UserManager.Instance.userInfo.credits;
+
+		// A subsystem slot of the modules menu, empty: its info offers to buy, which opens the list.
+		Assert.True(Play.Until(() => menu.modulesMenu.GetComponentsInChildren<UIModuleActionButton>(true).Count(b => b.type == UIModuleActionButton.ButtonType.subsystem) == 2, 3f));
+		menu.modulesMenu.GetComponentsInChildren<UIModuleActionButton>(true).First(b => b.type == UIModuleActionButton.ButtonType.subsystem).ButtonAction();
+		Assert.True(Play.Until(() => Alpha(menu.moduleInfo) == 1f && menu.moduleInfo.actionButton.label.text == BackendManager.GetDescriptionByCode("buy"), 2f));
+		menu.moduleInfo.actionButton.ButtonAction();
+		HttpModule radar = BackendManager.GetModule("57c4414e0744f29c21d6fa73");
+		Func<UIModuleActionButton> radarButton = () => menu.modulesList.container.GetComponentsInChildren<UIModuleActionButton>().FirstOrDefault(b => b.label.text == BackendManager.GetDescription(radar.nameId));
+		Assert.True(Play.Until(() => Alpha(menu.modulesList) == 1f && radarButton() != null, 2f));
+		radarButton().ButtonAction();
+		Assert.True(Play.Until(() => Alpha(menu.moduleInfo) == 1f && menu.moduleInfo.moduleName.text == BackendManager.GetDescription(radar.nameId), 2f));
+
+		menu.moduleInfo.actionButton.ButtonAction();
+		Assert.True(Play.Until(() => menu.notification.alpha == 1f, 2f));
+		Assert.EndsWith(string.Format("{0} (300 CR)?", BackendManager.GetDescription(radar.nameId)), menu.notification.notificationMessage.text);
+		menu.notification.positiveButton.ButtonAction();
+		Assert.True(Play.UntilAnswered(() => menu.notification.alpha == 0f && menu.topbarInfo.creditsLabel.text == (credits - 300).ToString("N0", System.Globalization.CultureInfo.CreateSpecificCulture("ru"))));
+		Assert.Equal(radar._id, UserManager.Instance.GetCurrentShipSet().subsystems[0]);
 	}
 }
