@@ -5,8 +5,6 @@ using UnityEngine;
 /// </summary>
 public class UILogMenu : UIModulesMenu
 {
-	public Transform battlesContainer;
-
 	public void UpdateInfo()
 	{
 		RemoveButtons();
@@ -16,7 +14,7 @@ public class UILogMenu : UIModulesMenu
 		m_buttons = new UIModuleActionButton[battles.Length];
 		for (int i = 0; i < battles.Length; i++) {
 			string status = BackendManager.GetDescriptionByCode(battles[i].win ? "victory" : "defeat").ToUpper();
-			m_buttons[i] = CreateButton(battlesContainer, buttonTemplate, status, battles[i].date, battles[i]._id, null);
+			m_buttons[i] = CreateButton(transform, buttonTemplate, status, battles[i].date, battles[i]._id, null);
 			m_buttons[i].SetCallback(UIMainMenuController.Instance.OnBattleInfoButton);
 		}
 	}
