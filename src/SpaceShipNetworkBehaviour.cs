@@ -102,6 +102,7 @@ public class SpaceShipNetworkBehaviour : NetworkBehaviour
     [ClientRpc]
     public void RpcForsage(bool forsage)
     {
+        if (isLocalPlayer) return;
         owner.Forsage();
     }
     #endregion

@@ -105,6 +105,9 @@ public class TutorialTests
 
 			Press(m.forsageHelper, 0f);
 			PlayerInput.Instance.ForsageStart();
+			Engine.Run(0.5f);
+			// The afterburner's relay comes back to the local player's own ship without firing it again.
+			Assert.True(PlayerInput.Instance.spaceShip.currentFuel > PlayerInput.Instance.spaceShip.forsageFuel - 2 * PlayerInput.Instance.spaceShip.fuelConsumption);
 			Assert.True(Play.Until(() => m.navigation.activeSelf && m.alpha == 1f, 6f));
 
 			m.actionButton.ButtonAction();
