@@ -62,6 +62,17 @@ namespace UnityEngine
 			return null;
 		}
 
+		public static T[] FindObjectsOfType<T>() where T : Object
+		{
+			List<T> found = new List<T>();
+			foreach (GameObject go in Engine.Live()) {
+				if (go.activeInHierarchy) {
+					found.AddRange(go.GetComponents<T>());
+				}
+			}
+			return found.ToArray();
+		}
+
 		public static T Instantiate<T>(T original) where T : Object { return (T)Instantiator.Copy(original, null); }
 
 		public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Instantiator.Copy(original, parent); }
