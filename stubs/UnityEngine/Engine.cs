@@ -69,8 +69,8 @@ namespace UnityEngine
 			}
 		}
 
-		/// Destroys every object, drops every coroutine, pending Destroy and scene load, and sets the
-		/// clock back to zero; each test starts from it.
+		/// Destroys every object, drops every coroutine, pending Destroy and scene load and every
+		/// loaded prefab, and sets the clock back to zero; each test starts from it.
 		public static void Reset()
 		{
 			foreach (GameObject go in Live()) {
@@ -81,6 +81,7 @@ namespace UnityEngine
 			s_coroutines.Clear();
 			s_destroys.Clear();
 			SceneManagement.SceneManager.Reset();
+			Resources.Unload();
 			quitRequested = false;
 			Time.time = Time.fixedTime = 0f;
 			Time.frameCount = 0;
