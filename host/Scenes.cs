@@ -1,0 +1,223 @@
+using UnityEngine;
+using UnityEngine.Networking;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+/// The scenes, which are not files here: the game's objects each scene holds, with the fields the
+/// code reads and the references between the game's own components that the scene would wire.
+/// Engine-type fields left empty get blanks (Placeholders.Fill).
+public static class Scenes
+{
+	/// The first scene: the services and the global overlays, kept across scenes. GameNetworking
+	/// (the NetworkManager) comes first, as ApplicationManager wakes on it.
+	public static void LayFirstScene(Program.Settings settings)
+	{
+		PlayerPrefs.folder = settings.prefs;
+		GooglePlayGames.PlayGamesPlatform.userName = settings.user;
+		SceneManager.sceneLoaded += Lay;
+
+		GameObject root = new GameObject("application");
+		root.SetActive(false);
+		Add<GameNetworking>(root.transform);
+		ApplicationManager application = Add<ApplicationManager>(root.transform);
+		application.isGuest = settings.user == "";
+		application.isServer = settings.server;
+		application.rank = settings.rank;
+		application.battleTime = settings.battleTime;
+		ApplicationManager.currentMap = settings.map;
+		Add<BackendManager>(root.transform).host = settings.gameServer;
+		BattlesClient battles = Add<BattlesClient>(root.transform);
+		battles.host = settings.battlesHost;
+		battles.port = settings.battlesPort;
+		battles.key = settings.battlesKey;
+		Add<UserManager>(root.transform);
+		Add<ResourceManager>(root.transform);
+		Add<ResourceBuildManager>(root.transform);
+		Add<GoogleServiceManager>(root.transform);
+		Add<UnityMainThreadDispatcher>(root.transform);
+		Add<AudioManager>(root.transform).volumeCurve = new AnimationCurve(new Keyframe(0f, -80f), new Keyframe(1f, 0f));
+		Add<Logger>(root.transform);
+		Add<AdsController>(root.transform);
+		Add<StoreManager>(root.transform);
+		Ui<UIGlobalScreenFade>(root.transform);
+		UIGlobalLoadingScreen loading = Ui<UIGlobalLoadingScreen>(root.transform);
+		loading.splash = new[] { Ui<UISplash>(loading.transform) };
+		loading.uiTips = Add<UITips>(loading.transform);
+		Add<Text>(Ui<UIGlobalOverlayProcessing>(root.transform).transform);
+		Ui<UIGlobalDialogWindow>(root.transform);
+		Placeholders.Fill(root);
+		Object.DontDestroyOnLoad(root);
+		root.SetActive(true);
+		NetworkManager.singleton.networkAddress = "127.0.0.1";
+		NetworkManager.singleton.networkPort = settings.port;
+	}
+
+	/// Lays the objects of the scene just loaded.
+	public static void Lay(Scene scene, LoadSceneMode mode)
+	{
+		switch (scene.name) {
+			case "start-screen":
+				Add<StartScreenManager>(null);
+				break;
+			case "hangar":
+				LayHangar();
+				break;
+			case "training-navigation":
+				LayMap(1);
+				LayTraining();
+				break;
+			default:
+				LayMap(10);
+				break;
+		}
+	}
+
+	/// A map: a LevelManager with its spawn points, the odd connections' team facing the even
+	/// ones', and the battle's own camera, death message and results table.
+	static void LayMap(int spawnPoints)
+	{
+		LevelManager level = new GameObject("level-manager").AddComponent<LevelManager>();
+		level.spawnPoints = new Transform[spawnPoints];
+		for (int i = 0; i < spawnPoints; i++) {
+			level.spawnPoints[i] = new GameObject("spawn-point " + (i + 1)).transform;
+			level.spawnPoints[i].position = spawnPoints == 1 ? Vector3.zero : new Vector3(i * 60f - 270f, 0f, i % 2 == 0 ? -400f : 400f);
+			level.spawnPoints[i].rotation = Quaternion.LookRotation(i % 2 == 0 ? Vector3.forward : Vector3.back);
+		}
+		Object.Instantiate(Resources.Load<GameObject>("battle/battle-ui"));
+	}
+
+	/// The training mission's panel: its action button, helpers and panels (blanks, hidden until
+	/// their step) and its triggers, with the direction targets, the path points and the firing
+	/// range.
+	static void LayTraining()
+	{
+		GameObject root = new GameObject("tutorial");
+		root.AddComponent<CanvasGroup>().alpha = 0f;
+		TutorialMission mission = root.AddComponent<TutorialMission>();
+		mission.actionButton = Add<UIActionButton>(root.transform);
+		mission.helpers = Add<TutorialHelpersContainer>(root.transform);
+		mission.directionTrigger = Add<TutorialPlayerDirection>(root.transform);
+		mission.directionTrigger.activationTargets = new SpaceObject[] {
+			Add<SpaceObject>(mission.directionTrigger.transform, new Vector3(300f, 0f, 300f)),
+			Add<SpaceObject>(mission.directionTrigger.transform, new Vector3(-300f, 100f, 300f)) };
+		mission.throttleTrigger = Add<ThrottleTrigger>(root.transform);
+		mission.forsageTrigger = Add<ForsageTrigger>(root.transform);
+		mission.shipDestroyTrigger = Add<ShipDeathTrigger>(root.transform);
+		mission.lockTrigger = Add<LockTargetTrigger>(root.transform);
+		mission.reloadTrigger = Add<ReloadTrigger>(root.transform);
+		mission.pathPointController = Add<PathPointController>(root.transform);
+		mission.pathPointController.pathPoints = new[] {
+			PathPoint(mission.pathPointController.transform, new Vector3(0f, 0f, 120f)),
+			PathPoint(mission.pathPointController.transform, new Vector3(80f, 0f, 200f)) };
+		mission.fireRangePoint = PathPoint(root.transform, new Vector3(80f, 0f, 300f));
+		mission.fireRange = mission.fireRangePoint.transform;
+		Placeholders.Fill(root);
+		foreach (Transform blank in root.transform) {
+			blank.gameObject.SetActive(blank.GetComponents<Component>().Length > 1);
+		}
+		foreach (SpaceObject target in mission.directionTrigger.activationTargets) {
+			target.gameObject.SetActive(false);
+		}
+	}
+
+	static PathPointTrigger PathPoint(Transform parent, Vector3 position)
+	{
+		PathPointTrigger point = Add<PathPointTrigger>(parent, position);
+		SphereCollider area = point.gameObject.AddComponent<SphereCollider>();
+		area.isTrigger = true;
+		area.radius = 10f;
+		point.gameObject.SetActive(false);
+		return point;
+	}
+
+	/// The hangar: Hangar, the ship's mounting point and the windows with their fields wired.
+	static void LayHangar()
+	{
+		GameObject root = new GameObject("hangar");
+		root.tag = "hangarui";
+		root.SetActive(false);
+		Add<Hangar>(root.transform);
+		HangarShipBuilder builder = Add<HangarShipBuilder>(root.transform);
+		builder.shipMountingPoint = Add<Transform>(root.transform);
+
+		UICharacterPanel panel = Add<UICharacterPanel>(root.transform);
+		panel.crLabel = Label(panel.transform, "cr");
+		panel.cryLabel = Label(panel.transform, "cry");
+		panel.expLabel = Label(panel.transform, "exp");
+		panel.animationSpeed = 0.5f;
+		panel.animationCurve = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f));
+		Ui<UIBattleStatistics>(root.transform);
+
+		UIDetailedBattleResult result = Ui<UIDetailedBattleResult>(root.transform);
+		UIMessages messages = Ui<UIMessages>(root.transform);
+		messages.hangarNotification = Ui<UIHangarNotification>(root.transform);
+		messages.chatContainer = Ui<UIChat>(messages.transform);
+		messages.transactionsLogContainer = Ui<UITransactionsLog>(messages.transform);
+		UIBattlesLog log = messages.battlesLogContainer = Ui<UIBattlesLog>(messages.transform);
+		Add<Transform>(log.transform);
+		log.detailedBattleResult = result;
+		log.template = Add<UIBattlesLogButton>(root.transform);
+
+		UICharacter character = Ui<UICharacter>(root.transform);
+		character.mainContainer = Ui<UIObject>(character.transform);
+		character.statisticsContainer = Ui<UIObject>(character.transform);
+		character.achievementsContainer = Ui<UIObject>(character.transform);
+		UIPilotsCommunity pilots = Ui<UIPilotsCommunity>(root.transform);
+		pilots.squadContainer = Ui<UIObject>(pilots.transform);
+		pilots.friendsContainer = Ui<UIObject>(pilots.transform);
+		pilots.pilotsContainer = Ui<UIObject>(pilots.transform);
+		pilots.weeklyTopContainer = Ui<UIObject>(pilots.transform);
+		pilots.clansContainer = Ui<UIObject>(pilots.transform);
+
+		UISettings settings = Ui<UISettings>(root.transform);
+		settings.basicContainer = Ui<UIObject>(settings.transform);
+		settings.audioContainer = Ui<UIObject>(settings.transform);
+		settings.notificationsContainer = Ui<UIObject>(settings.transform);
+		settings.notificationSettins = Ui<UINotificationSettings>(settings.transform);
+
+		UIPilotLicense license = Add<UIPilotLicense>(root.transform);
+		license.licenseTypeLabel = Label(license.transform, "license");
+		license.licenseValidityLabel = Label(license.transform, "validity");
+		Add<UIExit>(root.transform);
+		UIGameSearchWindow search = Ui<UIGameSearchWindow>(root.transform);
+		search.rankLabel = Label(search.transform, "rank");
+		search.playersOnlineLabel = Label(search.transform, "online");
+		search.battlesOnlineLabel = Label(search.transform, "battles");
+		search.playersInBattlesLabel = Label(search.transform, "in-battles");
+		search.playersInQeueLabel = Label(search.transform, "in-queue");
+		search.color = "white";
+		Placeholders.Fill(root);
+
+		// The inspector's event wiring of the settings' controls.
+		settings.langDropDown.onValueChanged.AddListener(settings.ApplyLang);
+		settings.masterSlider.onValueChanged.AddListener(settings.ApplyMasterLevel);
+		settings.sfxSlider.onValueChanged.AddListener(settings.ApplySFXLevel);
+		settings.controlSensivitySlider.onValueChanged.AddListener(settings.ApplyControlSensivity);
+		root.SetActive(true);
+	}
+
+	/// A component on a new child object named after its type (at the root when parent is null).
+	public static T Add<T>(Transform parent, Vector3 position = default(Vector3)) where T : Component
+	{
+		GameObject go = new GameObject(typeof(T).Name);
+		go.transform.SetParent(parent, false);
+		go.transform.position = position;
+		return typeof(T) == typeof(Transform) ? (T)(Component)go.transform : go.AddComponent<T>();
+	}
+
+	/// A faded UI object: under a CanvasGroup at alpha 0.
+	public static T Ui<T>(Transform parent) where T : Component
+	{
+		GameObject go = new GameObject(typeof(T).Name);
+		go.transform.SetParent(parent, false);
+		go.AddComponent<CanvasGroup>().alpha = 0f;
+		return go.AddComponent<T>();
+	}
+
+	static UIDynamicDescriptionLoader Label(Transform parent, string code)
+	{
+		UIDynamicDescriptionLoader label = Add<Text>(parent).gameObject.AddComponent<UIDynamicDescriptionLoader>();
+		label.descriptionCode = code;
+		return label;
+	}
+}
