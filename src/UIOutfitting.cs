@@ -477,13 +477,10 @@ public class UIOutfitting : UIWindow {
 				.SetCurrencyCode(currency.name)
 			);
 
-			// The (int) cast drops the fraction. For example, 1001 * 0.7 = 700.7 adds 700 credits.
-			// Any currency that is not "CR" is credited to crystallit.
-			if (currency.name == "CR") {
-				UserManager.Instance.userInfo.credits += (int)shipPrice;
-			} else {
-				UserManager.Instance.userInfo.crystallit += (int)shipPrice;
-			}
+			// The ship is sold with its modules, so each currency gets its sum over the set less the
+			// tax. The (int) cast drops the fraction. For example, 1001 * 0.7 = 700.7 adds 700.
+			UserManager.Instance.userInfo.credits += (int)(UserManager.Instance.GetCurrentShipSet().CalculateCRPrice() * (1f - UserManager.Instance.userInfo.sellTax));
+			UserManager.Instance.userInfo.crystallit += (int)(UserManager.Instance.GetCurrentShipSet().CalculateCRYPrice() * (1f - UserManager.Instance.userInfo.sellTax));
 
 			// The shipset returned by the backend replaces both the local and the global current
 			// set, so later slot lookups read the post-sale state.
