@@ -121,6 +121,10 @@ public partial class HangarTests
 		Assert.Equal(1f, UIStore.Instance.cryContainer.alpha);
 		Assert.Equal(0f, UIStore.Instance.crContainer.alpha);
 		Assert.Equal(2, UserManager.Instance.userInfo.shipSets.Length);
+		// The store's purchase comes back unpaid.
+		UIStore.Instance.BuyCRY("1400cry");
+		Assert.True(Play.Until(() => dialog.isOpen && dialog.contentText.text == BackendManager.GetDescriptionByCode("not-paid"), 2f));
+		Assert.Equal(100, OnServer().crystallit);
 	}
 
 	[Fact]
