@@ -320,13 +320,14 @@ public class GameServer
 
 	string CurrencyId(string name) { return (string)List("currencies").First(c => (string)c["name"] == name)["_id"]; }
 
-	/// A new slot costs 100000 CR, or 500 CRY when the credits are short.
+	/// A new slot costs 100000 CR while the player has fewer than two sets, then 500 CRY, as the
+	/// game offers it.
 	string AddShipset(Player p)
 	{
 		if (p.shipsets.Count >= p.character.shipSlotMaxCount) {
 			throw new Refused("no-free-slot");
 		}
-		if (p.character.credits >= 100000) {
+		if (p.shipsets.Count < 2) {
 			Pay(p, CurrencyId("CR"), -100000, "shipset", "shipset");
 		} else {
 			Pay(p, CurrencyId("CRY"), -500, "shipset", "shipset");
