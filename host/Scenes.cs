@@ -1,3 +1,4 @@
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.Networking;
 using UnityEngine.SceneManagement;
@@ -74,7 +75,7 @@ public static class Scenes
 
 	/// A map: a LevelManager with its spawn points, the odd connections' team facing the even
 	/// ones', and the battle's own camera, death message and results table.
-	static void LayMap(int spawnPoints)
+	public static void LayMap(int spawnPoints)
 	{
 		LevelManager level = new GameObject("level-manager").AddComponent<LevelManager>();
 		level.spawnPoints = new Transform[spawnPoints];
@@ -186,6 +187,7 @@ public static class Scenes
 		search.playersInBattlesLabel = Label(search.transform, "in-battles");
 		search.playersInQeueLabel = Label(search.transform, "in-queue");
 		search.color = "white";
+		LayOutfitting(root.transform);
 		Placeholders.Fill(root);
 
 		// The inspector's event wiring of the settings' controls.
@@ -194,6 +196,75 @@ public static class Scenes
 		settings.sfxSlider.onValueChanged.AddListener(settings.ApplySFXLevel);
 		settings.controlSensivitySlider.onValueChanged.AddListener(settings.ApplyControlSensivity);
 		root.SetActive(true);
+	}
+
+	/// The outfitting window with its lists, info panels and the labels over the ship, the hangar
+	/// camera on the main camera, and the store and sprite icons beside it.
+	static void LayOutfitting(Transform parent)
+	{
+		UIOutfitting outfitting = Lay<UIOutfitting>(parent);
+		// The references back to the window, the description label's fade, the panel's resize
+		// curve and the info panels' gauges.
+		UIItemInfo info = outfitting.itemInfo;
+		outfitting.itemsList.uiOutfitting = info.uiOutfitting = outfitting;
+		foreach (UIScreenModuleLabel label in outfitting.uiScreenModules.GetComponentsInChildren<UIScreenModuleLabel>(true)) {
+			label.uiOutfitting = outfitting;
+		}
+		outfitting.hangarCamera.gameObject.AddComponent<Camera>();
+		outfitting.hangarCamera.gameObject.tag = "MainCamera";
+		info.itemDescriptionLabel.gameObject.AddComponent<CanvasGroup>();
+		info.itemDescriptionLabel.gameObject.AddComponent<UIObject>();
+		info.rectResizer.gameObject.AddComponent<RectTransform>();
+		info.rectResizer.animationCurve = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f));
+		info.shipsetInfo.radialsInfo = Radials(info.shipsetInfo, 8);
+		info.shipInfo.radialsInfo = Radials(info.shipInfo, 8);
+		info.moduleInfo.radialsInfo = Radials(info.moduleInfo, 9);
+		Lay<UIStore>(parent);
+		Add<UISpriteIconCollection>(parent);
+	}
+
+	static UIRadialInfo[] Radials(Component panel, int count)
+	{
+		UIRadialInfo[] radials = new UIRadialInfo[count];
+		for (int i = 0; i < count; i++) {
+			radials[i] = Add<UIRadialInfo>(panel.transform);
+			radials[i].animationCurve = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f));
+			radials[i].animationSpeed = 0.5f;
+			radials[i].normalColor = Color.white;
+			radials[i].positiveColor = Color.green;
+			radials[i].negativeColor = Color.red;
+		}
+		Placeholders.Fill(panel.gameObject);
+		return radials;
+	}
+
+	/// Lays T under parent with the game's components its fields name, each on a child of its own
+	/// faded out under a CanvasGroup, as the scene wires them; the engine's parts get blanks.
+	public static T Lay<T>(Transform parent) where T : Component
+	{
+		T laid = (T)Wire(typeof(T), parent, typeof(T).Name, 0);
+		Placeholders.Fill(laid.gameObject);
+		return laid;
+	}
+
+	static Component Wire(System.Type type, Transform parent, string name, int depth)
+	{
+		GameObject go = new GameObject(name);
+		go.transform.SetParent(parent, false);
+		go.AddComponent<CanvasGroup>().alpha = 0f;
+		Component c = go.AddComponent(type);
+		if (c is UIDescriptionLoader) {
+			((UIDescriptionLoader)c).descriptionCode = name;
+		}
+		for (System.Type t = type; t.Assembly == typeof(Hangar).Assembly; t = t.BaseType) {
+			foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly)) {
+				System.Type field = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType;
+				if (field.Assembly == t.Assembly && typeof(Component).IsAssignableFrom(field) && f.GetValue(c) == null && depth < 3) {
+					f.SetValue(c, f.FieldType.IsArray ? System.Array.CreateInstance(field, 0) : Wire(field, c.transform, f.Name, depth + 1));
+				}
+			}
+		}
+		return c;
 	}
 
 	/// A component on a new child object named after its type (at the root when parent is null).

@@ -7,19 +7,6 @@ using Xunit;
 
 public class BattleTests
 {
-	/// Lays the map as its scene holds it: a LevelManager with ten spawn points, the odd
-	/// connections' team facing the even ones'.
-	static void LayMap(Scene scene, LoadSceneMode mode)
-	{
-		LevelManager level = new GameObject("level-manager").AddComponent<LevelManager>();
-		level.spawnPoints = new Transform[10];
-		for (int i = 0; i < 10; i++) {
-			level.spawnPoints[i] = new GameObject("spawn-point " + (i + 1)).transform;
-			level.spawnPoints[i].position = new Vector3(i * 60f - 270f, 0f, i % 2 == 0 ? -400f : 400f);
-			level.spawnPoints[i].rotation = Quaternion.LookRotation(i % 2 == 0 ? Vector3.forward : Vector3.back);
-		}
-	}
-
 	/// Starts the game as the dedicated battle server does, on "damaged-station", until its five
 	/// bots are in.
 	static void StartServer(GameServer server, int battleTime, int maxKillsPerRound)
@@ -55,7 +42,7 @@ public class BattleTests
 	public void BotsFightARoundOnTheServerUntilTheTimerEnds()
 	{
 		GameServer server = GameServer.Start(new GameServer.Settings { port = 0 });
-		SceneManager.sceneLoaded += LayMap;
+		SceneManager.sceneLoaded += Scenes.Lay;
 		try {
 			StartServer(server, 45, 20);
 			Dictionary<int, GameObject> spawned = new Dictionary<int, GameObject>();
@@ -87,7 +74,7 @@ public class BattleTests
 			Assert.True(Play.UntilAnswered(() => Engine.quitRequested));
 			Assert.Empty(server.pushedBattles.Single());
 		} finally {
-			SceneManager.sceneLoaded -= LayMap;
+			SceneManager.sceneLoaded -= Scenes.Lay;
 			server.Stop();
 		}
 	}
@@ -117,7 +104,7 @@ public class BattleTests
 	public void ChargesFiredAtAShipHitItsColliderAndDamageIt()
 	{
 		GameServer server = GameServer.Start(new GameServer.Settings { port = 0 });
-		SceneManager.sceneLoaded += LayMap;
+		SceneManager.sceneLoaded += Scenes.Lay;
 		try {
 			StartServer(server, 600, 20);
 			foreach (int id in AIShipFighter.bots.Keys) {
@@ -130,7 +117,7 @@ public class BattleTests
 				return target.currentShieldCapacity < target.shieldCapacity;
 			}, 10f));
 		} finally {
-			SceneManager.sceneLoaded -= LayMap;
+			SceneManager.sceneLoaded -= Scenes.Lay;
 			server.Stop();
 		}
 	}
@@ -140,7 +127,7 @@ public class BattleTests
 	public void KillsAndTeamKillsScoreTheKillLimitGivesTheBonusOnceAndARejoinerGetsHisRecordBack()
 	{
 		GameServer server = GameServer.Start(new GameServer.Settings { port = 0 });
-		SceneManager.sceneLoaded += LayMap;
+		SceneManager.sceneLoaded += Scenes.Lay;
 		try {
 			StartServer(server, 600, 1);
 			foreach (int id in AIShipFighter.bots.Keys) {
@@ -172,7 +159,7 @@ public class BattleTests
 			LevelManager.Instance.AddClientInfo(new ClientInfo { assetId = record.assetId, connectionId = 7, userId = record.userId, group = 1, shipConfig = record.shipConfig });
 			Assert.Equal(new[] { record.kills, record.deaths, record.points, record.exp, record.credits }, new[] { Info(7).kills, Info(7).deaths, Info(7).points, Info(7).exp, Info(7).credits });
 		} finally {
-			SceneManager.sceneLoaded -= LayMap;
+			SceneManager.sceneLoaded -= Scenes.Lay;
 			server.Stop();
 		}
 	}

@@ -2,13 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
-using UnityEngine.Networking;
 using UnityEngine.SceneManagement;
-using UnityEngine.UI;
 using Xunit;
+using Object = UnityEngine.Object;
 
 /// The hangar's screens as a signed-in player lands in the hangar: the first scene's objects and
-/// the hangar's windows laid as the scenes hold them, against the game-server and battles-server
+/// the hangar's windows as the host's scenes lay them, against the game-server and battles-server
 /// stand-ins, driven through the game's own code from Hangar.Start on.
 public partial class HangarTests : IDisposable
 {
@@ -17,7 +16,6 @@ public partial class HangarTests : IDisposable
 	readonly string m_characterId;
 
 	Hangar hangar;
-	Transform mount;
 	UICharacterPanel panel;
 	UIBattleStatistics statistics;
 	UIMessages messages;
@@ -41,7 +39,13 @@ public partial class HangarTests : IDisposable
 		PlayerPrefs.SetInt("lang", 2);
 		m_server = GameServer.Start(new GameServer.Settings { port = 0 });
 		m_battles = BattlesServer.Start(new BattlesServer.Settings { port = 0, gameServer = "http://127.0.0.1:" + m_server.port, queueSeconds = 600 });
-		LayFirstScene();
+		// The host's first scene; its start (InitAsClient) is the start-screen's way here: the test
+		// signs in itself.
+		Scenes.LayFirstScene(new Program.Settings { gameServer = "http://127.0.0.1:" + m_server.port, battlesPort = m_battles.port, prefs = PlayerPrefs.folder });
+		ApplicationManager.Instance.enabled = false;
+		ResourceManager.Instance.Init();
+		dialog = Object.FindObjectOfType<UIGlobalDialogWindow>();
+		overlay = Object.FindObjectOfType<UIGlobalOverlayProcessing>();
 		SceneManager.sceneLoaded += OnSceneLoaded;
 
 		bool ready = false;
@@ -55,6 +59,7 @@ public partial class HangarTests : IDisposable
 
 	public void Dispose()
 	{
+		SceneManager.sceneLoaded -= Scenes.Lay;
 		SceneManager.sceneLoaded -= OnSceneLoaded;
 		// The link to the battles server is dropped before the dispatcher it reports through goes.
 		m_battles.Stop();
@@ -65,131 +70,24 @@ public partial class HangarTests : IDisposable
 
 	static void Fail(Exception ex) { throw ex; }
 
-	/// The first scene: the services and the global overlays, kept across scenes.
-	void LayFirstScene()
-	{
-		GameObject root = new GameObject("application");
-		root.SetActive(false);
-		Add<GameNetworking>(root.transform);
-		Add<ApplicationManager>(root.transform);
-		Add<BackendManager>(root.transform).host = "http://127.0.0.1:" + m_server.port;
-		BattlesClient battlesClient = Add<BattlesClient>(root.transform);
-		battlesClient.host = "127.0.0.1";
-		battlesClient.port = m_battles.port;
-		battlesClient.key = new BattlesServer.Settings().key;
-		Add<UserManager>(root.transform);
-		Add<ResourceManager>(root.transform);
-		Add<ResourceBuildManager>(root.transform);
-		Add<UnityMainThreadDispatcher>(root.transform);
-		Add<AudioManager>(root.transform).volumeCurve = new AnimationCurve(new Keyframe(0f, -80f), new Keyframe(1f, 0f));
-		Add<AdsController>(root.transform);
-		Add<StoreManager>(root.transform);
-		Ui<UIGlobalScreenFade>(root.transform);
-		overlay = Ui<UIGlobalOverlayProcessing>(root.transform);
-		new GameObject("label").AddComponent<Text>().transform.SetParent(overlay.transform, false);
-		dialog = Ui<UIGlobalDialogWindow>(root.transform);
-		Placeholders.Fill(root);
-		UnityEngine.Object.DontDestroyOnLoad(root);
-		root.SetActive(true);
-		// The start's InitAsClient is the start-screen's way here; the test signs in itself.
-		ApplicationManager.Instance.enabled = false;
-		ResourceManager.Instance.Init();
-	}
-
+	/// The hangar's windows, as the host's hangar scene lays them.
 	void OnSceneLoaded(Scene scene, LoadSceneMode mode)
 	{
 		if (scene.name == "hangar") {
-			LayHangar();
+			hangar = Object.FindObjectOfType<Hangar>();
+			panel = Object.FindObjectOfType<UICharacterPanel>();
+			statistics = Object.FindObjectOfType<UIBattleStatistics>();
+			messages = Object.FindObjectOfType<UIMessages>();
+			log = messages.battlesLogContainer;
+			result = log.detailedBattleResult;
+			character = Object.FindObjectOfType<UICharacter>();
+			pilots = Object.FindObjectOfType<UIPilotsCommunity>();
+			settings = Object.FindObjectOfType<UISettings>();
+			license = Object.FindObjectOfType<UIPilotLicense>();
+			exit = Object.FindObjectOfType<UIExit>();
+			search = Object.FindObjectOfType<UIGameSearchWindow>();
+			outfitting = Object.FindObjectOfType<UIOutfitting>();
 		}
-	}
-
-	/// The hangar scene: Hangar, the ship's mounting point and the windows with their fields wired.
-	void LayHangar()
-	{
-		GameObject root = new GameObject("hangar");
-		root.SetActive(false);
-		hangar = Add<Hangar>(root.transform);
-		HangarShipBuilder builder = Add<HangarShipBuilder>(root.transform);
-		mount = builder.shipMountingPoint = new GameObject("mount").transform;
-		mount.SetParent(root.transform, false);
-
-		panel = Add<UICharacterPanel>(root.transform);
-		panel.crLabel = Label(panel.transform, "cr");
-		panel.cryLabel = Label(panel.transform, "cry");
-		panel.expLabel = Label(panel.transform, "exp");
-		panel.animationSpeed = 0.5f;
-		panel.animationCurve = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f));
-		statistics = Ui<UIBattleStatistics>(root.transform);
-
-		result = Ui<UIDetailedBattleResult>(root.transform);
-		messages = Ui<UIMessages>(root.transform);
-		messages.hangarNotification = Ui<UIHangarNotification>(root.transform);
-		messages.chatContainer = Ui<UIChat>(messages.transform);
-		messages.transactionsLogContainer = Ui<UITransactionsLog>(messages.transform);
-		log = messages.battlesLogContainer = Ui<UIBattlesLog>(messages.transform);
-		new GameObject("rows").transform.SetParent(log.transform, false);
-		log.detailedBattleResult = result;
-		log.template = Add<UIBattlesLogButton>(root.transform);
-
-		character = Ui<UICharacter>(root.transform);
-		character.mainContainer = Ui<UIObject>(character.transform);
-		character.statisticsContainer = Ui<UIObject>(character.transform);
-		character.achievementsContainer = Ui<UIObject>(character.transform);
-		pilots = Ui<UIPilotsCommunity>(root.transform);
-		pilots.squadContainer = Ui<UIObject>(pilots.transform);
-		pilots.friendsContainer = Ui<UIObject>(pilots.transform);
-		pilots.pilotsContainer = Ui<UIObject>(pilots.transform);
-		pilots.weeklyTopContainer = Ui<UIObject>(pilots.transform);
-		pilots.clansContainer = Ui<UIObject>(pilots.transform);
-
-		settings = Ui<UISettings>(root.transform);
-		settings.basicContainer = Ui<UIObject>(settings.transform);
-		settings.audioContainer = Ui<UIObject>(settings.transform);
-		settings.notificationsContainer = Ui<UIObject>(settings.transform);
-		settings.notificationSettins = Ui<UINotificationSettings>(settings.transform);
-
-		license = Add<UIPilotLicense>(root.transform);
-		license.licenseTypeLabel = Label(license.transform, "license");
-		license.licenseValidityLabel = Label(license.transform, "validity");
-		exit = Add<UIExit>(root.transform);
-		search = Ui<UIGameSearchWindow>(root.transform);
-		search.rankLabel = Label(search.transform, "rank");
-		search.playersOnlineLabel = Label(search.transform, "online");
-		search.battlesOnlineLabel = Label(search.transform, "battles");
-		search.playersInBattlesLabel = Label(search.transform, "in-battles");
-		search.playersInQeueLabel = Label(search.transform, "in-queue");
-		search.color = "white";
-		Placeholders.Fill(root);
-
-		// The inspector's event wiring of the settings' controls.
-		settings.langDropDown.onValueChanged.AddListener(settings.ApplyLang);
-		settings.masterSlider.onValueChanged.AddListener(settings.ApplyMasterLevel);
-		settings.sfxSlider.onValueChanged.AddListener(settings.ApplySFXLevel);
-		settings.controlSensivitySlider.onValueChanged.AddListener(settings.ApplyControlSensivity);
-		root.SetActive(true);
-	}
-
-	static T Add<T>(Transform parent) where T : Component
-	{
-		GameObject go = new GameObject(typeof(T).Name);
-		go.transform.SetParent(parent, false);
-		return go.AddComponent<T>();
-	}
-
-	/// A faded UI object: a CanvasGroup at alpha 0 under it.
-	static T Ui<T>(Transform parent) where T : Component
-	{
-		GameObject go = new GameObject(typeof(T).Name);
-		go.transform.SetParent(parent, false);
-		go.AddComponent<CanvasGroup>().alpha = 0f;
-		return go.AddComponent<T>();
-	}
-
-	static UIDynamicDescriptionLoader Label(Transform parent, string code)
-	{
-		UIDynamicDescriptionLoader label = Add<Text>(parent).gameObject.AddComponent<UIDynamicDescriptionLoader>();
-		label.descriptionCode = code;
-		return label;
 	}
 
 	static string Shown(UIDynamicDescriptionLoader label) { return label.currentText.text; }
@@ -251,7 +149,7 @@ public partial class HangarTests : IDisposable
 		Assert.Equal("75.00", statistics.battleEfficiencyLabel.text);
 
 		Assert.NotNull(HangarShipBuilder.loadedShip);
-		Assert.Same(mount, HangarShipBuilder.loadedShip.transform.parent);
+		Assert.Same(UnityEngine.Object.FindObjectOfType<HangarShipBuilder>().shipMountingPoint, HangarShipBuilder.loadedShip.transform.parent);
 		Assert.Equal(BackendManager.GetShip(UserManager.Instance.GetCurrentShipSet().shipId).name, HangarShipBuilder.loadedShip.name);
 	}
 

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -8,35 +7,6 @@ using Xunit;
 /// holds it and joined through its own entry, for the player HangarTests signs in.
 public partial class HangarTests
 {
-	/// Lays T under parent with the game's components its fields name, each on a child of its own
-	/// faded out under a CanvasGroup, as the scene wires them; the engine's parts get blanks.
-	static T Lay<T>(Transform parent) where T : Component
-	{
-		T laid = (T)Wire(typeof(T), parent, typeof(T).Name, 0);
-		Placeholders.Fill(laid.gameObject);
-		return laid;
-	}
-
-	static Component Wire(Type type, Transform parent, string name, int depth)
-	{
-		GameObject go = new GameObject(name);
-		go.transform.SetParent(parent, false);
-		go.AddComponent<CanvasGroup>().alpha = 0f;
-		Component c = go.AddComponent(type);
-		if (c is UIDescriptionLoader) {
-			((UIDescriptionLoader)c).descriptionCode = name;
-		}
-		for (Type t = type; t.Assembly == typeof(Hangar).Assembly; t = t.BaseType) {
-			foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly)) {
-				Type field = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType;
-				if (field.Assembly == t.Assembly && typeof(Component).IsAssignableFrom(field) && f.GetValue(c) == null && depth < 3) {
-					f.SetValue(c, f.FieldType.IsArray ? Array.CreateInstance(field, 0) : Wire(field, c.transform, f.Name, depth + 1));
-				}
-			}
-		}
-		return c;
-	}
-
 	static float Alpha(Component element) { return element.GetComponent<CanvasGroup>().alpha; }
 
 	[Fact]
@@ -47,9 +17,9 @@ public partial class HangarTests
 		Assert.True(Play.UntilAnswered(() => ready));
 		GameObject root = new GameObject("window-hangar");
 		root.SetActive(false);
-		HangarUIManager ui = Lay<HangarUIManager>(root.transform);
-		Add<OldHangarManager>(root.transform);
-		UIShipSpecification specification = Lay<UIShipSpecification>(root.transform);
+		HangarUIManager ui = Scenes.Lay<HangarUIManager>(root.transform);
+		Scenes.Add<OldHangarManager>(root.transform);
+		UIShipSpecification specification = Scenes.Lay<UIShipSpecification>(root.transform);
 		root.SetActive(true);
 		Assert.True(Play.UntilAnswered(() => ui.uIPlayerStatistic.credits.labelValue != "value"));
 		int credits = UserManager.Instance.userInfo.credits;
@@ -75,10 +45,10 @@ public partial class HangarTests
 	{
 		GameObject root = new GameObject("menu-hangar");
 		root.SetActive(false);
-		Add<UISpriteIconCollection>(root.transform);
-		UIMainMenuController menu = Lay<UIMainMenuController>(root.transform);
+		Scenes.Add<UISpriteIconCollection>(root.transform);
+		UIMainMenuController menu = Scenes.Lay<UIMainMenuController>(root.transform);
 		// The hangar camera orbits the ship's mounting point, which the builder holds.
-		Add<HangarShipBuilder>(root.transform).shipMountingPoint = Lay<HangarManager>(root.transform).hangarShipManager.shipMountingPoint;
+		Scenes.Add<HangarShipBuilder>(root.transform).shipMountingPoint = Scenes.Lay<HangarManager>(root.transform).hangarShipManager.shipMountingPoint;
 		root.SetActive(true);
 		HttpShip sparrow = BackendManager.GetShip("57c2b6cb555c3588345afd92");
 		Assert.True(Play.UntilAnswered(() => menu.shipsMenu.container.GetComponentsInChildren<UIModuleActionButton>().Length == 1));

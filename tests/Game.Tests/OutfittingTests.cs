@@ -1,59 +1,19 @@
-using System;
 using System.Linq;
 using UnityEngine;
 using Xunit;
 
 /// Outfitting in the hangar: UIOutfitting with its lists, info panels, the labels over the ship and
-/// the hangar's camera, laid as the hangar scene holds them, for the player HangarTests signs in.
+/// the hangar's camera, as the host's hangar scene lays them, for the player HangarTests signs in.
 public partial class HangarTests
 {
 	UIOutfitting outfitting;
 
-	/// Lands in the hangar, lays the outfitting window and the store beside it, and opens it.
+	/// Lands in the hangar and opens the outfitting window.
 	void OpenOutfitting()
 	{
 		Land();
-		GameObject root = new GameObject("outfitting");
-		root.SetActive(false);
-		outfitting = Lay<UIOutfitting>(root.transform);
-		// The scene's references back to the window, the hangar camera on the main camera, the
-		// description label's fade, the panel's resize curve and the info panels' gauges.
-		UIItemInfo info = outfitting.itemInfo;
-		outfitting.itemsList.uiOutfitting = info.uiOutfitting = outfitting;
-		foreach (UIScreenModuleLabel label in outfitting.uiScreenModules.GetComponentsInChildren<UIScreenModuleLabel>(true)) {
-			label.uiOutfitting = outfitting;
-		}
-		outfitting.hangarCamera.gameObject.AddComponent<Camera>();
-		outfitting.hangarCamera.gameObject.tag = "MainCamera";
-		info.itemDescriptionLabel.gameObject.AddComponent<CanvasGroup>();
-		info.itemDescriptionLabel.gameObject.AddComponent<UIObject>();
-		info.rectResizer.gameObject.AddComponent<RectTransform>();
-		info.rectResizer.animationCurve = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f));
-		info.shipsetInfo.radialsInfo = Radials(info.shipsetInfo, 8);
-		info.shipInfo.radialsInfo = Radials(info.shipInfo, 8);
-		info.moduleInfo.radialsInfo = Radials(info.moduleInfo, 9);
-		Lay<UIStore>(root.transform);
-		Add<UISpriteIconCollection>(root.transform);
-		root.SetActive(true);
-		Engine.Step(Engine.frameTime);
-
 		outfitting.Open();
 		Assert.True(Play.Until(() => outfitting.isOpen, 2f));
-	}
-
-	static UIRadialInfo[] Radials(Component panel, int count)
-	{
-		UIRadialInfo[] radials = new UIRadialInfo[count];
-		for (int i = 0; i < count; i++) {
-			radials[i] = Add<UIRadialInfo>(panel.transform);
-			radials[i].animationCurve = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f));
-			radials[i].animationSpeed = 0.5f;
-			radials[i].normalColor = Color.white;
-			radials[i].positiveColor = Color.green;
-			radials[i].negativeColor = Color.red;
-		}
-		Placeholders.Fill(panel.gameObject);
-		return radials;
 	}
 
 	/// The buttons the list holds now.

@@ -5,13 +5,11 @@ using Xunit;
 
 public class PlayerTests
 {
-	/// Lays the training map as its scene holds it: a LevelManager with its spawn point, and the
-	/// battle's own camera with the death message and the results table.
-	internal static void LayTrainingMap(Scene scene, LoadSceneMode mode)
+	/// The training map as the host lays it, but without the tutorial mission, whose steps would
+	/// block the controls.
+	static void LayTrainingMap(Scene scene, LoadSceneMode mode)
 	{
-		LevelManager level = new GameObject("level-manager").AddComponent<LevelManager>();
-		level.spawnPoints = new[] { new GameObject("spawn-point 1").transform };
-		Object.Instantiate(Resources.Load<GameObject>("battle/battle-ui"));
+		Scenes.LayMap(1);
 	}
 
 	/// The first scene's objects, started as a first run: the game goes to the training map itself.

@@ -5,59 +5,6 @@ using Xunit;
 
 public class TutorialTests
 {
-	/// The training map as its scene holds it: the battle's objects, and the mission's panel with its
-	/// action button, helpers, panels (blanks) and triggers, the path points and the firing range.
-	static void LayTrainingMap(Scene scene, LoadSceneMode mode)
-	{
-		PlayerTests.LayTrainingMap(scene, mode);
-		GameObject root = new GameObject("tutorial");
-		root.AddComponent<CanvasGroup>().alpha = 0f;
-		TutorialMission mission = root.AddComponent<TutorialMission>();
-		mission.actionButton = Child<UIActionButton>(root, "action-button", Vector3.zero);
-		mission.helpers = Child<TutorialHelpersContainer>(root, "helpers", Vector3.zero);
-		mission.directionTrigger = Child<TutorialPlayerDirection>(root, "direction-trigger", Vector3.zero);
-		mission.directionTrigger.activationTargets = new SpaceObject[] {
-			Child<SpaceObject>(mission.directionTrigger.gameObject, "point 1", new Vector3(300f, 0f, 300f)),
-			Child<SpaceObject>(mission.directionTrigger.gameObject, "point 2", new Vector3(-300f, 100f, 300f)) };
-		mission.throttleTrigger = Child<ThrottleTrigger>(root, "throttle-trigger", Vector3.zero);
-		mission.forsageTrigger = Child<ForsageTrigger>(root, "forsage-trigger", Vector3.zero);
-		mission.shipDestroyTrigger = Child<ShipDeathTrigger>(root, "ship-death-trigger", Vector3.zero);
-		mission.lockTrigger = Child<LockTargetTrigger>(root, "lock-trigger", Vector3.zero);
-		mission.reloadTrigger = Child<ReloadTrigger>(root, "reload-trigger", Vector3.zero);
-		mission.pathPointController = Child<PathPointController>(root, "path", Vector3.zero);
-		mission.pathPointController.pathPoints = new[] {
-			PathPoint(mission.pathPointController.gameObject, new Vector3(0f, 0f, 120f)),
-			PathPoint(mission.pathPointController.gameObject, new Vector3(80f, 0f, 200f)) };
-		mission.fireRangePoint = PathPoint(root, new Vector3(80f, 0f, 300f));
-		mission.fireRange = mission.fireRangePoint.transform;
-		Placeholders.Fill(root);
-		foreach (Transform blank in root.transform) {
-			// The panels and helpers (blanks here) are hidden until their step.
-			blank.gameObject.SetActive(blank.GetComponents<Component>().Length > 1);
-		}
-		foreach (SpaceObject target in mission.directionTrigger.activationTargets) {
-			target.gameObject.SetActive(false);
-		}
-	}
-
-	static T Child<T>(GameObject parent, string name, Vector3 position) where T : Component
-	{
-		GameObject go = new GameObject(name);
-		go.transform.SetParent(parent.transform);
-		go.transform.position = position;
-		return go.AddComponent<T>();
-	}
-
-	static PathPointTrigger PathPoint(GameObject parent, Vector3 position)
-	{
-		PathPointTrigger point = Child<PathPointTrigger>(parent, "path-point", position);
-		SphereCollider area = point.gameObject.AddComponent<SphereCollider>();
-		area.isTrigger = true;
-		area.radius = 10f;
-		point.gameObject.SetActive(false);
-		return point;
-	}
-
 	static TutorialMission s_mission;
 
 	/// Presses the action button as its onClick would; the next step's panel (or helper) then shows.
@@ -82,7 +29,7 @@ public class TutorialTests
 	{
 		Play.Reset();
 		SpaceObject.spaceObjects.Clear();
-		SceneManager.sceneLoaded += LayTrainingMap;
+		SceneManager.sceneLoaded += Scenes.Lay;
 		try {
 			PlayerTests.StartFirstRun();
 			Assert.True(Play.Until(() => UnityEngine.Object.FindObjectOfType<TutorialMission>() != null, 10f));
@@ -139,7 +86,7 @@ public class TutorialTests
 			Assert.True(Play.Until(() => SceneManager.GetActiveScene().name == "start-screen", 10f));
 			Assert.Equal("true", PlayerPrefs.GetString("tutorial"));
 		} finally {
-			SceneManager.sceneLoaded -= LayTrainingMap;
+			SceneManager.sceneLoaded -= Scenes.Lay;
 		}
 	}
 
