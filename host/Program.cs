@@ -104,7 +104,7 @@ public static class Program
 					return float.Parse(words[1], CultureInfo.InvariantCulture);
 				case "screen":
 					foreach (Text text in UnityEngine.Object.FindObjectsOfType<Text>()) {
-						if (!string.IsNullOrEmpty(text.text)) {
+						if (!string.IsNullOrEmpty(text.text) && Shown(text.transform)) {
 							Console.WriteLine("[screen] " + text.name + ": " + text.text);
 						}
 					}
@@ -121,29 +121,59 @@ public static class Program
 		}
 	}
 
-	/// Calls a public method of the active component of that type, as its button's onClick would.
-	static void Call(string typeName, string methodName, string[] args)
+	/// Whether a player sees it: no CanvasGroup on it or above it is at alpha 0.
+	static bool Shown(Transform t)
 	{
+		for (; t != null; t = t.parent) {
+			CanvasGroup group = t.GetComponent<CanvasGroup>();
+			if (group != null && group.alpha == 0f) {
+				return false;
+			}
+		}
+		return true;
+	}
+
+	/// Calls a public method of the active component of that type, as its button's onClick would;
+	/// Type@text takes the one whose object is named text or under which a Text shows it.
+	static void Call(string target, string methodName, string[] args)
+	{
+		string typeName = target.Split('@')[0];
+		string label = target.Substring(typeName.Length).TrimStart('@');
 		Type type = typeof(ApplicationManager).Assembly.GetType(typeName) ?? typeof(Component).Assembly.GetType("UnityEngine.UI." + typeName);
 		if (type == null) {
 			throw new ArgumentException("no type " + typeName);
 		}
-		Component component = Array.Find(UnityEngine.Object.FindObjectsOfType<Component>(), c => type.IsInstanceOfType(c));
+		Component component = Array.Find(UnityEngine.Object.FindObjectsOfType<Component>(), c => type.IsInstanceOfType(c)
+			&& (label == "" || c.name == label || Array.Exists(c.GetComponentsInChildren<Text>(), t => t.text.Contains(label))));
 		if (component == null) {
-			throw new ArgumentException("no active " + typeName);
+			throw new ArgumentException("no active " + target);
 		}
 		foreach (MethodInfo m in type.GetMethods()) {
 			ParameterInfo[] parameters = m.GetParameters();
 			if (m.Name == methodName && parameters.Length == args.Length) {
 				object[] values = new object[args.Length];
 				for (int i = 0; i < args.Length; i++) {
-					values[i] = Convert.ChangeType(args[i], parameters[i].ParameterType, CultureInfo.InvariantCulture);
+					values[i] = Value(args[i], parameters[i].ParameterType);
 				}
 				m.Invoke(component, values);
 				return;
 			}
 		}
 		throw new ArgumentException("no method " + methodName + " with " + args.Length + " arguments on " + typeName);
+	}
+
+	/// An argument: x,y or x,y,z for a vector, dx,dy for a pointer event's delta, else the type's own.
+	static object Value(string arg, Type type)
+	{
+		if (type != typeof(Vector2) && type != typeof(Vector3) && type != typeof(UnityEngine.EventSystems.PointerEventData)) {
+			return Convert.ChangeType(arg, type, CultureInfo.InvariantCulture);
+		}
+		float[] v = Array.ConvertAll(arg.Split(','), s => float.Parse(s, CultureInfo.InvariantCulture));
+		if (type == typeof(Vector3)) {
+			return new Vector3(v[0], v[1], v[2]);
+		}
+		Vector2 xy = new Vector2(v[0], v[1]);
+		return type == typeof(Vector2) ? (object)xy : new UnityEngine.EventSystems.PointerEventData { delta = xy };
 	}
 
 	/// Hands the game a push notification as the service would deliver it.

@@ -95,7 +95,8 @@ public static class Scenes
 		GameObject root = new GameObject("tutorial");
 		root.AddComponent<CanvasGroup>().alpha = 0f;
 		TutorialMission mission = root.AddComponent<TutorialMission>();
-		mission.actionButton = Add<UIActionButton>(root.transform);
+		mission.actionButton = Ui<UIActionButton>(root.transform);
+		mission.actionButton.GetComponent<CanvasGroup>().alpha = 1f;
 		mission.helpers = Add<TutorialHelpersContainer>(root.transform);
 		mission.directionTrigger = Add<TutorialPlayerDirection>(root.transform);
 		mission.directionTrigger.activationTargets = new SpaceObject[] {
@@ -137,7 +138,6 @@ public static class Scenes
 		GameObject root = new GameObject("hangar");
 		root.tag = "hangarui";
 		root.SetActive(false);
-		Add<Hangar>(root.transform);
 		HangarShipBuilder builder = Add<HangarShipBuilder>(root.transform);
 		builder.shipMountingPoint = Add<Transform>(root.transform);
 
@@ -157,7 +157,7 @@ public static class Scenes
 		UIBattlesLog log = messages.battlesLogContainer = Ui<UIBattlesLog>(messages.transform);
 		Add<Transform>(log.transform);
 		log.detailedBattleResult = result;
-		log.template = Add<UIBattlesLogButton>(root.transform);
+		log.template = Add<UIBattlesLogButton>(Templates(root.transform));
 
 		UICharacter character = Ui<UICharacter>(root.transform);
 		character.mainContainer = Ui<UIObject>(character.transform);
@@ -188,6 +188,8 @@ public static class Scenes
 		search.playersInQeueLabel = Label(search.transform, "in-queue");
 		search.color = "white";
 		LayOutfitting(root.transform);
+		// Last, so that its Start, which replays the cached data, runs after its listeners' Start.
+		Add<Hangar>(root.transform);
 		Placeholders.Fill(root);
 
 		// The inspector's event wiring of the settings' controls.
@@ -203,13 +205,12 @@ public static class Scenes
 	static void LayOutfitting(Transform parent)
 	{
 		UIOutfitting outfitting = Lay<UIOutfitting>(parent);
-		// The references back to the window, the description label's fade, the panel's resize
-		// curve and the info panels' gauges.
-		UIItemInfo info = outfitting.itemInfo;
-		outfitting.itemsList.uiOutfitting = info.uiOutfitting = outfitting;
-		foreach (UIScreenModuleLabel label in outfitting.uiScreenModules.GetComponentsInChildren<UIScreenModuleLabel>(true)) {
-			label.uiOutfitting = outfitting;
+		// The selector's label shows and hides with it.
+		foreach (UIItemButton button in outfitting.GetComponentsInChildren<UIItemButton>(true)) {
+			button.selectorLabel.transform.SetParent(button.selector.transform, false);
 		}
+		// The description label's fade, the panel's resize curve and the info panels' gauges.
+		UIItemInfo info = outfitting.itemInfo;
 		outfitting.hangarCamera.gameObject.AddComponent<Camera>();
 		outfitting.hangarCamera.gameObject.tag = "MainCamera";
 		info.itemDescriptionLabel.gameObject.AddComponent<CanvasGroup>();
@@ -239,7 +240,9 @@ public static class Scenes
 	}
 
 	/// Lays T under parent with the game's components its fields name, each on a child of its own
-	/// faded out under a CanvasGroup, as the scene wires them; the engine's parts get blanks.
+	/// (a panel, UIObject or UIElement, faded out under a CanvasGroup; a template under an inactive
+	/// holder) or the one above that it refers back to, as the scene wires them; the engine's parts
+	/// get blanks.
 	public static T Lay<T>(Transform parent) where T : Component
 	{
 		T laid = (T)Wire(typeof(T), parent, typeof(T).Name, 0);
@@ -251,7 +254,9 @@ public static class Scenes
 	{
 		GameObject go = new GameObject(name);
 		go.transform.SetParent(parent, false);
-		go.AddComponent<CanvasGroup>().alpha = 0f;
+		if (typeof(UIObject).IsAssignableFrom(type) || typeof(UIElement).IsAssignableFrom(type)) {
+			go.AddComponent<CanvasGroup>().alpha = 0f;
+		}
 		Component c = go.AddComponent(type);
 		if (c is UIDescriptionLoader) {
 			((UIDescriptionLoader)c).descriptionCode = name;
@@ -260,11 +265,33 @@ public static class Scenes
 			foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly)) {
 				System.Type field = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType;
 				if (field.Assembly == t.Assembly && typeof(Component).IsAssignableFrom(field) && f.GetValue(c) == null && depth < 3) {
-					f.SetValue(c, f.FieldType.IsArray ? System.Array.CreateInstance(field, 0) : Wire(field, c.transform, f.Name, depth + 1));
+					f.SetValue(c, f.FieldType.IsArray ? System.Array.CreateInstance(field, 0)
+						: Above(parent, field) ?? Wire(field, f.Name.EndsWith("emplate") ? Templates(c.transform) : c.transform, f.Name, depth + 1));
 				}
 			}
 		}
 		return c;
+	}
+
+	/// The component of just that type on an object above, which a field of that type refers back to.
+	static Component Above(Transform t, System.Type type)
+	{
+		for (; t != null; t = t.parent) {
+			Component c = t.GetComponent(type);
+			if (c != null && c.GetType() == type) {
+				return c;
+			}
+		}
+		return null;
+	}
+
+	/// The holder of a scene's templates: inactive, so that they don't show and their copies do.
+	static Transform Templates(Transform parent)
+	{
+		GameObject holder = new GameObject("templates");
+		holder.transform.SetParent(parent, false);
+		holder.SetActive(false);
+		return holder.transform;
 	}
 
 	/// A component on a new child object named after its type (at the root when parent is null).

@@ -2,9 +2,10 @@
 // 127.0.0.1 speaking what the game's BattlesClient speaks (whole JSON messages, RC4-encoded under a
 // shared key, one RC4 per direction and connection). A connection's first message must be a verify
 // message whose tokens the game-server stand-in accepts, else it is closed. It keeps the verified
-// players, sends each the counts whenever they change, answers each join, after the queue time of
-// its settings, with the battle server of its settings (the game's own program in server mode,
-// which the host runs) and drops a player from the queue or battle on leave or disconnect.
+// players, sends each the counts whenever they change and every few seconds, answers each join,
+// after the queue time of its settings, with the battle server of its settings (the game's own
+// program in server mode, which the host runs) and drops a player from the queue or battle on
+// leave or disconnect.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -35,6 +36,8 @@ public class BattlesServer
 		public string map = "damaged-station";
 		/// How long a join waits in the queue for its battle before it is answered.
 		public double queueSeconds = 1;
+		/// How often every player is also sent the counts when nothing changes.
+		public double statusSeconds = 5;
 	}
 
 	enum Place { Online, Queue, Battle }
@@ -52,6 +55,7 @@ public class BattlesServer
 	readonly Settings m_settings;
 	readonly List<Player> m_players = new List<Player>();
 	TcpListener m_listener;
+	Timer m_statusTimer;
 
 	public int port { get; private set; }
 
@@ -65,6 +69,8 @@ public class BattlesServer
 		server.m_listener.Start();
 		server.port = ((IPEndPoint)server.m_listener.LocalEndpoint).Port;
 		new Thread(server.Accept) { IsBackground = true }.Start();
+		TimeSpan every = TimeSpan.FromSeconds(settings.statusSeconds);
+		server.m_statusTimer = new Timer(state => { lock (server.m_players) { server.SendStatus(); } }, null, every, every);
 		Console.WriteLine("battles server stand-in on 127.0.0.1:" + server.port);
 		return server;
 	}
@@ -72,6 +78,7 @@ public class BattlesServer
 	public void Stop()
 	{
 		m_listener.Stop();
+		m_statusTimer.Dispose();
 		lock (m_players) {
 			foreach (Player player in m_players) {
 				player.client.Close();

@@ -432,7 +432,8 @@ public class GameServer
 		return "{}";
 	}
 
-	/// The bonus pays a battle's credits once more, once.
+	/// The bonus books, once, what the game books for it: 30 % of the battle's credits and 3 % of
+	/// its exp.
 	string BattleBonus(Player p, string battleId)
 	{
 		Battle battle = p.battles.FirstOrDefault(b => b._id == battleId);
@@ -440,7 +441,8 @@ public class GameServer
 			throw new Refused("bonus-not-available");
 		}
 		battle.bonus = true;
-		Pay(p, CurrencyId("CR"), battle.credits, battle._id, "bonus");
+		p.character.exp += (int)(battle.exp * 0.03f);
+		Pay(p, CurrencyId("CR"), (int)(battle.credits * 0.3f), battle._id, "bonus");
 		return Json(battle);
 	}
 

@@ -177,6 +177,11 @@ public partial class HangarTests : IDisposable
 		result.GetBonus();
 		Assert.True(Play.UntilAnswered(() => !result.standardBonusButton.interactable));
 		Assert.Equal(credits + 300, UserManager.Instance.userInfo.credits);
+		// The game server books the bonus as the game does.
+		HttpCharacter booked = null;
+		Object.FindObjectOfType<BackendManager>().CharacterRequest(BackendManager.auth, Fail, c => booked = c);
+		Assert.True(Play.UntilAnswered(() => booked != null));
+		Assert.Equal(((double)UserManager.Instance.userInfo.credits, (double)UserManager.Instance.userInfo.exp), (booked.credits, booked.exp));
 		Assert.EndsWith("1\u00a0500 CR", result.standardCRLabel.text);
 		Assert.Equal(BackendManager.GetDescriptionByCode("bonus-is-active").ToUpper(), log.transform.GetChild(0).GetChild(0).GetComponent<UIBattlesLogButton>().bonusLabel.text);
 	}
