@@ -51,6 +51,9 @@ public static class Program
 		return settings;
 	}
 
+	/// The battles-server stand-in the start runs, which `chat` tells.
+	static BattlesServer s_battles;
+
 	public static void Main(string[] args)
 	{
 		Settings settings = Parse(args);
@@ -58,7 +61,7 @@ public static class Program
 			Uri gameServer = new Uri(settings.gameServer);
 			GameServer.Start(new GameServer.Settings { port = gameServer.Port });
 			if (!settings.server) {
-				BattlesServer.Start(new BattlesServer.Settings { port = settings.battlesPort, key = settings.battlesKey, gameServer = settings.gameServer });
+				s_battles = BattlesServer.Start(new BattlesServer.Settings { port = settings.battlesPort, key = settings.battlesKey, gameServer = settings.gameServer });
 			}
 		}
 		Scenes.LayFirstScene(settings);
@@ -100,6 +103,9 @@ public static class Program
 				case "notify":
 					Notify(words);
 					return 0f;
+				case "chat":
+					s_battles.SendChat(string.Join(" ", words, 1, words.Length - 1));
+					return 0f;
 				case "wait":
 					return float.Parse(words[1], CultureInfo.InvariantCulture);
 				case "screen":
@@ -113,7 +119,7 @@ public static class Program
 					Application.Quit();
 					return 0f;
 				default:
-					throw new ArgumentException("commands: call <Type> <Method> [args], notify key=value… [opened], wait <seconds>, screen, quit");
+					throw new ArgumentException("commands: call <Type> <Method> [args], notify key=value… [opened], chat <text>, wait <seconds>, screen, quit");
 			}
 		} catch (Exception e) {
 			Console.WriteLine("error: " + (e.InnerException ?? e).Message);

@@ -14,6 +14,7 @@ public class BattlesClient : MonoBehaviour
 
 	public static event Action<bool> connectEvent;
 	public static event Action<BattlesStatusMessage> statusEvent;
+	public static event Action<BattlesChatMessage> chatEvent;
 
 	/// The battles server's IPv4 address and port, and the RC4 key it shares.
 	public string host;
@@ -146,6 +147,11 @@ public class BattlesClient : MonoBehaviour
 				m_joinCallback = null;
 				if (callback != null) {
 					callback(new BattlesJoinMessage(json));
+				}
+				break;
+			case BattlesMessageType.Chat:
+				if (chatEvent != null) {
+					chatEvent(new BattlesChatMessage(json));
 				}
 				break;
 		}

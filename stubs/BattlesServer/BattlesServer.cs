@@ -4,7 +4,9 @@
 // message whose tokens the game-server stand-in accepts, else it is closed. It keeps the verified
 // players, sends each the counts whenever they change, answers each join, after the queue time of
 // its settings, with the battle server of its settings (the game's own program in server mode,
-// which the host runs) and drops a player from the queue or battle on leave or disconnect.
+// which the host runs) and drops a player from the queue or battle on leave or disconnect. Told
+// (SendChat, or a line typed into it when it runs on its own), it sends every player a chat message
+// as the server's chat would.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -19,7 +21,7 @@ using System.Threading;
 public class BattlesServer
 {
 	/// The game's BattlesMessageType numbers.
-	const int Verify = 0, Status = 1, Join = 2, Leave = 3;
+	const int Verify = 0, Status = 1, Join = 2, Leave = 3, Chat = 4;
 
 	/// Settings, each also a command-line option of the same name (--port 7000 …).
 	public class Settings
@@ -79,6 +81,16 @@ public class BattlesServer
 		}
 	}
 
+	/// Sends every connected player a chat message.
+	public void SendChat(string message)
+	{
+		lock (m_players) {
+			foreach (Player player in m_players) {
+				Send(player, new { messageType = Chat, message });
+			}
+		}
+	}
+
 	public static void Main(string[] args)
 	{
 		Settings settings = new Settings();
@@ -86,7 +98,10 @@ public class BattlesServer
 			System.Reflection.FieldInfo f = typeof(Settings).GetField(args[i].TrimStart('-'));
 			f.SetValue(settings, Convert.ChangeType(args[i + 1], f.FieldType, System.Globalization.CultureInfo.InvariantCulture));
 		}
-		Start(settings);
+		BattlesServer server = Start(settings);
+		for (string line; (line = Console.ReadLine()) != null; ) {
+			server.SendChat(line);
+		}
 		Thread.Sleep(Timeout.Infinite);
 	}
 

@@ -317,6 +317,20 @@ public partial class HangarTests : IDisposable
 	}
 
 	[Fact]
+	public void ChatFromTheBattlesServerIsNotifiedAndMarkedUntilTheChatIsOpened()
+	{
+		Land();
+		Assert.True(Play.UntilAnswered(() => Shown(search.playersOnlineLabel).EndsWith("<color=white>1</color>")));
+		m_battles.SendChat("hello pilots");
+		Assert.True(Play.UntilAnswered(() => messages.hangarNotification.content.text == "hello pilots"));
+		Assert.Equal(BackendManager.GetDescriptionByCode("chat").ToUpper(), messages.hangarNotification.label.text);
+		Assert.True(UIChat.unreaded && messages.button.GetBool("Notify"));
+		messages.hangarNotification.ShowDetail();
+		Assert.True(Play.Until(() => messages.chatContainer.alpha == 1f, 2f));
+		Assert.False(UIChat.unreaded);
+	}
+
+	[Fact]
 	public void SupportEmailPostsTheLogAndAPngScreenshot()
 	{
 		bool? sent = null;
