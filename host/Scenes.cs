@@ -53,9 +53,10 @@ public static class Scenes
 		NetworkManager.singleton.networkPort = settings.port;
 	}
 
-	/// Lays the objects of the scene just loaded.
+	/// Lays the objects of the scene just loaded, each scene with its screen logger.
 	public static void Lay(Scene scene, LoadSceneMode mode)
 	{
+		Add<GoogleAnalyticsScreenLogger>(null);
 		switch (scene.name) {
 			case "start-screen":
 				Add<StartScreenManager>(null);
@@ -69,6 +70,11 @@ public static class Scenes
 				break;
 			default:
 				LayMap(10);
+				// The map's own objects (maps/<scene>), where it has any.
+				GameObject map = Resources.Load<GameObject>("maps/" + scene.name);
+				if (map != null) {
+					Object.Instantiate(map);
+				}
 				break;
 		}
 	}

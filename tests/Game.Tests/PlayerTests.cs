@@ -56,7 +56,10 @@ public class PlayerTests
 
 			Weapon gun = ship.weapons[0];
 			HUDWeaponMarker gauge = HUDController.Instance.leftWeaponMarker;
-			Assert.True(Play.Until(() => { PlayerInput.Instance.Fire(); return gun.currentChargeCount < gun.chargeCount; }, 5f));
+			HUDDownEventTrigger fire = HUDController.Instance.transform.Find("fire").GetComponent<HUDDownEventTrigger>();
+			fire.OnPointerDown(null);
+			Assert.True(Play.Until(() => gun.currentChargeCount < gun.chargeCount, 5f));
+			fire.OnPointerUp(null);
 			Engine.Step(Engine.frameTime);
 			Assert.True(gun.GetCurrentHeating() > 0f);
 			Assert.Equal(gun.GetCurrentHeating(), gauge.heating.inputValue);
