@@ -28,6 +28,9 @@ public static class Program
 		public string prefs = "PlayerPrefs";
 		/// The signed-in player's name for the sign-in stand-in; none: a guest.
 		public string user = "";
+		/// The hangar: outfitting (Hangar and its outfitting window), menu (the menu-state hangar)
+		/// or window (the window hangar).
+		public string hangar = "outfitting";
 		/// Server mode: a dedicated battle server for the map, its players' rank, the battle's
 		/// length in seconds and its network port.
 		public bool server;

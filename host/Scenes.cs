@@ -15,6 +15,7 @@ public static class Scenes
 	{
 		PlayerPrefs.folder = settings.prefs;
 		GooglePlayGames.PlayGamesPlatform.userName = settings.user;
+		hangar = settings.hangar;
 		SceneManager.sceneLoaded += Lay;
 
 		GameObject root = new GameObject("application");
@@ -132,9 +133,21 @@ public static class Scenes
 		return point;
 	}
 
-	/// The hangar: Hangar, the ship's mounting point and the windows with their fields wired.
+	/// The hangar setting (Program.Settings.hangar): which hangar the "hangar" scene holds.
+	public static string hangar = "outfitting";
+
+	/// The hangar: Hangar, the ship's mounting point and the windows with their fields wired; or
+	/// one of the older hangars.
 	static void LayHangar()
 	{
+		switch (hangar) {
+			case "menu":
+				LayMenuHangar();
+				return;
+			case "window":
+				LayWindowHangar();
+				return;
+		}
 		GameObject root = new GameObject("hangar");
 		root.tag = "hangarui";
 		root.SetActive(false);
@@ -188,6 +201,12 @@ public static class Scenes
 		search.playersInQeueLabel = Label(search.transform, "in-queue");
 		search.color = "white";
 		LayOutfitting(root.transform);
+		UIServerStatus status = Add<UIServerStatus>(root.transform);
+		status.serverLabel = Label(status.transform, "server");
+		status.playersOnlineLabel = Label(status.transform, "online");
+		status.color = "white";
+		Add<UIMissions>(root.transform);
+		Add<UICameraControlField>(root.transform).hangarCamera = root.GetComponentInChildren<HangarCamera>(true);
 		// Last, so that its Start, which replays the cached data, runs after its listeners' Start.
 		Add<Hangar>(root.transform);
 		Placeholders.Fill(root);
@@ -198,6 +217,53 @@ public static class Scenes
 		settings.sfxSlider.onValueChanged.AddListener(settings.ApplySFXLevel);
 		settings.controlSensivitySlider.onValueChanged.AddListener(settings.ApplyControlSensivity);
 		root.SetActive(true);
+	}
+
+	/// The menu-state hangar: the main menu with its panels, the missions menu with its random
+	/// combats (to battle) and training missions, and HangarManager, whose ship display's mounting
+	/// point the builder holds.
+	static void LayMenuHangar()
+	{
+		GameObject root = new GameObject("hangar");
+		root.tag = "hangarui";
+		root.SetActive(false);
+		Add<UISpriteIconCollection>(root.transform);
+		UIMainMenuController menu = Lay<UIMainMenuController>(root.transform);
+		Shown(menu);
+		menu.shipsMenu.widgetType = UIMenuController.MenuState.shipsMenu;
+		menu.modulesMenu.widgetType = UIMenuController.MenuState.outfitting | UIMenuController.MenuState.shipModulesList;
+		menu.missionsMenu.widgetType = UIMenuController.MenuState.missions;
+		UIRandomCombats combats = Lay<UIRandomCombats>(menu.missionsMenu.transform);
+		combats.menuState = UIMenuController.MenuState.randomBattles;
+		menu.missionsMenu.menuUIElements = new UIMenuElement[] { combats };
+		Shown(combats);
+		Lay<UIToBattleButton>(combats.transform);
+		Lay<UITrainingMissions>(menu.missionsMenu.transform);
+		// The buttons show and hide with their panels.
+		foreach (UIActionButton button in root.GetComponentsInChildren<UIActionButton>(true)) {
+			Shown(button);
+		}
+		Lay<UIGameSearchWindow>(root.transform).color = "white";
+		Add<HangarShipBuilder>(root.transform).shipMountingPoint = Lay<HangarManager>(root.transform).hangarShipManager.shipMountingPoint;
+		root.SetActive(true);
+	}
+
+	/// The window hangar: HangarUIManager with its windows, OldHangarManager and the ship's
+	/// specification.
+	static void LayWindowHangar()
+	{
+		GameObject root = new GameObject("hangar");
+		root.SetActive(false);
+		Lay<HangarUIManager>(root.transform);
+		Add<OldHangarManager>(root.transform);
+		Lay<UIShipSpecification>(root.transform);
+		root.SetActive(true);
+	}
+
+	/// An element laid faded that shows with its panel.
+	static void Shown(Component element)
+	{
+		element.GetComponent<CanvasGroup>().alpha = 1f;
 	}
 
 	/// The outfitting window with its lists, info panels and the labels over the ship, the hangar

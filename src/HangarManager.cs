@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// The menu hangar's manager: holds its ship display, and once the player's data is in fills the
-/// menu with it and shows the current ship.
+/// The menu hangar's manager: holds its ship display, links to the battles server, and once the
+/// player's data is in fills the menu with it and shows the current ship.
 /// </summary>
 public class HangarManager : MonoBehaviour
 {
@@ -30,9 +30,20 @@ public class HangarManager : MonoBehaviour
 			return;
 		}
 
+		if (!BattlesClient.Instance.Connected) {
+			BattlesClient.Instance.Connect();
+		}
 		BackendManager.FetchFullCharacterData(ApplicationManager.OnError, (HttpFullCharacter character) => {
 			UIMainMenuController.Instance.OnUserInfoUpdate(UserManager.Instance.userInfo);
 			hangarShipManager.LoadShip(UserManager.Instance.GetCurrentShipSet(), () => { });
 		});
+	}
+
+	/// <summary>
+	/// Starts the network game as the search does, which shows the search window.
+	/// </summary>
+	public void StartNetworkGame()
+	{
+		UIGameSearchWindow.Instance.Search();
 	}
 }

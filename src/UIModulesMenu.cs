@@ -28,7 +28,7 @@ public class UIModulesMenu : UIWidget
 
     /// <summary>
     /// Builds one button per frame, weapons first at indices 0..weapons-1 and subsystems after
-    /// them. Every button is left inactive, so another step must show them.
+    /// them.
     /// </summary>
     public IEnumerator CreateButtonsProcess(HttpShipset shipSetInfo, System.Action<UIModuleActionButton.ButtonType, Hashtable> callback)
     {
@@ -57,7 +57,6 @@ public class UIModulesMenu : UIWidget
                 $"{BackendManager.GetDescriptionByCode("weapon-mounting-point")}: {i + 1}\n{BackendManager.GetDescriptionByCode("price")}: {modulePrice}", module._id, callback);
             m_buttons[i].type = UIModuleActionButton.ButtonType.weapon;
             m_buttons[i].AddParams("slot", i.ToString());
-            m_buttons[i].gameObject.SetActive(false);
             yield return null;
         }
 
@@ -91,7 +90,6 @@ public class UIModulesMenu : UIWidget
                 $"{BackendManager.GetDescriptionByCode("weapon-mounting-point")}: {i + 1}\n{BackendManager.GetDescriptionByCode("price")}: {modulePrice}", module._id, callback);
             m_buttons[i].type = UIModuleActionButton.ButtonType.subsystem;
             m_buttons[i].AddParams("slot", idx.ToString());
-            m_buttons[i].gameObject.SetActive(false);
             yield return null;
         }
     }

@@ -9,6 +9,6 @@ public class UIToBattleButton : UIActionButton
     {
         base.ButtonAction();
 
-        GameNetworking.Instance.StartNetworkGame();
+        HangarManager.Instance.StartNetworkGame();
     }
 }

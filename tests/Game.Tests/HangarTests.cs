@@ -73,7 +73,7 @@ public partial class HangarTests : IDisposable
 	/// The hangar's windows, as the host's hangar scene lays them.
 	void OnSceneLoaded(Scene scene, LoadSceneMode mode)
 	{
-		if (scene.name == "hangar") {
+		if (scene.name == "hangar" && Scenes.hangar == "outfitting") {
 			hangar = Object.FindObjectOfType<Hangar>();
 			panel = Object.FindObjectOfType<UICharacterPanel>();
 			statistics = Object.FindObjectOfType<UIBattleStatistics>();

@@ -1,10 +1,11 @@
 using System;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
-/// The two older hangar UIs, the menu-state hangar and the window hangar, each laid as its scene
-/// holds it and joined through its own entry, for the player HangarTests signs in.
+/// The two older hangar UIs, the menu-state hangar and the window hangar, each laid by Scenes with
+/// its hangar setting, for the player HangarTests signs in.
 public partial class HangarTests
 {
 	static float Alpha(Component element) { return element.GetComponent<CanvasGroup>().alpha; }
@@ -15,12 +16,11 @@ public partial class HangarTests
 		bool ready = false;
 		BackendManager.FetchFullCharacterData(Fail, c => UserManager.Instance.SellShip(() => ready = true));
 		Assert.True(Play.UntilAnswered(() => ready));
-		GameObject root = new GameObject("window-hangar");
-		root.SetActive(false);
-		HangarUIManager ui = Scenes.Lay<HangarUIManager>(root.transform);
-		Scenes.Add<OldHangarManager>(root.transform);
-		UIShipSpecification specification = Scenes.Lay<UIShipSpecification>(root.transform);
-		root.SetActive(true);
+		Scenes.hangar = "window";
+		SceneManager.LoadScene("hangar");
+		Engine.Step(0f);
+		HangarUIManager ui = HangarUIManager.Instance;
+		UIShipSpecification specification = UnityEngine.Object.FindObjectOfType<UIShipSpecification>();
 		Assert.True(Play.UntilAnswered(() => ui.uIPlayerStatistic.credits.labelValue != "value"));
 		int credits = UserManager.Instance.userInfo.credits;
 
@@ -43,13 +43,10 @@ public partial class HangarTests
 	[Fact]
 	public void MenuHangarListsTheShipsetsAndBuysAModuleIntoASlot()
 	{
-		GameObject root = new GameObject("menu-hangar");
-		root.SetActive(false);
-		Scenes.Add<UISpriteIconCollection>(root.transform);
-		UIMainMenuController menu = Scenes.Lay<UIMainMenuController>(root.transform);
-		// The hangar camera orbits the ship's mounting point, which the builder holds.
-		Scenes.Add<HangarShipBuilder>(root.transform).shipMountingPoint = Scenes.Lay<HangarManager>(root.transform).hangarShipManager.shipMountingPoint;
-		root.SetActive(true);
+		Scenes.hangar = "menu";
+		SceneManager.LoadScene("hangar");
+		Engine.Step(0f);
+		UIMainMenuController menu = UIMainMenuController.Instance;
 		HttpShip sparrow = BackendManager.GetShip("57c2b6cb555c3588345afd92");
 		Assert.True(Play.UntilAnswered(() => menu.shipsMenu.container.GetComponentsInChildren<UIModuleActionButton>().Length == 1));
 		Assert.Equal(BackendManager.GetDescription(sparrow.nameId), menu.shipsMenu.container.GetComponentInChildren<UIModuleActionButton>().label.text);
