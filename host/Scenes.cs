@@ -103,7 +103,7 @@ public static class Scenes
 		root.AddComponent<CanvasGroup>().alpha = 0f;
 		TutorialMission mission = root.AddComponent<TutorialMission>();
 		mission.actionButton = Ui<UIActionButton>(root.transform);
-		mission.actionButton.GetComponent<CanvasGroup>().alpha = 1f;
+		Shown(mission.actionButton);
 		mission.helpers = Add<TutorialHelpersContainer>(root.transform);
 		mission.directionTrigger = Add<TutorialPlayerDirection>(root.transform);
 		mission.directionTrigger.activationTargets = new SpaceObject[] {

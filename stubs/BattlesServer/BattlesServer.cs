@@ -1,12 +1,12 @@
 // Stand-in for the game's battles (matchmaking) server, which can't be had: a TCP server on
-// 127.0.0.1 speaking what the game's BattlesClient speaks (whole JSON messages, RC4-encoded under a
-// shared key, one RC4 per direction and connection). A connection's first message must be a verify
-// message whose tokens the game-server stand-in accepts, else it is closed. It keeps the verified
-// players, sends each the counts whenever they change and every few seconds, answers each join,
-// after the queue time of its settings, with the battle server of its settings (the game's own
-// program in server mode, which the host runs) and drops a player from the queue or battle on
-// leave or disconnect. Told (SendChat, or a line typed into it when it runs on its own), it sends
-// every player a chat message as the server's chat would.
+// 127.0.0.1 speaking what the game's BattlesClient speaks (whole JSON messages, encoded by the
+// game's RC4 under a shared key, one RC4 per direction and connection). A connection's first
+// message must be a verify message whose tokens the game-server stand-in accepts, else it is
+// closed. It keeps the verified players, sends each the counts whenever they change and every few
+// seconds, answers each join, after the queue time of its settings, with the battle server of its
+// settings (the game's own program in server mode, which the host runs) and drops a player from
+// the queue or battle on leave or disconnect. Told (SendChat, or a line typed into it when it runs
+// on its own), it sends every player a chat message as the server's chat would.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -132,7 +132,7 @@ public class BattlesServer
 		byte[] buffer = new byte[65536];
 		try {
 			for (int n; (n = client.GetStream().Read(buffer, 0, buffer.Length)) > 0; ) {
-				received.AddRange(decoder.Apply(buffer, n));
+				received.AddRange(decoder.Decode(buffer, n));
 				foreach (JsonNode message in Split(received)) {
 					int type = (int)message["messageType"];
 					if (player == null) {
@@ -218,7 +218,7 @@ public class BattlesServer
 	{
 		byte[] data = Encoding.UTF8.GetBytes(JsonSerializer.Serialize(message));
 		try {
-			player.client.GetStream().Write(player.encoder.Apply(data, data.Length));
+			player.client.GetStream().Write(player.encoder.Encode(data, data.Length));
 		} catch (Exception) {
 			// its reader drops it
 		}
@@ -248,32 +248,5 @@ public class BattlesServer
 		}
 		received.RemoveRange(0, start);
 		return messages;
-	}
-
-	/// RC4: the key schedule, then a key stream whose state runs on across calls.
-	class RC4
-	{
-		readonly byte[] s = Enumerable.Range(0, 256).Select(i => (byte)i).ToArray();
-		int x, y;
-
-		public RC4(byte[] key)
-		{
-			for (int i = 0, j = 0; i < 256; i++) {
-				j = (j + s[i] + key[i % key.Length]) % 256;
-				(s[i], s[j]) = (s[j], s[i]);
-			}
-		}
-
-		public byte[] Apply(byte[] data, int size)
-		{
-			byte[] output = new byte[size];
-			for (int i = 0; i < size; i++) {
-				x = (x + 1) % 256;
-				y = (y + s[x]) % 256;
-				(s[x], s[y]) = (s[y], s[x]);
-				output[i] = (byte)(data[i] ^ s[(s[x] + s[y]) % 256]);
-			}
-			return output;
-		}
 	}
 }
