@@ -244,6 +244,13 @@ public static class Scenes
 		menu.missionsMenu.menuUIElements = new UIMenuElement[] { combats };
 		Shown(combats);
 		Lay<UIToBattleButton>(combats.transform);
+		// The main menu's status handler sets the random combats' counts.
+		Object.Destroy(menu.battlesCount.gameObject);
+		Object.Destroy(menu.playerInBattles.gameObject);
+		Object.Destroy(menu.playerInQueue.gameObject);
+		menu.battlesCount = combats.combatsCountLabel;
+		menu.playerInBattles = combats.playersInCombatsLabel;
+		menu.playerInQueue = combats.playersInQueueLabel;
 		Lay<UITrainingMissions>(menu.missionsMenu.transform);
 		// The buttons show and hide with their panels.
 		foreach (UIActionButton button in root.GetComponentsInChildren<UIActionButton>(true)) {
@@ -259,10 +266,12 @@ public static class Scenes
 	static void LayWindowHangar()
 	{
 		GameObject root = new GameObject("hangar");
+		root.tag = "hangarui";
 		root.SetActive(false);
 		Lay<HangarUIManager>(root.transform);
 		Add<OldHangarManager>(root.transform);
 		Lay<UIShipSpecification>(root.transform);
+		Lay<UIGameSearchWindow>(root.transform).color = "white";
 		root.SetActive(true);
 	}
 
@@ -331,7 +340,8 @@ public static class Scenes
 		}
 		Component c = go.AddComponent(type);
 		if (c is UIDescriptionLoader) {
-			((UIDescriptionLoader)c).descriptionCode = name;
+			string code;
+			((UIDescriptionLoader)c).descriptionCode = codes.TryGetValue(name, out code) ? code : name;
 		}
 		for (System.Type t = type; t.Assembly == typeof(Hangar).Assembly; t = t.BaseType) {
 			foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly)) {
@@ -344,6 +354,13 @@ public static class Scenes
 		}
 		return c;
 	}
+
+	/// The description codes of the labels laid under fields whose names are not their codes.
+	static readonly System.Collections.Generic.Dictionary<string, string> codes = new System.Collections.Generic.Dictionary<string, string> {
+		{ "combatsCountLabel", "battles" }, { "playersInCombatsLabel", "in-battles" }, { "playersInQueueLabel", "in-queue" },
+		{ "battleRating", "battle-rating" }, { "playerName", "player-name" }, { "credits", "cr" }, { "crystallit", "cry" },
+		{ "rankLabel", "rank" }, { "playersOnlineLabel", "online" }, { "battlesOnlineLabel", "battles" }, { "playersInBattlesLabel", "in-battles" },
+		{ "playersInQeueLabel", "in-queue" }, { "playerOnline", "online" }, { "battlesOnline", "battles" }, { "uIDynamicDescriptionLoader", "do-you-really-want-to" } };
 
 	/// The component of just that type on an object above, which a field of that type refers back to.
 	static Component Above(Transform t, System.Type type)

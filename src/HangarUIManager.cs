@@ -70,6 +70,8 @@ public class HangarUIManager : MonoBehaviour
             return;
         }
 
+        // The statistics loop runs on the panel, so that it ends with it.
+        uIPlayerStatistic.StartCoroutine(uIPlayerStatistic.UpdateProcess());
         uIShipList.Init(UserManager.Instance.userInfo.shipSets, null);
         // Statistics are redrawn only after the full character data has come back; an error goes
         // to ApplicationManager.OnError and leaves them as they were.
