@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.Networking;
@@ -261,8 +262,8 @@ public static class Scenes
 		root.SetActive(true);
 	}
 
-	/// The window hangar: HangarUIManager with its windows, OldHangarManager and the ship's
-	/// specification.
+	/// The window hangar: HangarUIManager with its windows, OldHangarManager, the ship's
+	/// specification and the battle search.
 	static void LayWindowHangar()
 	{
 		GameObject root = new GameObject("hangar");
@@ -356,7 +357,7 @@ public static class Scenes
 	}
 
 	/// The description codes of the labels laid under fields whose names are not their codes.
-	static readonly System.Collections.Generic.Dictionary<string, string> codes = new System.Collections.Generic.Dictionary<string, string> {
+	static readonly Dictionary<string, string> codes = new Dictionary<string, string> {
 		{ "combatsCountLabel", "battles" }, { "playersInCombatsLabel", "in-battles" }, { "playersInQueueLabel", "in-queue" },
 		{ "battleRating", "battle-rating" }, { "playerName", "player-name" }, { "credits", "cr" }, { "crystallit", "cry" },
 		{ "rankLabel", "rank" }, { "playersOnlineLabel", "online" }, { "battlesOnlineLabel", "battles" }, { "playersInBattlesLabel", "in-battles" },

@@ -339,20 +339,6 @@ namespace UnityEngine
 
 		/// An int from min, included, to max, excluded.
 		public static int Range(int min, int max) { return max <= min ? min : s_random.Next(min, max); }
-
-		public static float value { get { return (float)s_random.NextDouble(); } }
-
-		public static Vector3 insideUnitSphere
-		{
-			get
-			{
-				Vector3 v;
-				do {
-					v = new Vector3(Range(-1f, 1f), Range(-1f, 1f), Range(-1f, 1f));
-				} while (v.sqrMagnitude > 1f);
-				return v;
-			}
-		}
 	}
 
 	public struct Color
