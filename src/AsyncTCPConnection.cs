@@ -27,6 +27,11 @@ public class AsyncTCPConnection
         }  
         m_connection = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
         ipEndPoint = new IPEndPoint(IPAddress.Parse(host), port);
+        // Fresh args for each connection: the last ones carry the receive buffer, which the
+        // connect would send, and may still be busy with the last connection's receive.
+        m_connectionAsyncArgs.Completed -= OnAsycnOperationCompleted;
+        m_connectionAsyncArgs = new SocketAsyncEventArgs();
+        m_connectionAsyncArgs.Completed += OnAsycnOperationCompleted;
         m_connectionAsyncArgs.RemoteEndPoint = ipEndPoint;
         
         Debug.LogFormat("{0} - AsyncTCPClient: trying connect to {1}", DateTime.Now.ToString("MM/dd/yy H:mm:ss zzz"), ipEndPoint.Address);
@@ -84,10 +89,13 @@ public class AsyncTCPConnection
         if (!Connected)
         {
             Debug.LogError("can't receive - not connected");
+            return;
         }
+        // A synchronous completion is handled on the pool, so that Receive and OnReceive don't
+        // recurse while data keeps arriving.
         if (!m_connection.ReceiveAsync(m_connectionAsyncArgs))
         {
-            OnAsycnOperationCompleted(null, m_connectionAsyncArgs);
+            System.Threading.ThreadPool.QueueUserWorkItem(state => OnAsycnOperationCompleted(null, (SocketAsyncEventArgs)state), m_connectionAsyncArgs);
         }
         Debug.LogFormat("{0} - AsyncTCPClient: ready to receive data", DateTime.Now.ToString("MM/dd/yy H:mm:ss zzz"));
     }

@@ -140,6 +140,38 @@ public class BattlesTests
 		}
 	}
 
+	/// A link connected again at once after a disconnect sends the server only what it is given.
+	[Fact]
+	public void ALinkConnectedAgainSendsOnlyItsOwnData()
+	{
+		Play.Reset();
+		new GameObject("dispatcher").AddComponent<UnityMainThreadDispatcher>();
+		TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+		listener.Start();
+		int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+		AsyncTCPConnection connection = new AsyncTCPConnection();
+		int connects = 0;
+		connection.connectEvent += () => connects++;
+		try {
+			connection.Connect("127.0.0.1", port);
+			using (TcpClient first = listener.AcceptTcpClient()) {
+				Assert.True(Play.Until(() => connects == 1, 30f));
+				connection.Disconnect();
+				connection.Connect("127.0.0.1", port);
+			}
+			using (TcpClient second = listener.AcceptTcpClient()) {
+				Assert.True(Play.Until(() => connects == 2, 30f));
+				connection.Send(new byte[] { 1, 2, 3 });
+				byte[] received = new byte[3];
+				second.GetStream().ReadExactly(received);
+				Assert.Equal(new byte[] { 1, 2, 3 }, received);
+			}
+		} finally {
+			connection.Disconnect();
+			listener.Stop();
+		}
+	}
+
 	[Fact]
 	public void RefusedConnectionRaisesConnectEventFalse()
 	{
