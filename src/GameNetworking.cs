@@ -116,7 +116,7 @@ public class GameNetworking : NetworkManager
             GoogleAnalyticsV3.instance.LogTiming(new TimingHitBuilder()
                 .SetTimingCategory("Hangar")
                 .SetTimingName("Game searching")
-                .SetTimingInterval((long)Corousync.GetTimer("gameSearching") * 1000));
+                .SetTimingInterval((long)(Corousync.GetTimer("gameSearching") * 1000)));
             Corousync.StopTimer("gameSearching");
 
             UIGameSearchWindow.Instance.Show();
@@ -414,7 +414,7 @@ public class GameNetworking : NetworkManager
         var botShip = ResourceBuildManager.Instance.BuildFullConstructionSpaceShipFighter(botShipSet, ResourceBuildManager.BuildType.ai);
         var clientInfo = new ClientInfo
         {
-            assetId = NetworkHash128.Parse("player-ship 10" + 10),
+            assetId = NetworkHash128.Parse("player-ship " + 10),
             connectionId = 10,
             userId = "10",
             userName = botName,
@@ -446,7 +446,7 @@ public class GameNetworking : NetworkManager
         yield return new WaitForSeconds(10f);
         if (SceneManager.GetActiveScene().name == "start-screen" || SceneManager.GetActiveScene().name == "hangar") yield break;
         var clientInfo = LevelManager.Instance.GetClientInfo(networkIdtentity.assetId);
-        if (clientInfo.userName[0] != 'b' && clientInfo.userName[1] != 'o' && clientInfo.userName[2] != 't' && clientInfo.userName[3] != '-') yield break;
+        if (!clientInfo.userName.StartsWith("bot-", StringComparison.Ordinal)) yield break;
         Debug.LogFormat("{0} {1} - {2}: player respawn, JSONMessage {3}", DateTime.Now.ToString("MM/dd/yy H:mm:ss zzz"), GetType().Name, name, clientInfo.userName, clientInfo.shipConfig);
         var playerShipSet = new HttpShipset(clientInfo.shipConfig);
         var player = ResourceBuildManager.Instance.BuildFullConstructionSpaceShipFighter(playerShipSet, ResourceBuildManager.BuildType.ai);
@@ -639,7 +639,7 @@ public class GameNetworking : NetworkManager
                 GoogleAnalyticsV3.instance.LogTiming(new TimingHitBuilder()
                     .SetTimingCategory("Scenes")
                     .SetTimingName("Loading hangar")
-                    .SetTimingInterval((long)Corousync.GetTimer("hangar") * 1000));
+                    .SetTimingInterval((long)(Corousync.GetTimer("hangar") * 1000)));
                 Corousync.StopTimer("hangar");
                 
                 asyncOperation.allowSceneActivation = true;
@@ -676,7 +676,7 @@ public class GameNetworking : NetworkManager
                 GoogleAnalyticsV3.instance.LogTiming(new TimingHitBuilder()
                     .SetTimingCategory("Scenes")
                     .SetTimingName("Loading " + ApplicationManager.currentMap)
-                    .SetTimingInterval((long)Corousync.GetTimer(ApplicationManager.currentMap) * 1000));
+                    .SetTimingInterval((long)(Corousync.GetTimer(ApplicationManager.currentMap) * 1000)));
                 Corousync.StopTimer(ApplicationManager.currentMap);
             
                 asyncOperation.allowSceneActivation = true;

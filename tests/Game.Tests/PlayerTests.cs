@@ -1,5 +1,7 @@
 using System.Linq;
 using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.Networking;
 using UnityEngine.SceneManagement;
 using Xunit;
 
@@ -67,6 +69,8 @@ public class PlayerTests
 
 			SpaceShipFighter enemy = GameNetworking.Instance.SpawnBot("target", AIShipFighter.firstRankShipConfig[0], 2, ship.transform.position + ship.transform.forward * 300f, Quaternion.identity);
 			enemy.GetComponent<AIShipFighter>().enabled = false;
+			// Under the id that the clients register a spawn handler for (RegisterShipsSpawnHandlers).
+			Assert.Equal(NetworkHash128.Parse("player-ship 10"), enemy.GetComponent<NetworkIdentity>().assetId);
 			HUDTargetMarker marker = (HUDTargetMarker)HUDMarkersController.markers[enemy.GetInstanceID()];
 			Assert.Equal(HUDMarkersController.Instance.enemyColor, marker.m_makerTexts[0].color);
 
@@ -81,6 +85,27 @@ public class PlayerTests
 			Assert.True(HUDController.Instance == null);
 		} finally {
 			SceneManager.sceneLoaded -= LayTrainingMap;
+		}
+	}
+
+	/// An AI ship whose name starts like a bot's but isn't one stays down when destroyed.
+	[Fact]
+	public void OnlyBotsAreRespawned()
+	{
+		Play.Reset();
+		SpaceObject.spaceObjects.Clear();
+		UnityAction<Scene, LoadSceneMode> lay = (scene, mode) => Scenes.LayMap(10);
+		SceneManager.sceneLoaded += lay;
+		try {
+			StartFirstRun();
+			Assert.True(Play.Until(() => HUDController.Instance != null, 10f));
+			SpaceShipFighter ship = PlayerInput.Instance.spaceShip;
+			SpaceShipFighter boss = GameNetworking.Instance.SpawnBot("boss", AIShipFighter.firstRankShipConfig[0], 2, ship.transform.position + ship.transform.forward * 300f, Quaternion.identity);
+			boss.networkBehaviour.CmdDamage(new AttackArgs { damage = 50000f, attacker = ship.networkBehaviour.netId, receiver = boss.networkBehaviour.netId });
+			Engine.Run(11f);
+			Assert.Same(boss.gameObject, AIShipFighter.bots[10]);
+		} finally {
+			SceneManager.sceneLoaded -= lay;
 		}
 	}
 }
