@@ -34,6 +34,7 @@ public class ApplicationManager : MonoBehaviour
 			Instance = this;
 		} else {
 			Destroy(gameObject);
+			return;
 		}
 
 		NetworkManager.singleton.connectionConfig.IsAcksLong = true;

@@ -52,5 +52,9 @@ public class StartTests
 		ApplicationManager manager = StartClient();
 		OneSignal.Deliver(new Dictionary<string, object> { { "battleId", "b1" } }, false);
 		Assert.Equal("b1", manager.scheduledTasks["battleId"]);
+		// The first scene laid again: its manager goes at once and leaves the kept one the notifications.
+		new GameObject("application").AddComponent<ApplicationManager>();
+		OneSignal.Deliver(new Dictionary<string, object> { { "battleId", "b2" }, { "shop", "s1" } }, false);
+		Assert.Equal("s1", manager.scheduledTasks["shop"]);
 	}
 }
