@@ -111,7 +111,7 @@ public class SpaceShipNetworkBehaviour : NetworkBehaviour
     public void PushThrottle(float inputThrottle)
     {
         if (!isLocalPlayer) return;
-        if (!ApplicationManager.Instance.isServer) return;
+        if (ApplicationManager.Instance.isServer) return;
         CmdThrottle(inputThrottle);
     }
 
@@ -237,9 +237,9 @@ public class SpaceShipNetworkBehaviour : NetworkBehaviour
             }
             Destroy(hitFX.gameObject, 3.0f);
         }
-        catch
+        catch (Exception e)
         {
-
+            Debug.LogException(e);
         }
     }
     #endregion
