@@ -38,7 +38,8 @@ public class Logger : MonoBehaviour
         if (type == LogType.Error || type == LogType.Exception || type == LogType.Assert)
             currentText += stackTrace + Environment.NewLine;
 
-        log.Append(currentText);
+        lock (log)
+            log.Append(currentText);
     }
     
 }

@@ -30,8 +30,8 @@ public class StartTests
 		Locale.Init();
 		Assert.Equal("Error", BackendManager.GetDescriptionByCode("error"));
 
-		Assert.Equal("1", BackendManager.GetRank(2000).name);
-		Assert.Equal("2", BackendManager.GetRank(2001).name);
+		Assert.Equal("1", BackendManager.GetRank(1999).name);
+		Assert.Equal("2", BackendManager.GetRank(2000).name);
 		Assert.Equal("5", BackendManager.GetRank(1000000).name);
 
 		Assert.Equal("empty-ship", BackendManager.GetShip("57bd489b595141bc305cf5a7").name);
