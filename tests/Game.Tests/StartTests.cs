@@ -30,8 +30,8 @@ public class StartTests
 		Locale.Init();
 		Assert.Equal("Error", BackendManager.GetDescriptionByCode("error"));
 
-		Assert.Equal("1", BackendManager.GetRank(2000).name);
-		Assert.Equal("2", BackendManager.GetRank(2001).name);
+		Assert.Equal("1", BackendManager.GetRank(1999).name);
+		Assert.Equal("2", BackendManager.GetRank(2000).name);
 		Assert.Equal("5", BackendManager.GetRank(1000000).name);
 
 		Assert.Equal("empty-ship", BackendManager.GetShip("57bd489b595141bc305cf5a7").name);
@@ -52,5 +52,9 @@ public class StartTests
 		ApplicationManager manager = StartClient();
 		OneSignal.Deliver(new Dictionary<string, object> { { "battleId", "b1" } }, false);
 		Assert.Equal("b1", manager.scheduledTasks["battleId"]);
+		// The first scene laid again: its manager goes at once and leaves the kept one the notifications.
+		new GameObject("application").AddComponent<ApplicationManager>();
+		OneSignal.Deliver(new Dictionary<string, object> { { "battleId", "b2" }, { "shop", "s1" } }, false);
+		Assert.Equal("s1", manager.scheduledTasks["shop"]);
 	}
 }
