@@ -684,7 +684,7 @@ public class AIShipFighter : MonoBehaviour {
                         // Keeps repositioning until the target is beyond maxFireRange, then goes
                         // back to attacking.
                         if (dist < maxFireRange) {
-                            spaceShip.SetDirection(changePositionVector * 100f);
+                            spaceShip.SetDirection((changePositionVector - transform.position) * 100f);
                         } else {
                             State = AIState.attack;
                         }

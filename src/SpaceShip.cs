@@ -102,6 +102,9 @@ public class SpaceShip : SpaceObject
 			ForsageModeEvent.Invoke (forsage);
 		}
 		SetThrottle (1f);
+		if (m_forsageProcess != null) {
+			StopCoroutine (m_forsageProcess);
+		}
 		m_forsageProcess = StartCoroutine (ForsageProcess (Time.time));
 	}
 

@@ -68,12 +68,10 @@ public class Radar : Subsystem
             //Detect target
             foreach (DictionaryEntry entry in SpaceObject.spaceObjects)
             {
-                // This returns rather than continues, so the first entry that is not exactly a
-                // SpaceShipFighter ends the whole search for this frame, including the held-target
-                // checks below.
+                // Entries that are not exactly a SpaceShipFighter are skipped.
                 if (!entry.Value.GetType().Equals(typeof(SpaceShipFighter)))
                 {
-                    return;
+                    continue;
                 }
                 var target = (SpaceShip)entry.Value;
 
@@ -119,9 +117,11 @@ public class Radar : Subsystem
                         else
                         {
                             float tempMag2 = Mathf.Abs(normalizedPosition.x) + Mathf.Abs(normalizedPosition.y);
-                            // The best score is never updated here, so every later candidate is
-                            // compared against the first one found, not against the current best.
-                            if (tempMag2 < temMag) tempTarget = target;
+                            if (tempMag2 < temMag)
+                            {
+                                tempTarget = target;
+                                temMag = tempMag2;
+                            }
                         }
                     }
                 }

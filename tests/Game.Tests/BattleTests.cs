@@ -122,6 +122,35 @@ public class BattleTests
 		}
 	}
 
+	/// A bot closer to its target than its fire range's minimum heads for a retreat point, which
+	/// lies within its patrol range (2000) of its home at the origin.
+	[Fact]
+	public void ABotTooCloseToItsTargetFliesToARetreatPointNearItsHome()
+	{
+		GameServer server = GameServer.Start(new GameServer.Settings { port = 0 });
+		SceneManager.sceneLoaded += Scenes.Lay;
+		try {
+			StartServer(server, 600, 20);
+			foreach (int id in AIShipFighter.bots.Keys) {
+				Bot(id).GetComponent<AIShipFighter>().enabled = false;
+			}
+			SpaceShipFighter bot = Bot(6), target = Bot(7);
+			AIShipFighter ai = bot.GetComponent<AIShipFighter>();
+			bot.transform.position = new Vector3(0f, 0f, 10000f);
+			target.transform.position = bot.transform.position + bot.transform.forward * 60f;
+			Vector3 direction = Vector3.zero;
+			bot.SetDirectionEvent += d => direction = d;
+			ai.State = AIShipFighter.AIState.patrol;
+			ai.enabled = true;
+			Assert.True(Play.Until(() => ai.state == AIShipFighter.AIState.changeOfPosition, 1f));
+			Engine.Step(Engine.frameTime);
+			Assert.InRange((bot.transform.position + direction / 100f).magnitude, 0f, 2100f);
+		} finally {
+			SceneManager.sceneLoaded -= Scenes.Lay;
+			server.Stop();
+		}
+	}
+
 	/// Bots with their AI off; the hits go through the server's damage command as a charge sends it.
 	[Fact]
 	public void KillsAndTeamKillsScoreTheKillLimitGivesTheBonusOnceAndARejoinerGetsHisRecordBack()

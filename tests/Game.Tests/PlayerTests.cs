@@ -54,6 +54,14 @@ public class PlayerTests
 			Assert.True(Vector3.Distance(start, ship.transform.position) > 20f);
 			Assert.True(Vector3.Dot(ship.transform.forward, Vector3.right) > 0.3f);
 
+			// A second boost while the first runs starts it over.
+			float boostTime = ship.spaceShipPhysicalBasedModel.forsageTime;
+			PlayerInput.Instance.ForsageStart();
+			Engine.Run(boostTime / 2f);
+			PlayerInput.Instance.ForsageStart();
+			Engine.Run(boostTime * 0.75f);
+			Assert.True(ship.forsage);
+
 			Weapon gun = ship.weapons[0];
 			HUDWeaponMarker gauge = HUDController.Instance.leftWeaponMarker;
 			HUDDownEventTrigger fire = HUDController.Instance.transform.Find("fire").GetComponent<HUDDownEventTrigger>();
@@ -69,6 +77,17 @@ public class PlayerTests
 			enemy.GetComponent<AIShipFighter>().enabled = false;
 			HUDTargetMarker marker = (HUDTargetMarker)HUDMarkersController.markers[enemy.GetInstanceID()];
 			Assert.Equal(HUDMarkersController.Instance.enemyColor, marker.m_makerTexts[0].color);
+
+			// The radar locks the enemy past an info object (no fighter) listed ahead of it.
+			do {
+				GameObject beacon = new GameObject("beacon");
+				beacon.tag = "info";
+				beacon.AddComponent<SpaceObject>().Init();
+			} while (SpaceObject.spaceObjects.Values.Cast<SpaceObject>().First(o => !(o is SpaceShipFighter) || o == enemy) == enemy);
+			Assert.True(Play.Until(() => {
+				PlayerInput.Instance.SetDirection(enemy.transform.position - ship.transform.position);
+				return ship.currentTarget == enemy;
+			}, 5f));
 
 			// Kills score (and are told) only in a started battle, which the training never starts.
 			LevelManager.Instance.StartBattle();
