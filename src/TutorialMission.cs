@@ -123,12 +123,12 @@ public class TutorialMission : SingleMissionManager
 
 		var timerKey = currentState.ToString(); 
 
-		// The elapsed time of the state being left is logged before the state moves on, multiplied
-		// by 1000 after the cast to long, so whole seconds only.
+		// The elapsed time of the state being left is logged in milliseconds before the state
+		// moves on.
 		GoogleAnalyticsV3.instance.LogTiming(new TimingHitBuilder()
 		                                     .SetTimingCategory("Tutorial")
 		                                     .SetTimingName(timerKey)
-		                                     .SetTimingInterval((long) Corousync.GetTimer(timerKey) * 1000));
+		                                     .SetTimingInterval((long) (Corousync.GetTimer(timerKey) * 1000)));
 		Corousync.StopTimer(currentState.ToString());
 		// There is no bounds check; advancing past finish gives an undefined enum value that no
 		// case handles, so the screen stays hidden.
@@ -715,29 +715,28 @@ public class TutorialMission : SingleMissionManager
 		GoogleAnalyticsV3.instance.LogTiming(new TimingHitBuilder()
 		                                     .SetTimingCategory("Tutorial")
 		                                     .SetTimingName(timerKey)
-		                                     .SetTimingInterval((long) Corousync.GetTimer(timerKey) * 1000));
+		                                     .SetTimingInterval((long) (Corousync.GetTimer(timerKey) * 1000)));
 
 		Corousync.StopTimer(currentState.ToString());
 
 		Hide();
 		GameNetworking.Instance.selfServer = false;
 		
-		// Scene reload happens only the first time; the flag keeps later completions in the
-		// current scene.
+		// The flag is stored on the first completion; every completion goes to the start screen.
 		if(PlayerPrefs.GetString("tutorial", "false") == "false")
 		{
 			PlayerPrefs.SetString("tutorial", "true");
-
-			UIGlobalScreenFade.FadeTo(1f, 1f, 
-			                          delegate
-			                          {
-				ApplicationManager.Instance.LoadLevelAsync("start-screen", delegate(AsyncOperation asyncOperation) 
-				{
-					// The local host is stopped before the start screen is allowed to activate.
-					GameNetworking.Instance.StopHost();
-					asyncOperation.allowSceneActivation = true;
-				});
-			});
 		}
+
+		UIGlobalScreenFade.FadeTo(1f, 1f, 
+		                          delegate
+		                          {
+			ApplicationManager.Instance.LoadLevelAsync("start-screen", delegate(AsyncOperation asyncOperation) 
+			{
+				// The local host is stopped before the start screen is allowed to activate.
+				GameNetworking.Instance.StopHost();
+				asyncOperation.allowSceneActivation = true;
+			});
+		});
 	}
 }

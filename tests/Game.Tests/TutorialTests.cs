@@ -85,6 +85,14 @@ public class TutorialTests
 			m.actionButton.ButtonAction();
 			Assert.True(Play.Until(() => SceneManager.GetActiveScene().name == "start-screen", 10f));
 			Assert.Equal("true", PlayerPrefs.GetString("tutorial"));
+
+			// Played again from the hangar's training missions, it ends on the start screen too.
+			GameNetworking.Instance.LoadBasicTrainingMission();
+			Assert.True(Play.Until(() => (m = s_mission = UnityEngine.Object.FindObjectOfType<TutorialMission>()) != null && m.welcome.activeSelf && m.alpha == 1f, 10f));
+			m.currentState = TutorialMission.TutorialState.endTutorial;
+			Press(m.finish);
+			m.actionButton.ButtonAction();
+			Assert.True(Play.Until(() => SceneManager.GetActiveScene().name == "start-screen", 10f));
 		} finally {
 			SceneManager.sceneLoaded -= Scenes.Lay;
 		}
