@@ -15,7 +15,7 @@ public class FXSpaceObjectDestroyHandler : MonoBehaviour
 
     public void OnSpaceShipDestroy()
     {
-        owner.DestroyShipEvent += OnSpaceShipDestroy;
+        owner.DestroyShipEvent -= OnSpaceShipDestroy;
 
         // Dedicated server skips visuals; only clients instantiate the explosion.
         if (ApplicationManager.Instance.isServer)

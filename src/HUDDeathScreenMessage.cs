@@ -35,8 +35,8 @@ public class HUDDeathScreenMessage : HUDCombatMessage
             GameObject attacker = ClientScene.FindLocalObject(attackArgs.attacker);
 
             // The attacker's name is passed through the description lookup like a localisation
-            // code.
-            ClientInfo atackerInfo = LevelManager.Instance.GetClientInfo(attacker.GetComponent<NetworkIdentity> ().assetId);
+            // code; an attacker no longer on this client leaves the name empty.
+            ClientInfo atackerInfo = attacker != null ? LevelManager.Instance.GetClientInfo(attacker.GetComponent<NetworkIdentity> ().assetId) : new ClientInfo { userName = "" };
 
             string message = BackendManager.GetDescriptionByCode ("ship-destroyed-by") + " " + BackendManager.GetDescriptionByCode(atackerInfo.userName);
 

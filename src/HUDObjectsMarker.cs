@@ -30,13 +30,13 @@ public class HUDObjectsMarker : MonoBehaviour {
 
 	public void Init(SpaceObject inputOwner, Transform inputArrow) {
 
+		arrow = inputArrow;
+
 		bodyAnimation = body.GetComponent<Animation>();
 		arrowAnimation = arrow.GetComponent<Animation>();
 		progressAnimation = progress.GetComponent<Animation>();
 
 		owner = inputOwner;
-
-		arrow = inputArrow;
 
 		bodyAnimation = body.GetComponent<Animation>();
 		arrowAnimation = arrow.GetComponent<Animation>();
