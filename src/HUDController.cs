@@ -276,6 +276,9 @@ public class HUDController : MonoBehaviour
             Instance = null;
         }
 
+        if ( PlayerInput.Instance == null || PlayerInput.Instance.spaceShip == null )
+            return;
+
         // Must mirror the subscriptions made in Init so the weapons do not keep calls into
         // destroyed markers.
         switch (PlayerInput.Instance.spaceShip.weapons.Count)

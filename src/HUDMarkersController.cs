@@ -183,9 +183,11 @@ public class HUDMarkersController : MonoBehaviour {
 	}
 
 	public void DestroyAllMarkers() {
-		// Markers are destroyed but the table is cleared only in OnDestroy when this is Instance.
+		// Markers are destroyed and their owners unhooked, but the table is cleared only in
+		// OnDestroy when this is Instance.
 		foreach (DictionaryEntry obj in markers) {
 			HUDTargetMarker marker = obj.Value as HUDTargetMarker;
+			marker.target.DisableSpaceObjectEvent -= new System.Action<SpaceObject>(DestroyMarker);
 			marker.Delete ();
 		}
 	}

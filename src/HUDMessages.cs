@@ -56,6 +56,9 @@ public class HUDMessages : MonoBehaviour
 
     public void OnDestroy()
     {
+        if ( PlayerInput.Instance == null || PlayerInput.Instance.spaceShip == null )
+            return;
+
         PlayerInput.Instance.spaceShip.SetTargetEvent -= CreateTargetIsLockedMessage;
         PlayerInput.Instance.spaceShip.UnsetTargetEvent -= CreateTargetIsLostMessage;
         PlayerInput.Instance.spaceShip.FireOnBoardEvent -= CreateFireMessage;
@@ -147,8 +150,9 @@ public class HUDMessages : MonoBehaviour
     {
         if (fire)
         {
-            // Not guarded like the others, so a repeated true leaves the earlier banner orphaned.
-            fireRemoveCallbak = CreateMessage(BackendManager.GetDescriptionByCode("onboard-fire"), MessageType.warrning, 9999);
+            // A repeated true keeps the banner already shown.
+            if (fireRemoveCallbak == null)
+                fireRemoveCallbak = CreateMessage(BackendManager.GetDescriptionByCode("onboard-fire"), MessageType.warrning, 9999);
         }
         else if ( fireRemoveCallbak != null )
         {

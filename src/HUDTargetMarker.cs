@@ -197,6 +197,9 @@ public class HUDTargetMarker : MonoBehaviour {
 	/// as visible; a hit on the player's own ship leaves the state unchanged.
 	/// </summary>
 	public void LateUpdate() {
+		if (target == null || HUDMarkersController.Instance == null || HUDMarkersController.Instance.gameCamera == null) {
+			return;
+		}
 		RaycastHit hit;
 		Physics.Raycast (HUDMarkersController.Instance.gameCamera.transform.position, target.transform.position - HUDMarkersController.Instance.gameCamera.transform.position, out hit, 50000, ~(1 << 10));
 		Debug.DrawRay (HUDMarkersController.Instance.gameCamera.transform.position, target.transform.position - HUDMarkersController.Instance.gameCamera.transform.position, Color.cyan);

@@ -23,9 +23,9 @@ public class SFXNear : MonoBehaviour
                         return;
                     }
 
-                    // Also ignores ships whose speed relative to the local ship is under 30, so
-                    // ships flying alongside stay silent.
-                    if((otherSpaceShip.velocity - SpaceShipNetworkBehaviour.Local.owner.velocity).magnitude < 30f)
+                    // Also ignores ships whose speed relative to the local ship, where there is
+                    // one, is under 30, so ships flying alongside stay silent.
+                    if(SpaceShipNetworkBehaviour.Local != null && (otherSpaceShip.velocity - SpaceShipNetworkBehaviour.Local.owner.velocity).magnitude < 30f)
                     {
                         return; 
                     }
@@ -37,7 +37,7 @@ public class SFXNear : MonoBehaviour
                 {
                     var blast = collider.GetComponent<Charge>();
                     // Ignores charges fired by the local player.
-                    if(blast == null || blast.owner.netId == SpaceShipNetworkBehaviour.Local.netId)
+                    if(blast == null || (SpaceShipNetworkBehaviour.Local != null && blast.owner.netId == SpaceShipNetworkBehaviour.Local.netId))
                     {
                         return;
                     }
