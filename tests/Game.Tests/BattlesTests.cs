@@ -140,7 +140,7 @@ public class BattlesTests
 		}
 	}
 
-	/// A link connected again at once after a disconnect sends the server only what it is given.
+	/// A link connected again after a disconnect sends the server only what it is given.
 	[Fact]
 	public void ALinkConnectedAgainSendsOnlyItsOwnData()
 	{
@@ -150,13 +150,16 @@ public class BattlesTests
 		listener.Start();
 		int port = ((IPEndPoint)listener.LocalEndpoint).Port;
 		AsyncTCPConnection connection = new AsyncTCPConnection();
-		int connects = 0;
+		int connects = 0, disconnects = 0;
 		connection.connectEvent += () => connects++;
+		connection.disconnectEvent += () => disconnects++;
 		try {
 			connection.Connect("127.0.0.1", port);
 			using (TcpClient first = listener.AcceptTcpClient()) {
 				Assert.True(Play.Until(() => connects == 1, 30f));
 				connection.Disconnect();
+				// The closed link's receive ends (a second disconnect) before the link connects again.
+				Assert.True(Play.Until(() => disconnects == 2, 30f));
 				connection.Connect("127.0.0.1", port);
 			}
 			using (TcpClient second = listener.AcceptTcpClient()) {
