@@ -171,9 +171,13 @@ public static class Program
 		throw new ArgumentException("no method " + methodName + " with " + args.Length + " arguments on " + typeName);
 	}
 
-	/// An argument: x,y or x,y,z for a vector, dx,dy for a pointer event's delta, else the type's own.
+	/// An argument: x,y or x,y,z for a vector, dx,dy for a pointer event's delta, an enum's member
+	/// by name, else the type's own.
 	static object Value(string arg, Type type)
 	{
+		if (type.IsEnum) {
+			return Enum.Parse(type, arg);
+		}
 		if (type != typeof(Vector2) && type != typeof(Vector3) && type != typeof(UnityEngine.EventSystems.PointerEventData)) {
 			return Convert.ChangeType(arg, type, CultureInfo.InvariantCulture);
 		}
