@@ -195,7 +195,7 @@ public class UIMainMenuController : UIMenuController {
 			shipShortInfo.Hide(0, callback);
 			// Cleared before SwitchPanels so the switch does not call this method again.
 			isShipChanged = false;
-			SwitchPanels(MenuState.unknown);
+			SwitchPanels(currentMenuState);
 		},
 		(callback) => {
 			buyHttpShip.Hide(0, true, callback);

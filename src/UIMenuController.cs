@@ -64,6 +64,9 @@ public class UIMenuController : UIWidget {
 		currentMenuState = state;
 		
 		foreach (UIMenuElement menuElement in menuUIElements) {
+			if (menuElement == null) {
+				continue;
+			}
 			// An element is visible when its mask shares any bit with the current state.
 			if ((currentMenuState & menuElement.menuState) == 0) {
 				menuElement.Hide();

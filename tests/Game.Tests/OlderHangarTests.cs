@@ -41,6 +41,31 @@ public partial class HangarTests
 	}
 
 	[Fact]
+	public void MenuHangarShowsTheChosenStateAfterAShipPreview()
+	{
+		Scenes.hangar = "menu";
+		SceneManager.LoadScene("hangar");
+		Engine.Step(0f);
+		UIMainMenuController menu = UIMainMenuController.Instance;
+		Assert.True(Play.UntilAnswered(() => menu.shipsMenu.container.GetComponentsInChildren<UIModuleActionButton>().Length == 1));
+		menu.OnMenuStateChange("shipsMenu");
+		menu.ShowShipsList(UIModuleActionButton.ButtonType.ship);
+		HttpShip kestrel = BackendManager.GetShip("57c2bc50555c3588345afd9d");
+		Func<UIModuleActionButton> kestrelButton = () => menu.shipsList.GetComponentsInChildren<UIModuleActionButton>().FirstOrDefault(b => b.label.text == BackendManager.GetDescription(kestrel.nameId));
+		Assert.True(Play.Until(() => Alpha(menu.shipsList) == 1f && kestrelButton() != null, 2f));
+		kestrelButton().ButtonAction();
+		Assert.True(Play.Until(() => Alpha(menu.buyHttpShip) == 1f && HangarManager.Instance.hangarShipManager.loadedHttpShip.shipId == kestrel._id, 3f));
+
+		// An empty slot among the menu's elements is passed over.
+		menu.menuUIElements = new UIMenuElement[] { null };
+		menu.OnMenuStateChange("missions");
+		Assert.True(Play.Until(() => Alpha(menu.missionsMenu) == 1f && Alpha(menu.buyHttpShip) == 0f, 2f));
+		Engine.Run(1f);
+		Assert.Equal(1f, Alpha(menu.missionsMenu));
+		Assert.Equal(UserManager.Instance.GetCurrentShipSet().shipId, HangarManager.Instance.hangarShipManager.loadedHttpShip.shipId);
+	}
+
+	[Fact]
 	public void MenuHangarListsTheShipsetsAndBuysAModuleIntoASlot()
 	{
 		Scenes.hangar = "menu";
