@@ -20,8 +20,8 @@ public class UINotificationSettings : UIDialogWindow
 			switch (tag.Key) {
 				case "events": this.events.isOn = bool.Parse(tag.Value.ToString()); break;
 				case "news": this.news.isOn = bool.Parse(tag.Value.ToString()); break;
-				case "store": this.tech.isOn = bool.Parse(tag.Value.ToString()); break;
-				case "technical": this.store.isOn = bool.Parse(tag.Value.ToString()); break;
+				case "store": this.store.isOn = bool.Parse(tag.Value.ToString()); break;
+				case "technical": this.tech.isOn = bool.Parse(tag.Value.ToString()); break;
 			}
 		}
 	}
@@ -31,8 +31,8 @@ public class UINotificationSettings : UIDialogWindow
 		Dictionary<string, string> tags = new Dictionary<string, string>();
 		tags.Add("events", events.isOn.ToString());
 		tags.Add("news", news.isOn.ToString());
-		tags.Add("store", tech.isOn.ToString());
-		tags.Add("technical", store.isOn.ToString());
+		tags.Add("store", store.isOn.ToString());
+		tags.Add("technical", tech.isOn.ToString());
 		return tags;
 	}
 

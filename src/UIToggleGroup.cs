@@ -31,17 +31,15 @@ public class UIToggleGroup : UIElement
                 }
                 break;
 
-                // The "store" key drives the tech toggle and "technical" drives the store toggle;
-                // GetConfiguration uses the same pairing, so a round trip keeps each value.
                 case "store":
                 {
-                    tech.isOn = bool.Parse(pair.Value.ToString());
+                    store.isOn = bool.Parse(pair.Value.ToString());
                 }
                 break;
 
                 case "technical":
                 {
-                    store.isOn = bool.Parse(pair.Value.ToString());
+                    tech.isOn = bool.Parse(pair.Value.ToString());
                 }
                 break;
             }
@@ -57,8 +55,8 @@ public class UIToggleGroup : UIElement
 
         config.Add("events", events.isOn.ToString());
         config.Add("news", news.isOn.ToString());
-        config.Add("store", tech.isOn.ToString());
-        config.Add("technical", store.isOn.ToString());
+        config.Add("store", store.isOn.ToString());
+        config.Add("technical", tech.isOn.ToString());
 
         return config;
     }

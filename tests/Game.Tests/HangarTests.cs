@@ -219,12 +219,13 @@ public partial class HangarTests : IDisposable
 	public void SettingsKeepTheirValuesSendTheTagsAndALanguageChangeReloadsTheHangar()
 	{
 		PlayerPrefs.SetFloat("control-sensivity", 0.3f);
-		UserManager.Instance.tags = new Dictionary<string, string> { { "events", "True" }, { "news", "False" } };
+		UserManager.Instance.tags = new Dictionary<string, string> { { "events", "True" }, { "news", "False" }, { "technical", "True" }, { "store", "False" } };
 		Land();
 		settings.ShowSettingsFromHangar();
 		Assert.True(Play.Until(() => settings.isOpen, 2f));
 		Assert.Equal(0.3f, settings.controlSensivitySlider.value);
 		Assert.True(settings.notificationSettins.events.isOn);
+		Assert.True(settings.notificationSettins.tech.isOn && !settings.notificationSettins.store.isOn);
 		Assert.Equal(1, settings.langDropDown.value);
 
 		settings.masterSlider.value = 0.4f;
@@ -234,6 +235,7 @@ public partial class HangarTests : IDisposable
 		Assert.True(Play.Until(() => !settings.isOpen && UIWindow.openedWindows == 0, 2f));
 		Assert.Equal(0.4f, PlayerPrefs.GetFloat("master", 0f));
 		Assert.Equal("True", OneSignal.tags["news"]);
+		Assert.Equal(("True", "False"), (OneSignal.tags["technical"], OneSignal.tags["store"]));
 		settings.Show();
 		Assert.True(Play.Until(() => settings.isOpen, 2f));
 		Assert.Equal(0.6f, settings.sfxSlider.value);
