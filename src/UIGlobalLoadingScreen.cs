@@ -59,7 +59,11 @@ public class UIGlobalLoadingScreen : UIObject
     {
         UIGlobalLoadingScreen.m_instance.m_splahsId = id;
         // A new splash copy is made on every call and parented under this screen; HideScreen
-        // destroys it.
+        // destroys it, and a splash still shown from an earlier call is destroyed here.
+        if (UIGlobalLoadingScreen.m_instance.m_currentSplash != null)
+        {
+            UnityEngine.Object.Destroy(UIGlobalLoadingScreen.m_instance.m_currentSplash.gameObject);
+        }
         UIGlobalLoadingScreen.m_instance.m_currentSplash = UnityEngine.Object.Instantiate<UISplash>(UIGlobalLoadingScreen.m_instance.splash[UIGlobalLoadingScreen.m_instance.m_splahsId]).GetComponent<UISplash>();
         UIGlobalLoadingScreen.m_instance.m_currentSplash.transform.SetParent(UIGlobalLoadingScreen.m_instance.transform);
         // The screen fades in first, then the splash; the callback runs after both finish.
@@ -84,11 +88,12 @@ public class UIGlobalLoadingScreen : UIObject
 
     public static void HideScreen(float speed, Action callback)
     {
-        // With no splash, the callback runs here and again after the fade-out below, so it fires
-        // twice.
+        // With no splash, the callback runs here, and is cleared so that it does not run again
+        // after the fade-out below.
         if (UIGlobalLoadingScreen.m_instance.m_currentSplash == null && callback != null)
         {
             callback();
+            callback = null;
         }
         Corousync.WaitForComplete(delegate
         {

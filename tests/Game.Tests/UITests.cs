@@ -28,6 +28,22 @@ public class UITests
 	}
 
 	[Fact]
+	public void LoadingScreenHiddenWithoutASplashCallsBackOnce()
+	{
+		Play.Reset();
+		GameObject go = new GameObject("loading-screen");
+		go.AddComponent<CanvasGroup>();
+		go.AddComponent<UIGlobalLoadingScreen>();
+		int calls = 0;
+
+		// As the HUD hides it on the training map, which no loading screen showed.
+		UIGlobalLoadingScreen.HideScreen(0.1f, () => calls++);
+		Assert.True(Play.Until(() => go.GetComponent<CanvasGroup>().alpha == 0f, 1f));
+		Engine.Run(0.5f);
+		Assert.Equal(1, calls);
+	}
+
+	[Fact]
 	public void GaugeLaidWithBlanksTurnsToItsValueAndHidesOnceFaded()
 	{
 		Play.Reset();
