@@ -26,10 +26,9 @@ public class Hangar : MonoBehaviour
         if (m_instance == this)
         {
             m_instance = null;
-            // The handler is unsubscribed only by the instance that owns m_instance; a duplicate
-            // Hangar never subscribed through Start in a way this removes.
-            BattlesClient.connectEvent -= OnConnect;
         }
+        // Every Hangar subscribes its own handler in Start, so each one unsubscribes it.
+        BattlesClient.connectEvent -= OnConnect;
     }
 
     // Use this for initialization

@@ -37,7 +37,7 @@ public class OldHangarManager : MonoBehaviour
     {
         if (Instance == this)
         {
-            Instance = this;
+            Instance = null;
 
             UserManager.SelectShipSetEvent -= OnShipSelected;
             UserManager.ShipSetsChangeEvent -= OnShipSelected;

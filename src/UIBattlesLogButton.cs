@@ -12,7 +12,7 @@ public class UIBattlesLogButton : MonoBehaviour
     public Text bonusLabel;
 
     /// <summary>
-    /// The date text is parsed with DateTime.Parse, so a bad date throws here.
+    /// A date text that does not parse is shown as it is.
     /// </summary>
     public void Init(HttpBattle battle, Action<HttpBattle> callback)
     {
@@ -20,7 +20,8 @@ public class UIBattlesLogButton : MonoBehaviour
         m_callback = callback;
 
         string battleStr = BackendManager.GetDescriptionByCode("battle");
-        string dateStr = DateTime.Parse(m_battle.date).ToString("dd.MM.yyyy HH:mm:ss");
+        DateTime date;
+        string dateStr = DateTime.TryParse(m_battle.date, out date) ? date.ToString("dd.MM.yyyy HH:mm:ss") : m_battle.date;
 
         dateLabel.text = string.Format("{0} - {1}", battleStr, dateStr).ToUpper();
 
