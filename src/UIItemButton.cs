@@ -12,8 +12,8 @@ public class UIItemButton : MonoBehaviour
     {
         get
         {
-            // Reports whether the whole button is active in the hierarchy, not the selector state.
-            return base.gameObject.activeInHierarchy;
+            // Reports whether the selector is shown, as Select sets it.
+            return this.selector.activeSelf;
         }
     }
 

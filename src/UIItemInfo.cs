@@ -361,6 +361,8 @@ public class UIItemInfo : UIObject {
         applyButton.SetActive(!shipset.active);
         buyButton.SetActive(false);
         sellButton.SetActive(false);
+        crButton.SetActive(false);
+        cryButton.SetActive(false);
 
         m_lastProcessedItem = shipset;
 
@@ -505,7 +507,7 @@ public class UIItemInfo : UIObject {
         detailedInfoButton.SetActive(true);
         detailedShipsetInfoButton.SetActive(true);
 
-        viewerButton.SetActive(module.isWeapon);
+        viewerButton.SetActive(module.isWeapon && module.name != "empty-weapon");
         configureShipsetButton.SetActive(false);
         configureShipsetButton.SetActive(false);
         applyButton.SetActive(false);

@@ -40,11 +40,11 @@ public class UIItemInfoToggle : MonoBehaviour {
 
     public void ToggleItemButton(bool toggle) {
         m_isItem = toggle;
-        itemButton.SetTrigger(toggle ? "Normal" : "Pressed");
+        itemButton.SetTrigger(toggle ? "Pressed" : "Normal");
     }
 
     public void ToggleShipsetButton(bool toggle) {
         m_isShipset = toggle;
-        shipsetButton.SetTrigger(toggle ? "Normal" : "Pressed");
+        shipsetButton.SetTrigger(toggle ? "Pressed" : "Normal");
     }
 }

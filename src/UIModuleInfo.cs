@@ -158,9 +158,8 @@ public class UIModuleInfo : UIObject {
 
     public void CompareProjectile(HttpProjectile projectile)
     {
-        // Unlike ShowProjectile there is no check for an empty charge path here, so the compared
-        // projectile is expected to have one.
-        Charge charge = ResourceManager.Instance.LoadGameObject(projectile.pathToCharge, projectile.pathToCharge).GetComponent<Charge>();
+        // As in ShowProjectile, a projectile with no charge path has no charge.
+        Charge charge = string.IsNullOrEmpty(projectile.pathToCharge) ? null : ResourceManager.Instance.LoadGameObject(projectile.pathToCharge, projectile.pathToCharge).GetComponent<Charge>();
         radialsInfo[0].gameObject.SetActive(true);
         radialsInfo[1].gameObject.SetActive(true);
         radialsInfo[2].gameObject.SetActive(true);

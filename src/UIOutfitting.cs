@@ -181,7 +181,7 @@ public class UIOutfitting : UIWindow {
                                         .SetName("Shipset")
                                         .SetSKU("Shipset")
                                         .SetCategory("Outfitting")
-                                        .SetPrice(200000)
+                                        .SetPrice(100000)
                                         .SetQuantity(1)
                                         .SetCurrencyCode("CR")
                                     );
@@ -1067,10 +1067,11 @@ public class UIOutfitting : UIWindow {
                             m_blockBackButton = false;
                         });
                     } else {
-                        // A module picked in the list but not bought is shown again, so the
-                        // comparison the player left is restored.
+                        // The slot's module is shown again and a module picked in the list but
+                        // not bought is compared with it, so the comparison the player left is
+                        // restored.
                         ShowModules(m_currentSlotId,
-                            m_selectedModule == null ? m_currentModule : m_selectedModule,
+                            m_currentModule,
                             false,
                             () => {
                                 itemInfo.CompareModule(m_selectedModule == null ? m_currentModule : m_selectedModule);

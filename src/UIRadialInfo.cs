@@ -57,6 +57,7 @@ public class UIRadialInfo : MonoBehaviour {
 	/// Marker and percent label stay hidden until Compare produces a non-zero change.
 	/// </summary>
 	public void Init(string mainLabelText, float baseValue, string valuePostfix, bool invert) {
+		if(m_currnetAnimation != null) StopCoroutine(m_currnetAnimation);
 		SetMainLabel(mainLabelText);
 		m_currentValue = m_baseValue = baseValue;
 		m_invert = invert;

@@ -19,9 +19,9 @@ public class UIScreenModules : UIObject {
 		subsystems.gameObject.SetActive(false);
 		firstWeapon.gameObject.SetActive(false);
 		secondWeapon.gameObject.SetActive(false);
-		// For an empty ship id or this one id, only the ship label is shown and module labels stay
-		// hidden.
-		if(string.IsNullOrEmpty(shipset.shipId) || shipset.shipId == "57bd489b595141bc305cf5a7") return;
+		// For an empty ship id or this one id, or with no hangar ship to place them on, only the
+		// ship label is shown and module labels stay hidden.
+		if(string.IsNullOrEmpty(shipset.shipId) || shipset.shipId == "57bd489b595141bc305cf5a7" || HangarShipBuilder.loadedShip == null) return;
 		subsystems.Init(-1, shipset.subsystems, HangarShipBuilder.loadedShip.subsystemsMountingPoint);
 		subsystems.gameObject.SetActive(true);
 		// Only one or two weapons are laid out; any other count leaves both weapon labels hidden.

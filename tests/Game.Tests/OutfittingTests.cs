@@ -39,6 +39,9 @@ public partial class HangarTests
 		BackendManager.AddShipset(Fail, s => added = s._id);
 		Assert.True(Play.UntilAnswered(() => added != null));
 		OpenOutfitting();
+		// The info panel's item and shipset toggles start off, not pressed.
+		Assert.False(outfitting.itemInfo.toggles.itemButton.GetBool("Pressed"));
+		Assert.False(outfitting.itemInfo.toggles.shipsetButton.GetBool("Pressed"));
 
 		UIShipItemButton[] sets = Listed<UIShipItemButton>();
 		Assert.Equal(2, sets.Length);
@@ -155,6 +158,10 @@ public partial class HangarTests
 		HttpModule cannon = BackendManager.GetModule("57c4324d2dd1540c24d30e57");
 		weapons.Single(b => b.mainLabel.text == "LIGHT AUTOCANNON").OnButtonPressed();
 		Assert.Equal(30f, HangarShipBuilder.loadedShip.weapons[0].charge.damage);
+		// Out to the viewer and back: the slot still holds the pulse gun, which the buy sells.
+		outfitting.Viewer();
+		outfitting.OnBack();
+		Assert.True(Play.Until(() => outfitting.itemsList.alpha == 1f && outfitting.itemInfo.buyButton.activeSelf, 2f));
 		outfitting.itemInfo.Buy();
 		Assert.True(Play.Until(() => dialog.isOpen, 2f));
 		dialog.OnActionButton();
