@@ -69,10 +69,10 @@ public class UIOutfittingWindow : UIWindowOld2
 
         shipDescription.text = sBuilder.ToString();
 
-        // These take the opposite flags to the module buttons below, which are enabled with
-        // showSellButton.
-        sellButton.EnableButton(!showSellButton);
-        buyButton.EnableButton(showSellButton);
+        // Sell is enabled with showSellButton, as the module buttons below are, and buy takes the
+        // opposite flag.
+        sellButton.EnableButton(showSellButton);
+        buyButton.EnableButton(!showSellButton);
 
         // Weapons first, then subsystems. The same captured-index rule as in UIModulesWindow
         // applies, and each button gets its array index as the slot id.

@@ -29,6 +29,9 @@ public partial class HangarTests
 		Assert.True(Play.Until(() => ui.uIShipyardWindow.shipButtonsContainer.childCount == BackendManager.GetAllShips().Length, 2f));
 		ui.uIShipyardWindow.GetComponentsInChildren<UIShipyardButton>().First(b => b.buttonParams[0] == kestrel._id).PressButton();
 		Assert.True(Play.Until(() => ui.uIOutfittingWindow.currentHttpShipset != null, 2f));
+		// The shipyard's ship is offered to buy, not to sell.
+		Assert.True(ui.uIOutfittingWindow.buyButton.button.interactable);
+		Assert.False(ui.uIOutfittingWindow.sellButton.button.interactable);
 		ui.uIOutfittingWindow.OnBuyShipButtonPressed();
 		Assert.Equal(string.Format("{0} {1}?", BackendManager.GetDescriptionByCode("buy"), BackendManager.GetDescription(kestrel.nameId)), ui.uISubmitWindow.uIDynamicDescriptionLoader.labelValue);
 		ui.uISubmitWindow.Submit();
@@ -37,7 +40,18 @@ public partial class HangarTests
 		Assert.Equal(kestrel._id, UserManager.Instance.GetCurrentShipSet().shipId);
 		Assert.Equal(BackendManager.GetDescription(kestrel.nameId), ui.uIShipList.GetComponentInChildren<UIShipButton>().text.text);
 		Assert.Contains(BackendManager.GetDescriptionByCode("slot").ToUpper() + " 1", specification.shipSpecification.text);
+		Assert.DoesNotContain(BackendManager.GetDescriptionByCode("unknown"), specification.shipSpecification.text);
 		Assert.Equal(0f, UnityEngine.Object.FindObjectOfType<UIGlobalScreenFade>().alpha);
+
+		// A radar is bought into the new ship's empty subsystem slot from the modules list.
+		HttpModule radar = BackendManager.GetModule("57c4414e0744f29c21d6fa73");
+		ui.OpenSubsystemsWindow(0, false);
+		Assert.True(Play.Until(() => UnityEngine.Object.FindObjectsOfType<UIModuleButton>().Any(b => b.buttonParams[0] == radar._id), 2f));
+		UnityEngine.Object.FindObjectsOfType<UIModuleButton>().First(b => b.buttonParams[0] == radar._id).PressButton();
+		ui.uIModuleWindow.OnBuyModuleButtonPressed();
+		Assert.Equal(string.Format("{0} {1}?", BackendManager.GetDescriptionByCode("buy"), BackendManager.GetDescription(radar.nameId)), ui.uISubmitWindow.uIDynamicDescriptionLoader.labelValue);
+		ui.uISubmitWindow.Submit();
+		Assert.True(Play.UntilAnswered(() => UserManager.Instance.GetCurrentShipSet().subsystems[0] == radar._id));
 	}
 
 	[Fact]
