@@ -31,11 +31,11 @@ public class UIModuleActionButton : UIActionButton {
 	public void LockButton(bool show) {
 		lockIcon.gameObject.SetActive(show);
 		
-		// The "locked" entry is always set to "true", even when unlocking.
+		// The "locked" entry follows show: "true" when locking, "false" when unlocking.
 		if(m_buttonParams.Contains("locked")) {
-			m_buttonParams["locked"] = "true";
+			m_buttonParams["locked"] = show ? "true" : "false";
 		} else {
-			m_buttonParams.Add("locked", "true");
+			m_buttonParams.Add("locked", show ? "true" : "false");
 		}
 		
 		

@@ -55,6 +55,7 @@ public class UIModuleInfoOLD : UIWidget {
     private HttpModule              m_currentHttpModule;
 	private int                     m_slotId;
     private UIModuleActionButton.ButtonType m_buttonType;
+    private Coroutine               m_disableProcess;
 
     /// <summary>
     /// Not read or written anywhere in this class.
@@ -63,12 +64,12 @@ public class UIModuleInfoOLD : UIWidget {
     private static Dictionary<string, int> s_mailMessageCount;
 
     /// <summary>
-    /// Hides every stat icon over several frames, then shows placeholder text immediately, so the
+    /// Shows placeholder text immediately, then hides every stat icon over several frames, so the
     /// text fields never wait on the coroutine.
     /// </summary>
     public void Start() {
-        DisableAll(null);
         ResetInfo();
+        DisableAll(null);
     }
 
     /// <summary>
@@ -128,8 +129,8 @@ public class UIModuleInfoOLD : UIWidget {
         m_buttonType = buttonType;
         isBuy = buy;
 
-        // Runs about 17 frames later. If Configure is called again in the meantime, both callbacks
-        // run and the later one wins, but each uses the moduleInfo it captured.
+        // Runs about 17 frames later. If Configure is called again in the meantime, the earlier
+        // pass is stopped and only the later callback runs.
         DisableAll(delegate() {
             //create action buttons
             viewButton.SetCallback(OnButtonPressed);
@@ -242,11 +243,13 @@ public class UIModuleInfoOLD : UIWidget {
     }
 
     /// <summary>
-    /// Starts a coroutine, so the callback runs on a later frame, not before this returns.
+    /// Starts a coroutine, so the callback runs on a later frame, not before this returns. A pass
+    /// still running is stopped first, and its callback does not run.
     /// </summary>
     public void DisableAll(System.Action callback)
     {
-        StartCoroutine(DisableProcess(callback));
+        if (m_disableProcess != null) StopCoroutine(m_disableProcess);
+        m_disableProcess = StartCoroutine(DisableProcess(callback));
     }
 
     /// <summary>

@@ -12,6 +12,8 @@ public class UIModulesMenu : UIWidget
 
 	private System.Action<UIModuleActionButton.ButtonType, string> m_buttonsActionExtendedCallback;
 
+	private Coroutine m_createButtonsProcess;
+
 	/// <summary>
 	/// Old buttons are removed first, so repeated calls rebuild the list instead of adding to it.
 	/// </summary>
@@ -23,7 +25,9 @@ public class UIModulesMenu : UIWidget
 
     public void CreateButtons(HttpShipset shipSetInfo, System.Action<UIModuleActionButton.ButtonType, Hashtable> callback)
     {
-        StartCoroutine(CreateButtonsProcess(shipSetInfo, callback));
+        // A build still running is stopped, so it writes no more into the new button array.
+        if (m_createButtonsProcess != null) StopCoroutine(m_createButtonsProcess);
+        m_createButtonsProcess = StartCoroutine(CreateButtonsProcess(shipSetInfo, callback));
     }
 
     /// <summary>

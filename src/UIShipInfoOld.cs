@@ -69,10 +69,10 @@ public class UIShipInfoOld : UIWidget {
 			actionButton.SetText(BackendManager.GetDescriptionByCode(buttonParams));
 			actionButton.button.interactable = true;
 
-			// The rank lock is checked against the ship loaded in the hangar, not against the
-			// shipset passed in; with nothing loaded the action button always shows.
+			// The rank lock is checked against the ship of the shipset passed in; with nothing
+			// loaded in the hangar the action button always shows.
 			if (HangarManager.Instance.hangarShipManager.loadedHttpShip != null) {
-				HttpShip tempIp = BackendManager.GetShip(HangarManager.Instance.hangarShipManager.loadedHttpShip.shipId);
+				HttpShip tempIp = BackendManager.GetShip(shipset.shipId);
 				HttpRank tempRank = BackendManager.GetRank(tempIp.rankId);
 
 				// Hiding the parent removes the whole button row, not just the button.
@@ -250,6 +250,7 @@ public class UIShipInfoOld : UIWidget {
 			actionButton.SetParams("buy");
 			actionButton.SetText(BackendManager.GetDescriptionByCode("buy"));
 			actionButton.button.interactable = true;
+			actionButton.transform.parent.gameObject.SetActive(true);
 		}
 	}
 	

@@ -68,8 +68,19 @@ public partial class HangarTests
 
 		// A subsystem slot of the modules menu, empty: its info offers to buy, which opens the list.
 		Assert.True(Play.Until(() => menu.modulesMenu.GetComponentsInChildren<UIModuleActionButton>(true).Count(b => b.type == UIModuleActionButton.ButtonType.subsystem) == 2, 3f));
+		// Two ship updates in a row leave one button a slot.
+		menu.OnShipUpdate(UserManager.Instance.GetCurrentShipSet());
+		Engine.Step(Engine.frameTime);
+		menu.OnShipUpdate(UserManager.Instance.GetCurrentShipSet());
+		Engine.Run(0.2f);
+		Assert.Equal(3, menu.modulesMenu.GetComponentsInChildren<UIModuleActionButton>(true).Length);
+		// The weapon slot, pressed just before, leaves none of its gun's name or stats.
+		menu.modulesMenu.GetComponentsInChildren<UIModuleActionButton>(true).First(b => b.type == UIModuleActionButton.ButtonType.weapon).ButtonAction();
+		Engine.Step(Engine.frameTime);
 		menu.modulesMenu.GetComponentsInChildren<UIModuleActionButton>(true).First(b => b.type == UIModuleActionButton.ButtonType.subsystem).ButtonAction();
 		Assert.True(Play.Until(() => Alpha(menu.moduleInfo) == 1f && menu.moduleInfo.actionButton.label.text == BackendManager.GetDescriptionByCode("buy"), 2f));
+		Assert.Equal(BackendManager.GetDescriptionByCode("empty"), menu.moduleInfo.moduleName.text);
+		Assert.False(menu.moduleInfo.tracking.gameObject.activeSelf);
 		menu.moduleInfo.actionButton.ButtonAction();
 		HttpModule radar = BackendManager.GetModule("57c4414e0744f29c21d6fa73");
 		Func<UIModuleActionButton> radarButton = () => menu.modulesList.container.GetComponentsInChildren<UIModuleActionButton>().FirstOrDefault(b => b.label.text == BackendManager.GetDescription(radar.nameId));
