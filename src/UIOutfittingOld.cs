@@ -675,7 +675,7 @@ public class UIOutfittingOld : UIWindow
 
     /// <summary>
     /// m_blockBackButton drops repeated presses while a transition runs; it is cleared only in
-    /// callbacks, and the level 3 branch below never clears it.
+    /// callbacks.
     /// </summary>
     public void OnBack()
     {
@@ -730,7 +730,10 @@ public class UIOutfittingOld : UIWindow
                     break;
                 case 3:
                     HangarShipBuilder.ResetShip();
-                    ConfigureShip();
+                    ConfigureShip(delegate()
+                    {
+                        m_blockBackButton = false;
+                    });
                     UIWindow.openedWindows--;
                     break;
             }
