@@ -29,6 +29,9 @@ public partial class HangarTests
 		Assert.True(Play.Until(() => ui.uIShipyardWindow.shipButtonsContainer.childCount == BackendManager.GetAllShips().Length, 2f));
 		ui.uIShipyardWindow.GetComponentsInChildren<UIShipyardButton>().First(b => b.buttonParams[0] == kestrel._id).PressButton();
 		Assert.True(Play.Until(() => ui.uIOutfittingWindow.currentHttpShipset != null, 2f));
+		// The shipyard's ship is offered to buy, not to sell.
+		Assert.True(ui.uIOutfittingWindow.buyButton.button.interactable);
+		Assert.False(ui.uIOutfittingWindow.sellButton.button.interactable);
 		ui.uIOutfittingWindow.OnBuyShipButtonPressed();
 		Assert.Equal(string.Format("{0} {1}?", BackendManager.GetDescriptionByCode("buy"), BackendManager.GetDescription(kestrel.nameId)), ui.uISubmitWindow.uIDynamicDescriptionLoader.labelValue);
 		ui.uISubmitWindow.Submit();
@@ -37,7 +40,18 @@ public partial class HangarTests
 		Assert.Equal(kestrel._id, UserManager.Instance.GetCurrentShipSet().shipId);
 		Assert.Equal(BackendManager.GetDescription(kestrel.nameId), ui.uIShipList.GetComponentInChildren<UIShipButton>().text.text);
 		Assert.Contains(BackendManager.GetDescriptionByCode("slot").ToUpper() + " 1", specification.shipSpecification.text);
+		Assert.DoesNotContain(BackendManager.GetDescriptionByCode("unknown"), specification.shipSpecification.text);
 		Assert.Equal(0f, UnityEngine.Object.FindObjectOfType<UIGlobalScreenFade>().alpha);
+
+		// A radar is bought into the new ship's empty subsystem slot from the modules list.
+		HttpModule radar = BackendManager.GetModule("57c4414e0744f29c21d6fa73");
+		ui.OpenSubsystemsWindow(0, false);
+		Assert.True(Play.Until(() => UnityEngine.Object.FindObjectsOfType<UIModuleButton>().Any(b => b.buttonParams[0] == radar._id), 2f));
+		UnityEngine.Object.FindObjectsOfType<UIModuleButton>().First(b => b.buttonParams[0] == radar._id).PressButton();
+		ui.uIModuleWindow.OnBuyModuleButtonPressed();
+		Assert.Equal(string.Format("{0} {1}?", BackendManager.GetDescriptionByCode("buy"), BackendManager.GetDescription(radar.nameId)), ui.uISubmitWindow.uIDynamicDescriptionLoader.labelValue);
+		ui.uISubmitWindow.Submit();
+		Assert.True(Play.UntilAnswered(() => UserManager.Instance.GetCurrentShipSet().subsystems[0] == radar._id));
 	}
 
 	[Fact]
@@ -79,8 +93,19 @@ public partial class HangarTests
 
 		// A subsystem slot of the modules menu, empty: its info offers to buy, which opens the list.
 		Assert.True(Play.Until(() => menu.modulesMenu.GetComponentsInChildren<UIModuleActionButton>(true).Count(b => b.type == UIModuleActionButton.ButtonType.subsystem) == 2, 3f));
+		// Two ship updates in a row leave one button a slot.
+		menu.OnShipUpdate(UserManager.Instance.GetCurrentShipSet());
+		Engine.Step(Engine.frameTime);
+		menu.OnShipUpdate(UserManager.Instance.GetCurrentShipSet());
+		Engine.Run(0.2f);
+		Assert.Equal(3, menu.modulesMenu.GetComponentsInChildren<UIModuleActionButton>(true).Length);
+		// The weapon slot, pressed just before, leaves none of its gun's name or stats.
+		menu.modulesMenu.GetComponentsInChildren<UIModuleActionButton>(true).First(b => b.type == UIModuleActionButton.ButtonType.weapon).ButtonAction();
+		Engine.Step(Engine.frameTime);
 		menu.modulesMenu.GetComponentsInChildren<UIModuleActionButton>(true).First(b => b.type == UIModuleActionButton.ButtonType.subsystem).ButtonAction();
 		Assert.True(Play.Until(() => Alpha(menu.moduleInfo) == 1f && menu.moduleInfo.actionButton.label.text == BackendManager.GetDescriptionByCode("buy"), 2f));
+		Assert.Equal(BackendManager.GetDescriptionByCode("empty"), menu.moduleInfo.moduleName.text);
+		Assert.False(menu.moduleInfo.tracking.gameObject.activeSelf);
 		menu.moduleInfo.actionButton.ButtonAction();
 		HttpModule radar = BackendManager.GetModule("57c4414e0744f29c21d6fa73");
 		Func<UIModuleActionButton> radarButton = () => menu.modulesList.container.GetComponentsInChildren<UIModuleActionButton>().FirstOrDefault(b => b.label.text == BackendManager.GetDescription(radar.nameId));
