@@ -33,6 +33,14 @@ public class BattleTests
 		return ((GameObject)AIShipFighter.bots[connectionId]).GetComponent<SpaceShipFighter>();
 	}
 
+	/// Turns every bot's AI off, so that the test moves them and fires for them.
+	static void StopBots()
+	{
+		foreach (int id in AIShipFighter.bots.Keys) {
+			Bot(id).GetComponent<AIShipFighter>().enabled = false;
+		}
+	}
+
 	static ClientInfo Info(int connectionId)
 	{
 		return LevelManager.Instance.GetClientInfo(NetworkHash128.Parse("player-ship " + connectionId));
@@ -107,9 +115,7 @@ public class BattleTests
 		SceneManager.sceneLoaded += Scenes.Lay;
 		try {
 			StartServer(server, 600, 20);
-			foreach (int id in AIShipFighter.bots.Keys) {
-				Bot(id).GetComponent<AIShipFighter>().enabled = false;
-			}
+			StopBots();
 			SpaceShipFighter shooter = Bot(6), target = Bot(7);
 			target.transform.position = shooter.transform.position + shooter.transform.forward * 300f;
 			Assert.True(Play.Until(() => {
@@ -131,9 +137,7 @@ public class BattleTests
 		SceneManager.sceneLoaded += Scenes.Lay;
 		try {
 			StartServer(server, 600, 20);
-			foreach (int id in AIShipFighter.bots.Keys) {
-				Bot(id).GetComponent<AIShipFighter>().enabled = false;
-			}
+			StopBots();
 			SpaceShipFighter bot = Bot(6), target = Bot(7);
 			AIShipFighter ai = bot.GetComponent<AIShipFighter>();
 			bot.transform.position = new Vector3(0f, 0f, 10000f);
@@ -159,9 +163,7 @@ public class BattleTests
 		SceneManager.sceneLoaded += Scenes.Lay;
 		try {
 			StartServer(server, 600, 1);
-			foreach (int id in AIShipFighter.bots.Keys) {
-				Bot(id).GetComponent<AIShipFighter>().enabled = false;
-			}
+			StopBots();
 			System.Action<int, int, float> hit = (attacker, receiver, damage) => Bot(attacker).networkBehaviour.CmdDamage(new AttackArgs { damage = damage, attacker = Bot(attacker).networkBehaviour.netId, receiver = Bot(receiver).networkBehaviour.netId });
 
 			hit(10, 8, 5000f);

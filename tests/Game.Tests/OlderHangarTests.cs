@@ -10,6 +10,17 @@ public partial class HangarTests
 {
 	static float Alpha(Component element) { return element.GetComponent<CanvasGroup>().alpha; }
 
+	/// Lays the menu-state hangar and waits for its ships menu to list the player's shipset.
+	static UIMainMenuController LandInMenuHangar()
+	{
+		Scenes.hangar = "menu";
+		SceneManager.LoadScene("hangar");
+		Engine.Step(0f);
+		UIMainMenuController menu = UIMainMenuController.Instance;
+		Assert.True(Play.UntilAnswered(() => menu.shipsMenu.container.GetComponentsInChildren<UIModuleActionButton>().Length == 1));
+		return menu;
+	}
+
 	[Fact]
 	public void WindowHangarOpensTheShipyardAndBuysAShipThroughTheConfirmation()
 	{
@@ -57,11 +68,7 @@ public partial class HangarTests
 	[Fact]
 	public void MenuHangarShowsTheChosenStateAfterAShipPreview()
 	{
-		Scenes.hangar = "menu";
-		SceneManager.LoadScene("hangar");
-		Engine.Step(0f);
-		UIMainMenuController menu = UIMainMenuController.Instance;
-		Assert.True(Play.UntilAnswered(() => menu.shipsMenu.container.GetComponentsInChildren<UIModuleActionButton>().Length == 1));
+		UIMainMenuController menu = LandInMenuHangar();
 		menu.OnMenuStateChange("shipsMenu");
 		menu.ShowShipsList(UIModuleActionButton.ButtonType.ship);
 		HttpShip kestrel = BackendManager.GetShip("57c2bc50555c3588345afd9d");
@@ -82,12 +89,8 @@ public partial class HangarTests
 	[Fact]
 	public void MenuHangarListsTheShipsetsAndBuysAModuleIntoASlot()
 	{
-		Scenes.hangar = "menu";
-		SceneManager.LoadScene("hangar");
-		Engine.Step(0f);
-		UIMainMenuController menu = UIMainMenuController.Instance;
+		UIMainMenuController menu = LandInMenuHangar();
 		HttpShip sparrow = BackendManager.GetShip("57c2b6cb555c3588345afd92");
-		Assert.True(Play.UntilAnswered(() => menu.shipsMenu.container.GetComponentsInChildren<UIModuleActionButton>().Length == 1));
 		Assert.Equal(BackendManager.GetDescription(sparrow.nameId), menu.shipsMenu.container.GetComponentInChildren<UIModuleActionButton>().label.text);
 		int credits = UserManager.Instance.userInfo.credits;
 
