@@ -185,6 +185,7 @@ public class AsyncTCPConnection
             Debug.LogFormat("{0} - AsyncTCPClient: connection closed by remote host", DateTime.Now.ToString("MM/dd/yy H:mm:ss zzz"), eventArgs.SocketError);
             Disconnect();
         }
+        eventArgs.Dispose();
     }
 
     public event Action<byte[]> sendEvent;

@@ -359,10 +359,11 @@ public class UIModuleInfoOLD : UIWidget {
     }
 
     /// <summary>
-    /// Assumes a real module is set; m_currentHttpModule is dereferenced without a null check.
+    /// With no module set there is nothing to sell, and the press does nothing.
     /// </summary>
     public void OnSell(Hashtable inputParams)
     {
+        if (m_currentHttpModule == null) return;
         string messageRoot = BackendManager.GetDescriptionByCode("sell");
         string messageAction = BackendManager.GetDescription(m_currentHttpModule.nameId);
         // The displayed refund is the price less the user's sell tax as a fraction. For example,

@@ -91,7 +91,7 @@ public class UIModulesMenu : UIWidget
             }
 
             m_buttons[i] = CreateButton(transform, buttonTemplate, moduleName,
-                $"{BackendManager.GetDescriptionByCode("weapon-mounting-point")}: {i + 1}\n{BackendManager.GetDescriptionByCode("price")}: {modulePrice}", module._id, callback);
+                $"{BackendManager.GetDescriptionByCode("slot")}: {i + 1}\n{BackendManager.GetDescriptionByCode("price")}: {modulePrice}", module._id, callback);
             m_buttons[i].type = UIModuleActionButton.ButtonType.subsystem;
             m_buttons[i].AddParams("slot", idx.ToString());
             yield return null;

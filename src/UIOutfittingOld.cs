@@ -695,11 +695,12 @@ public class UIOutfittingOld : UIWindow
                     m_mode = Mode.ship;
                     uiScreenModules.Show(0f);
                 }
-                // Three levels here means the viewer was opened over a slot view, so the slot is
-                // reopened; OnShipModuleSelect adds one level and the decrement takes it back.
-                if (UIWindow.openedWindows == 3)
+                // Three levels in the slot mode means the viewer was opened over a slot view, so the
+                // slot is reopened; OnShipModuleSelect adds one level and the decrement takes it back.
+                if (m_mode == Mode.module && UIWindow.openedWindows == 3)
                 {
                     HangarShipBuilder.ResetShip();
+                    m_mode = Mode.modules;
                     this.OnShipModuleSelect(m_lastSlotId, m_lastModule);
                     UIWindow.openedWindows--;
                 }

@@ -18,6 +18,7 @@ public class UIOutfittingWindow : UIWindowOld2
 
     private bool showSellButton;
     private List<UIButton> allButtons = new List<UIButton>();
+    private int m_initCount;
 
     public HttpShipset currentHttpShipset { get; private set; }
 
@@ -55,8 +56,13 @@ public class UIOutfittingWindow : UIWindowOld2
         StartCoroutine(InitProcess(shipSetInfo, enableSellButton, callback));
     }
 
+    /// <summary>
+    /// A later Init takes over the buttons: an earlier pass still loading adds no more of them, but
+    /// still runs its callback.
+    /// </summary>
     private IEnumerator InitProcess(HttpShipset shipSetInfo, bool enableSellButton, System.Action callback)
     {
+        int init = ++m_initCount;
         currentHttpShipset = shipSetInfo;
 
         showSellButton = enableSellButton;
@@ -80,7 +86,7 @@ public class UIOutfittingWindow : UIWindowOld2
         {
             yield return StartCoroutine(ResourceManager.Instance.LoadAsyncProcess("ui/module-button", "module-button", (loadedObjectTemplate) =>
             {
-                AddButton(loadedObjectTemplate, weaponButtonsContainer, OnWeaponButtonPressed, shipSetInfo.weapons[i], UIModulesWindow.WindowType.wepons, i);
+                if (init == m_initCount) AddButton(loadedObjectTemplate, weaponButtonsContainer, OnWeaponButtonPressed, shipSetInfo.weapons[i], UIModulesWindow.WindowType.wepons, i);
             }));
         }
 
@@ -88,7 +94,7 @@ public class UIOutfittingWindow : UIWindowOld2
         {
             yield return StartCoroutine(ResourceManager.Instance.LoadAsyncProcess("ui/module-button", "module-button", (loadedObjectTemplate) =>
             {
-                AddButton(loadedObjectTemplate, subsystemsButtonsContainer, OnSubsystemButtonPressed, shipSetInfo.subsystems[i], UIModulesWindow.WindowType.subsystems, i);
+                if (init == m_initCount) AddButton(loadedObjectTemplate, subsystemsButtonsContainer, OnSubsystemButtonPressed, shipSetInfo.subsystems[i], UIModulesWindow.WindowType.subsystems, i);
             }));
         }
 
