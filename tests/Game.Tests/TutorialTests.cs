@@ -74,7 +74,16 @@ public class TutorialTests
 			FlyAt(() => bot.transform.position, 0f, () => m.attackTheTarget.activeSelf && m.alpha == 1f);
 
 			Press(m.attackTheTargetHelper, 0f);
-			FlyAt(() => bot.transform.position, 0f, () => { PlayerInput.Instance.Fire(); return m.weaponsReloading.activeSelf && m.alpha == 1f; }, 60f);
+			// A target circling close by crosses the sights too fast to be hit, so the ship first
+			// flies off from it to range.
+			Func<Vector3> toBot = () => bot.transform.position - PlayerInput.Instance.spaceShip.transform.position;
+			Assert.True(Play.Until(() => {
+				bool near = toBot().magnitude < 150f;
+				PlayerInput.Instance.SetDirection(near ? -toBot() : toBot());
+				PlayerInput.Instance.SetThrottle(near ? 1f : 0f);
+				PlayerInput.Instance.Fire();
+				return m.weaponsReloading.activeSelf && m.alpha == 1f;
+			}, 60f));
 
 			Press(m.weaponsReloadingHelper, 0f);
 			m.reloadTrigger.OnPointerDown(null);
