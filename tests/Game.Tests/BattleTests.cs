@@ -28,6 +28,21 @@ public class BattleTests
 		Assert.True(Play.UntilAnswered(() => LevelManager.Instance != null && LevelManager.Instance.clientsInfo.Count == 5));
 	}
 
+	/// Runs a test on the battle server that StartServer starts against a game-server stand-in,
+	/// and stops both after it.
+	static void OnBattleServer(int battleTime, int maxKillsPerRound, System.Action<GameServer> test)
+	{
+		GameServer server = GameServer.Start(new GameServer.Settings { port = 0 });
+		SceneManager.sceneLoaded += Scenes.Lay;
+		try {
+			StartServer(server, battleTime, maxKillsPerRound);
+			test(server);
+		} finally {
+			SceneManager.sceneLoaded -= Scenes.Lay;
+			server.Stop();
+		}
+	}
+
 	static SpaceShipFighter Bot(int connectionId)
 	{
 		return ((GameObject)AIShipFighter.bots[connectionId]).GetComponent<SpaceShipFighter>();
@@ -49,10 +64,7 @@ public class BattleTests
 	[Fact]
 	public void BotsFightARoundOnTheServerUntilTheTimerEnds()
 	{
-		GameServer server = GameServer.Start(new GameServer.Settings { port = 0 });
-		SceneManager.sceneLoaded += Scenes.Lay;
-		try {
-			StartServer(server, 45, 20);
+		OnBattleServer(45, 20, server => {
 			Dictionary<int, GameObject> spawned = new Dictionary<int, GameObject>();
 			foreach (int id in AIShipFighter.bots.Keys) {
 				spawned[id] = Bot(id).gameObject;
@@ -81,10 +93,7 @@ public class BattleTests
 			Assert.Equal(0, LevelManager.Instance.timer);
 			Assert.True(Play.UntilAnswered(() => Engine.quitRequested));
 			Assert.Empty(server.pushedBattles.Single());
-		} finally {
-			SceneManager.sceneLoaded -= Scenes.Lay;
-			server.Stop();
-		}
+		});
 	}
 
 	[Fact]
@@ -111,10 +120,7 @@ public class BattleTests
 	[Fact]
 	public void ChargesFiredAtAShipHitItsColliderAndDamageIt()
 	{
-		GameServer server = GameServer.Start(new GameServer.Settings { port = 0 });
-		SceneManager.sceneLoaded += Scenes.Lay;
-		try {
-			StartServer(server, 600, 20);
+		OnBattleServer(600, 20, server => {
 			StopBots();
 			SpaceShipFighter shooter = Bot(6), target = Bot(7);
 			target.transform.position = shooter.transform.position + shooter.transform.forward * 300f;
@@ -122,10 +128,7 @@ public class BattleTests
 				shooter.ActivateWeapon(0);
 				return target.currentShieldCapacity < target.shieldCapacity;
 			}, 10f));
-		} finally {
-			SceneManager.sceneLoaded -= Scenes.Lay;
-			server.Stop();
-		}
+		});
 	}
 
 	/// A bot closer to its target than its fire range's minimum heads for a retreat point, which
@@ -133,10 +136,7 @@ public class BattleTests
 	[Fact]
 	public void ABotTooCloseToItsTargetFliesToARetreatPointNearItsHome()
 	{
-		GameServer server = GameServer.Start(new GameServer.Settings { port = 0 });
-		SceneManager.sceneLoaded += Scenes.Lay;
-		try {
-			StartServer(server, 600, 20);
+		OnBattleServer(600, 20, server => {
 			StopBots();
 			SpaceShipFighter bot = Bot(6), target = Bot(7);
 			AIShipFighter ai = bot.GetComponent<AIShipFighter>();
@@ -149,20 +149,14 @@ public class BattleTests
 			Assert.True(Play.Until(() => ai.state == AIShipFighter.AIState.changeOfPosition, 1f));
 			Engine.Step(Engine.frameTime);
 			Assert.InRange((bot.transform.position + direction / 100f).magnitude, 0f, 2100f);
-		} finally {
-			SceneManager.sceneLoaded -= Scenes.Lay;
-			server.Stop();
-		}
+		});
 	}
 
 	/// Bots with their AI off; the hits go through the server's damage command as a charge sends it.
 	[Fact]
 	public void KillsAndTeamKillsScoreTheKillLimitGivesTheBonusOnceAndARejoinerGetsHisRecordBack()
 	{
-		GameServer server = GameServer.Start(new GameServer.Settings { port = 0 });
-		SceneManager.sceneLoaded += Scenes.Lay;
-		try {
-			StartServer(server, 600, 1);
+		OnBattleServer(600, 1, server => {
 			StopBots();
 			System.Action<int, int, float> hit = (attacker, receiver, damage) => Bot(attacker).networkBehaviour.CmdDamage(new AttackArgs { damage = damage, attacker = Bot(attacker).networkBehaviour.netId, receiver = Bot(receiver).networkBehaviour.netId });
 
@@ -189,9 +183,6 @@ public class BattleTests
 			LevelManager.Instance.RemoveClientInfo(7);
 			LevelManager.Instance.AddClientInfo(new ClientInfo { assetId = record.assetId, connectionId = 7, userId = record.userId, group = 1, shipConfig = record.shipConfig });
 			Assert.Equal(new[] { record.kills, record.deaths, record.points, record.exp, record.credits }, new[] { Info(7).kills, Info(7).deaths, Info(7).points, Info(7).exp, Info(7).credits });
-		} finally {
-			SceneManager.sceneLoaded -= Scenes.Lay;
-			server.Stop();
-		}
+		});
 	}
 }
