@@ -44,10 +44,10 @@ public class HttpShipset : HttpBaseResponse
 	{
 		HttpShip body = BackendManager.GetShip(inputShipName);
 		name = body.name;
-		HttpShipFighter somethig = BackendManager.GetShipFighter(body.shipFighterId);
+		HttpShipFighter shipFighter = BackendManager.GetShipFighter(body.shipFighterId);
 		shipId = body._id;
-		weapons = new string[somethig.weaponSlots];
-		subsystems = new string[somethig.subsystemSlots];
+		weapons = new string[shipFighter.weaponSlots];
+		subsystems = new string[shipFighter.subsystemSlots];
 		for (int i = 0; i < weapons.Length; i++)
 		{
 			// Fixed module id placed in each weapon slot.
@@ -66,10 +66,10 @@ public class HttpShipset : HttpBaseResponse
 	public HttpShipset(HttpShip shipInfo)
 	{
 		name = shipInfo.name;
-		HttpShipFighter somethig = BackendManager.GetShipFighter(shipInfo.shipFighterId);
+		HttpShipFighter shipFighter = BackendManager.GetShipFighter(shipInfo.shipFighterId);
 		shipId = shipInfo._id;
-		weapons = new string[somethig.weaponSlots];
-		subsystems = new string[somethig.subsystemSlots];
+		weapons = new string[shipFighter.weaponSlots];
+		subsystems = new string[shipFighter.subsystemSlots];
 		for (int i = 0; i < weapons.Length; i++)
 		{
 			weapons[i] = "57a7129b4c3bbe3c24f539e7";
