@@ -208,18 +208,18 @@ public class GameNetworking : NetworkManager
                 shipData.expMod = (float)BackendManager.GetShip(shipset.shipId).expMod;
                 shipData.crMod = (float)BackendManager.GetShip(shipset.shipId).crMod;
 
-                foreach (var module in shipset.weapons)
+                foreach (var moduleId in shipset.weapons)
                 {
-                    var m = BackendManager.GetModule((string)module);
-                    shipData.expMod += (float)m.expMod;
-                    shipData.crMod += (float)m.crMod;
+                    var module = BackendManager.GetModule(moduleId);
+                    shipData.expMod += (float)module.expMod;
+                    shipData.crMod += (float)module.crMod;
                 }
 
-                foreach (var module in shipset.subsystems)
+                foreach (var moduleId in shipset.subsystems)
                 {
-                    var m = BackendManager.GetModule((string)module);
-                    shipData.expMod += (float)m.expMod;
-                    shipData.crMod += (float)m.crMod;
+                    var module = BackendManager.GetModule(moduleId);
+                    shipData.expMod += (float)module.expMod;
+                    shipData.crMod += (float)module.crMod;
                 }
 
                 LevelManager.Instance.shipSetsInfo.Add(clientInfo.connectionId.ToString(), shipData);
