@@ -790,14 +790,14 @@ public class GameNetworking : NetworkManager
     {
         var clientInfo = LevelManager.Instance.GetClientInfo(assetId);
         var shipSet = new HttpShipset(clientInfo.shipConfig);
-        var s = ResourceBuildManager.Instance.BuildFullConstructionSpaceShipFighter(shipSet, ResourceBuildManager.BuildType.network);
+        var ship = ResourceBuildManager.Instance.BuildFullConstructionSpaceShipFighter(shipSet, ResourceBuildManager.BuildType.network);
         var spawnRotation = LevelManager.Instance.spawnPoints[clientInfo.connectionId - 1].rotation;
 
-        s.GetComponent<SpaceShipFighter>().objectGroup = clientInfo.group;
-        s.gameObject.AddComponent<SpaceShipNetworkBehaviour>().owner = s;
-        s.gameObject.AddComponent<NetworkTransformSync>().Init(position, spawnRotation);
-        s.SetupTransfrom(position, spawnRotation);
-        return s.gameObject;
+        ship.GetComponent<SpaceShipFighter>().objectGroup = clientInfo.group;
+        ship.gameObject.AddComponent<SpaceShipNetworkBehaviour>().owner = ship;
+        ship.gameObject.AddComponent<NetworkTransformSync>().Init(position, spawnRotation);
+        ship.SetupTransfrom(position, spawnRotation);
+        return ship.gameObject;
     }
 
     public void UnspawnShip(GameObject ship)
