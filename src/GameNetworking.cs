@@ -410,8 +410,7 @@ public class GameNetworking : NetworkManager
     {
         Debug.LogFormat("{0} {1} - {2}: add new bot {3}", DateTime.Now.ToString("MM/dd/yy H:mm:ss zzz"), GetType().Name, name, botName);
 
-        var botShipSet = shipConfig;
-        var botShip = ResourceBuildManager.Instance.BuildFullConstructionSpaceShipFighter(botShipSet, ResourceBuildManager.BuildType.ai);
+        var botShip = ResourceBuildManager.Instance.BuildFullConstructionSpaceShipFighter(shipConfig, ResourceBuildManager.BuildType.ai);
         var clientInfo = new ClientInfo
         {
             assetId = NetworkHash128.Parse("player-ship " + 10),
