@@ -607,7 +607,7 @@ public class GameNetworking : NetworkManager
             playerNetworkInfo.userId = userInfo.userId;
             playerNetworkInfo.userName = userInfo.name;
             Debug.LogWarningFormat("{0} {1} - {2}: add player to network", DateTime.Now.ToString("MM/dd/yy H:mm:ss zzz"), GetType().Name, name);
-            ClientScene.AddPlayer(client.connection, (short)0, playerNetworkInfo);
+            ClientScene.AddPlayer(client.connection, 0, playerNetworkInfo);
         }));
     }
 
