@@ -673,13 +673,13 @@ public class BackendManager : BackendWrapper
 
     #region BATTLES
 
-    public static void PushBattles(ClientInfo[] inputBattles, ClientInfo[] disconnectedBattles, System.Action<System.Exception> error, System.Action callback)
+    public static void PushBattles(ClientInfo[] clients, ClientInfo[] disconnectedClients, System.Action<System.Exception> error, System.Action callback)
     {
         // Disconnected players' results go after the connected ones in a single array, so both
         // sets are reported in one request.
-        ClientInfo[] items = new ClientInfo[inputBattles.Length + disconnectedBattles.Length];
-        inputBattles.CopyTo(items, 0);
-        disconnectedBattles.CopyTo(items, inputBattles.Length);
+        ClientInfo[] items = new ClientInfo[clients.Length + disconnectedClients.Length];
+        clients.CopyTo(items, 0);
+        disconnectedClients.CopyTo(items, clients.Length);
         List<HttpBattle> battles = new List<HttpBattle>();
         for (int i = 0; i < items.Length; i++)
         {
