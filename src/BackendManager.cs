@@ -321,15 +321,15 @@ public class BackendManager : BackendWrapper
         // Sorts the thresholds ascending and keeps the last index whose threshold is not above
         // exp. With thresholds 0, 100 and 300, exp 99 gives the 0 rank, exp 100 gives the 100
         // rank, and exp 0 or less gives the lowest rank. Reaching a threshold exactly gains that
-        // rank. If no ranks are loaded, rank[0] throws.
+        // rank. If no ranks are loaded, sortedRanks[0] throws.
         HttpRank[] ranks = new HttpRank[m_ranks.Count];
         m_ranks.Values.CopyTo(ranks, 0);
-        var rank = new List<HttpRank>(ranks);
-        rank.Sort((x,y) => x.exp.CompareTo(y.exp));
+        var sortedRanks = new List<HttpRank>(ranks);
+        sortedRanks.Sort((x,y) => x.exp.CompareTo(y.exp));
         int result = 0;
-        for (int i = 0; i < rank.Count; i++)
-            result = exp >= rank[i].exp ? i : result;
-        return rank[result];
+        for (int i = 0; i < sortedRanks.Count; i++)
+            result = exp >= sortedRanks[i].exp ? i : result;
+        return sortedRanks[result];
 	}
 
 	public static HttpRank GetNextRank(HttpRank currentRank)
