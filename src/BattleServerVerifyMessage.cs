@@ -13,7 +13,6 @@ public class BattleServerVerifyMessage : MessageBase
 
     public override void Serialize(NetworkWriter writer)
     {
-        // The four counts are sent as packed uints, so small values take fewer bytes.
         writer.Write(accessToken);
         writer.Write(verifyToken);
         writer.Write(version);
