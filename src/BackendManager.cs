@@ -321,15 +321,15 @@ public class BackendManager : BackendWrapper
         // Sorts the thresholds ascending and keeps the last index whose threshold is not above
         // exp. With thresholds 0, 100 and 300, exp 99 gives the 0 rank, exp 100 gives the 100
         // rank, and exp 0 or less gives the lowest rank. Reaching a threshold exactly gains that
-        // rank. If no ranks are loaded, rank[0] throws.
+        // rank. If no ranks are loaded, sortedRanks[0] throws.
         HttpRank[] ranks = new HttpRank[m_ranks.Count];
         m_ranks.Values.CopyTo(ranks, 0);
-        var rank = new List<HttpRank>(ranks);
-        rank.Sort((x,y) => x.exp.CompareTo(y.exp));
+        var sortedRanks = new List<HttpRank>(ranks);
+        sortedRanks.Sort((x,y) => x.exp.CompareTo(y.exp));
         int result = 0;
-        for (int i = 0; i < rank.Count; i++)
-            result = exp >= rank[i].exp ? i : result;
-        return rank[result];
+        for (int i = 0; i < sortedRanks.Count; i++)
+            result = exp >= sortedRanks[i].exp ? i : result;
+        return sortedRanks[result];
 	}
 
 	public static HttpRank GetNextRank(HttpRank currentRank)
@@ -673,13 +673,13 @@ public class BackendManager : BackendWrapper
 
     #region BATTLES
 
-    public static void PushBattles(ClientInfo[] inputBattles, ClientInfo[] disconnectedBattles, System.Action<System.Exception> error, System.Action callback)
+    public static void PushBattles(ClientInfo[] clients, ClientInfo[] disconnectedClients, System.Action<System.Exception> error, System.Action callback)
     {
         // Disconnected players' results go after the connected ones in a single array, so both
         // sets are reported in one request.
-        ClientInfo[] items = new ClientInfo[inputBattles.Length + disconnectedBattles.Length];
-        inputBattles.CopyTo(items, 0);
-        disconnectedBattles.CopyTo(items, inputBattles.Length);
+        ClientInfo[] items = new ClientInfo[clients.Length + disconnectedClients.Length];
+        clients.CopyTo(items, 0);
+        disconnectedClients.CopyTo(items, clients.Length);
         List<HttpBattle> battles = new List<HttpBattle>();
         for (int i = 0; i < items.Length; i++)
         {

@@ -208,18 +208,18 @@ public class GameNetworking : NetworkManager
                 shipData.expMod = (float)BackendManager.GetShip(shipset.shipId).expMod;
                 shipData.crMod = (float)BackendManager.GetShip(shipset.shipId).crMod;
 
-                foreach (var module in shipset.weapons)
+                foreach (var moduleId in shipset.weapons)
                 {
-                    var m = BackendManager.GetModule((string)module);
-                    shipData.expMod += (float)m.expMod;
-                    shipData.crMod += (float)m.crMod;
+                    var module = BackendManager.GetModule(moduleId);
+                    shipData.expMod += (float)module.expMod;
+                    shipData.crMod += (float)module.crMod;
                 }
 
-                foreach (var module in shipset.subsystems)
+                foreach (var moduleId in shipset.subsystems)
                 {
-                    var m = BackendManager.GetModule((string)module);
-                    shipData.expMod += (float)m.expMod;
-                    shipData.crMod += (float)m.crMod;
+                    var module = BackendManager.GetModule(moduleId);
+                    shipData.expMod += (float)module.expMod;
+                    shipData.crMod += (float)module.crMod;
                 }
 
                 LevelManager.Instance.shipSetsInfo.Add(clientInfo.connectionId.ToString(), shipData);
@@ -410,8 +410,7 @@ public class GameNetworking : NetworkManager
     {
         Debug.LogFormat("{0} {1} - {2}: add new bot {3}", DateTime.Now.ToString("MM/dd/yy H:mm:ss zzz"), GetType().Name, name, botName);
 
-        var botShipSet = shipConfig;
-        var botShip = ResourceBuildManager.Instance.BuildFullConstructionSpaceShipFighter(botShipSet, ResourceBuildManager.BuildType.ai);
+        var botShip = ResourceBuildManager.Instance.BuildFullConstructionSpaceShipFighter(shipConfig, ResourceBuildManager.BuildType.ai);
         var clientInfo = new ClientInfo
         {
             assetId = NetworkHash128.Parse("player-ship " + 10),
@@ -608,7 +607,7 @@ public class GameNetworking : NetworkManager
             playerNetworkInfo.userId = userInfo.userId;
             playerNetworkInfo.userName = userInfo.name;
             Debug.LogWarningFormat("{0} {1} - {2}: add player to network", DateTime.Now.ToString("MM/dd/yy H:mm:ss zzz"), GetType().Name, name);
-            ClientScene.AddPlayer(client.connection, (short)0, playerNetworkInfo);
+            ClientScene.AddPlayer(client.connection, 0, playerNetworkInfo);
         }));
     }
 
@@ -790,14 +789,14 @@ public class GameNetworking : NetworkManager
     {
         var clientInfo = LevelManager.Instance.GetClientInfo(assetId);
         var shipSet = new HttpShipset(clientInfo.shipConfig);
-        var s = ResourceBuildManager.Instance.BuildFullConstructionSpaceShipFighter(shipSet, ResourceBuildManager.BuildType.network);
+        var ship = ResourceBuildManager.Instance.BuildFullConstructionSpaceShipFighter(shipSet, ResourceBuildManager.BuildType.network);
         var spawnRotation = LevelManager.Instance.spawnPoints[clientInfo.connectionId - 1].rotation;
 
-        s.GetComponent<SpaceShipFighter>().objectGroup = clientInfo.group;
-        s.gameObject.AddComponent<SpaceShipNetworkBehaviour>().owner = s;
-        s.gameObject.AddComponent<NetworkTransformSync>().Init(position, spawnRotation);
-        s.SetupTransfrom(position, spawnRotation);
-        return s.gameObject;
+        ship.GetComponent<SpaceShipFighter>().objectGroup = clientInfo.group;
+        ship.gameObject.AddComponent<SpaceShipNetworkBehaviour>().owner = ship;
+        ship.gameObject.AddComponent<NetworkTransformSync>().Init(position, spawnRotation);
+        ship.SetupTransfrom(position, spawnRotation);
+        return ship.gameObject;
     }
 
     public void UnspawnShip(GameObject ship)
