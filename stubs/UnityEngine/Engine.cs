@@ -459,8 +459,7 @@ namespace UnityEngine
 	{
 		internal static Object Copy(Object original, Transform parent)
 		{
-			Object copy = Copy(original, parent, null, null);
-			return copy;
+			return Copy(original, parent, null, null);
 		}
 
 		internal static Object Copy(Object original, Transform parent, Vector3? position, Quaternion? rotation)

@@ -140,8 +140,7 @@ namespace UnityEngine
 
 		public Component AddComponent(Type type)
 		{
-			Component c = (Component)Activator.CreateInstance(type, true);
-			return Attach(c);
+			return Attach((Component)Activator.CreateInstance(type, true));
 		}
 
 		internal Component Attach(Component c)
