@@ -18,7 +18,6 @@ namespace UnityEngine
 	public static class Engine
 	{
 		internal static readonly List<GameObject> s_objects = new List<GameObject>();
-		internal static bool s_layingAsset;
 
 		static readonly List<Coroutine> s_coroutines = new List<Coroutine>();
 		static readonly List<KeyValuePair<Object, float>> s_destroys = new List<KeyValuePair<Object, float>>();

@@ -102,7 +102,7 @@ namespace UnityEngine
 
 		public GameObject() : this("New Game Object") { }
 
-		public GameObject(string name) : this(name, Engine.s_layingAsset) { }
+		public GameObject(string name) : this(name, false) { }
 
 		internal GameObject(string name, bool isAsset)
 		{
