@@ -346,10 +346,10 @@ public static class Scenes
 		}
 		for (System.Type t = type; t.Assembly == typeof(Hangar).Assembly; t = t.BaseType) {
 			foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly)) {
-				System.Type field = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType;
-				if (field.Assembly == t.Assembly && typeof(Component).IsAssignableFrom(field) && f.GetValue(c) == null && depth < 3) {
-					f.SetValue(c, f.FieldType.IsArray ? System.Array.CreateInstance(field, 0)
-						: Above(parent, field) ?? Wire(field, f.Name.EndsWith("emplate") ? Templates(c.transform) : c.transform, f.Name, depth + 1));
+				System.Type fieldType = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType;
+				if (fieldType.Assembly == t.Assembly && typeof(Component).IsAssignableFrom(fieldType) && f.GetValue(c) == null && depth < 3) {
+					f.SetValue(c, f.FieldType.IsArray ? System.Array.CreateInstance(fieldType, 0)
+						: Above(parent, fieldType) ?? Wire(fieldType, f.Name.EndsWith("emplate") ? Templates(c.transform) : c.transform, f.Name, depth + 1));
 				}
 			}
 		}
