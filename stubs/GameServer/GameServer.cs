@@ -212,9 +212,9 @@ public class GameServer
 		return Results.Text(body, "application/json");
 	}
 
-	string VerifyToken(string accessToken) { return Hex(m_settings.verifyKey, accessToken ?? ""); }
+	string VerifyToken(string accessToken) { return HmacHex(m_settings.verifyKey, accessToken ?? ""); }
 
-	static string Hex(string key, string data)
+	static string HmacHex(string key, string data)
 	{
 		return Convert.ToHexStringLower(HMACSHA256.HashData(Encoding.UTF8.GetBytes(key), Encoding.UTF8.GetBytes(data)));
 	}
@@ -226,7 +226,7 @@ public class GameServer
 	IResult SignIn(HttpContext c, string key, string authCode)
 	{
 		return Answer(c, false, p => {
-			if (authCode != null && authCode != Hex(m_settings.authKey, key.Substring(5))) {
+			if (authCode != null && authCode != HmacHex(m_settings.authKey, key.Substring(5))) {
 				throw new Refused("unauthorized", 401);
 			}
 			Player player;
