@@ -18,7 +18,6 @@ namespace UnityEngine
 	public static class Engine
 	{
 		internal static readonly List<GameObject> s_objects = new List<GameObject>();
-		internal static bool s_layingAsset;
 
 		static readonly List<Coroutine> s_coroutines = new List<Coroutine>();
 		static readonly List<KeyValuePair<Object, float>> s_destroys = new List<KeyValuePair<Object, float>>();
@@ -459,8 +458,7 @@ namespace UnityEngine
 	{
 		internal static Object Copy(Object original, Transform parent)
 		{
-			Object copy = Copy(original, parent, null, null);
-			return copy;
+			return Copy(original, parent, null, null);
 		}
 
 		internal static Object Copy(Object original, Transform parent, Vector3? position, Quaternion? rotation)

@@ -102,7 +102,7 @@ namespace UnityEngine
 
 		public GameObject() : this("New Game Object") { }
 
-		public GameObject(string name) : this(name, Engine.s_layingAsset) { }
+		public GameObject(string name) : this(name, false) { }
 
 		internal GameObject(string name, bool isAsset)
 		{
@@ -140,8 +140,7 @@ namespace UnityEngine
 
 		public Component AddComponent(Type type)
 		{
-			Component c = (Component)Activator.CreateInstance(type, true);
-			return Attach(c);
+			return Attach((Component)Activator.CreateInstance(type, true));
 		}
 
 		internal Component Attach(Component c)
