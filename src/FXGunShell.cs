@@ -64,11 +64,11 @@ public class FXGunShell : MonoBehaviour
 		{
 			// Particles take on the ship's rigidbody velocity so the shells move along with the
 			// ship.
-			var vel = shellsSystem.velocityOverLifetime;
-			var vector3 = weaponAnimationHandler.weapon.owner.spaceShipPhysicalBasedModel.rigidBody.velocity;
-			vel.x = vector3.x;
-			vel.y = vector3.y;
-			vel.z = vector3.z;
+			var velocityOverLifetime = shellsSystem.velocityOverLifetime;
+			var shipVelocity = weaponAnimationHandler.weapon.owner.spaceShipPhysicalBasedModel.rigidBody.velocity;
+			velocityOverLifetime.x = shipVelocity.x;
+			velocityOverLifetime.y = shipVelocity.y;
+			velocityOverLifetime.z = shipVelocity.z;
 
 			// Moves the emitter back by one frame of the ship's local motion, so particles spawn
 			// where the port was this frame.
@@ -89,11 +89,11 @@ public class FXGunShell : MonoBehaviour
 				// wait.
 				if (this != null)
 				{
-					var vel = ammoSystem.velocityOverLifetime;
-					var vector3 = weaponAnimationHandler.weapon.owner.spaceShipPhysicalBasedModel.rigidBody.velocity;
-					vel.x = vector3.x;
-					vel.y = vector3.y;
-					vel.z = vector3.z;
+					var velocityOverLifetime = ammoSystem.velocityOverLifetime;
+					var shipVelocity = weaponAnimationHandler.weapon.owner.spaceShipPhysicalBasedModel.rigidBody.velocity;
+					velocityOverLifetime.x = shipVelocity.x;
+					velocityOverLifetime.y = shipVelocity.y;
+					velocityOverLifetime.z = shipVelocity.z;
 
 					ammoSystem.transform.localPosition = m_ammoPos - weaponAnimationHandler.weapon.owner.spaceShipPhysicalBasedModel.GetLocalVelocity() * Time.deltaTime;
 
