@@ -118,11 +118,11 @@ public class FXWarp : MonoBehaviour
             PlayerInput.Instance.spaceShip.AddOverGFX(m_currentOverGFX);
         }
 
-        foreach (var ass in audioSources)
+        foreach (var audioSource in audioSources)
         {
-            if (ass == null) continue;
+            if (audioSource == null) continue;
             // Volume falls as overlay rises: overlay 0.5 mutes the ship sources fully.
-            ass.volume = 1 - this.m_currentOverGFX * 2;
+            audioSource.volume = 1 - this.m_currentOverGFX * 2;
         }
     }
 
