@@ -201,10 +201,10 @@ public class HUDTargetMarker : MonoBehaviour {
 			return;
 		}
 		RaycastHit hit;
-		Physics.Raycast (HUDMarkersController.Instance.gameCamera.transform.position, target.transform.position - HUDMarkersController.Instance.gameCamera.transform.position, out hit, 50000, ~(1 << 10));
+		Physics.Raycast (HUDMarkersController.Instance.gameCamera.transform.position, target.transform.position - HUDMarkersController.Instance.gameCamera.transform.position, out hit, 50000, ~(1 << (int)Layers.Weapon));
 		Debug.DrawRay (HUDMarkersController.Instance.gameCamera.transform.position, target.transform.position - HUDMarkersController.Instance.gameCamera.transform.position, Color.cyan);
 		if (hit.transform != null) {
-			if (hit.transform.gameObject.layer == 9 || hit.transform.gameObject.layer == 11) {
+			if (hit.transform.gameObject.layer == (int)Layers.Ship || hit.transform.gameObject.layer == 11) {
 				if (PlayerInput.Instance != null && hit.transform == PlayerInput.Instance.spaceShip.transform) {
 					return;
 				}
