@@ -43,14 +43,14 @@ public class HUDMarkersController : MonoBehaviour {
 
 		m_radar = PlayerInput.Instance.spaceShip.GetRadar ();
 		if (m_radar != null) {
-			m_radar.TargetLockingStartEvent += new System.Action<SpaceShip>(MarkerLockingProcessStart);
-			m_radar.TargetLockedEvent += new System.Action<SpaceShip>(MarkerLocked);
-			m_radar.TargetLostEvent += new System.Action<SpaceShip>(MarkerResetLocking);
+			m_radar.TargetLockingStartEvent += MarkerLockingProcessStart;
+			m_radar.TargetLockedEvent += MarkerLocked;
+			m_radar.TargetLostEvent += MarkerResetLocking;
 		}
 
 		// Subscribe before walking the existing objects so none created afterwards are missed.
-		SpaceObject.CreateSpaceObjectEvent += new System.Action<SpaceObject>(CreateMarker);
-		SpaceObject.DestroySpaceObjectEvent += new System.Action<SpaceObject>(DestroyMarker);
+		SpaceObject.CreateSpaceObjectEvent += CreateMarker;
+		SpaceObject.DestroySpaceObjectEvent += DestroyMarker;
 		foreach (DictionaryEntry item in SpaceObject.spaceObjects) {
 			CreateMarker(item.Value as SpaceObject);
 		}
@@ -63,13 +63,13 @@ public class HUDMarkersController : MonoBehaviour {
 			markers = new Hashtable();
 		}
 
-		SpaceObject.CreateSpaceObjectEvent -= new System.Action<SpaceObject>(CreateMarker);
-		SpaceObject.DestroySpaceObjectEvent -= new System.Action<SpaceObject>(DestroyMarker);
+		SpaceObject.CreateSpaceObjectEvent -= CreateMarker;
+		SpaceObject.DestroySpaceObjectEvent -= DestroyMarker;
 
 		if (m_radar != null) {
-			m_radar.TargetLockingStartEvent -= new System.Action<SpaceShip>(MarkerLockingProcessStart);
-			m_radar.TargetLockedEvent -= new System.Action<SpaceShip>(MarkerLocked);
-			m_radar.TargetLostEvent -= new System.Action<SpaceShip>(MarkerResetLocking);
+			m_radar.TargetLockingStartEvent -= MarkerLockingProcessStart;
+			m_radar.TargetLockedEvent -= MarkerLocked;
+			m_radar.TargetLostEvent -= MarkerResetLocking;
 		}
 	}
 
@@ -89,7 +89,7 @@ public class HUDMarkersController : MonoBehaviour {
 		HUDTargetMarker marker = newMarker.GetComponent<HUDTargetMarker>();
 		
 		marker.Init(owner);
-		owner.DisableSpaceObjectEvent += new System.Action<SpaceObject>(DestroyMarker);
+		owner.DisableSpaceObjectEvent += DestroyMarker;
 		
 		// Hashtable.Add throws if the same object is added twice.
 		markers.Add(owner.GetInstanceID(), marker);
@@ -172,7 +172,7 @@ public class HUDMarkersController : MonoBehaviour {
 	/// afterwards.
 	/// </summary>
 	public void DestroyMarker(SpaceObject owner) {
-		owner.DisableSpaceObjectEvent -= new System.Action<SpaceObject>(DestroyMarker);
+		owner.DisableSpaceObjectEvent -= DestroyMarker;
 		HUDTargetMarker marker = markers [owner.GetInstanceID ()] as HUDTargetMarker;
 		if (marker == null) {
 			return;
@@ -187,7 +187,7 @@ public class HUDMarkersController : MonoBehaviour {
 		// OnDestroy when this is Instance.
 		foreach (DictionaryEntry obj in markers) {
 			HUDTargetMarker marker = obj.Value as HUDTargetMarker;
-			marker.target.DisableSpaceObjectEvent -= new System.Action<SpaceObject>(DestroyMarker);
+			marker.target.DisableSpaceObjectEvent -= DestroyMarker;
 			marker.Delete ();
 		}
 	}

@@ -33,8 +33,8 @@ public class HUDTargetMarker : MonoBehaviour {
 		target = inputOwner;
 		m_radar = PlayerInput.Instance.spaceShip.GetRadar();
 		if (m_radar != null) {
-			m_radar.TargetLockingEvent += new System.Action<float>(SetLockingProgress);
-			m_radar.TargetLostEvent += new System.Action<SpaceShip>(SetLockingProgress);
+			m_radar.TargetLockingEvent += SetLockingProgress;
+			m_radar.TargetLostEvent += SetLockingProgress;
 		}
 		// Objects tagged "info" keep the template name; others are looked up by their
 		// NetworkIdentity asset id.
@@ -110,8 +110,8 @@ public class HUDTargetMarker : MonoBehaviour {
 
 	public void OnDestroy() {
 		if (m_radar != null) {
-			m_radar.TargetLockingEvent -= new System.Action<float>(SetLockingProgress);
-			m_radar.TargetLostEvent -= new System.Action<SpaceShip>(SetLockingProgress);			
+			m_radar.TargetLockingEvent -= SetLockingProgress;
+			m_radar.TargetLostEvent -= SetLockingProgress;			
 		}
 	}
 
