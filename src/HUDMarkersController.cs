@@ -185,8 +185,8 @@ public class HUDMarkersController : MonoBehaviour {
 	public void DestroyAllMarkers() {
 		// Markers are destroyed and their owners unhooked, but the table is cleared only in
 		// OnDestroy when this is Instance.
-		foreach (DictionaryEntry obj in markers) {
-			HUDTargetMarker marker = obj.Value as HUDTargetMarker;
+		foreach (DictionaryEntry entry in markers) {
+			HUDTargetMarker marker = entry.Value as HUDTargetMarker;
 			marker.target.DisableSpaceObjectEvent -= DestroyMarker;
 			marker.Delete ();
 		}
