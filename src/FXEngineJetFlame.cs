@@ -18,7 +18,7 @@ public class FXEngineJetFlame : MonoBehaviour {
 
 	public void Start()
 	{
-		if(((SpaceShipFighter)owner).objectType == ResourceBuildManager.BuildType.network)
+		if(owner.objectType == ResourceBuildManager.BuildType.network)
 		{
 			// Network-built ships show the flame at 1.25 until a throttle event arrives.
 			targetThrottle = 1.25f;

@@ -22,7 +22,7 @@ public class FXEngineJetFlare : MonoBehaviour
 
 		// Network ships start at full throttle, since they may not raise a throttle event before
 		// their first frame.
-		if (((SpaceShipFighter)owner).objectType == ResourceBuildManager.BuildType.network)
+		if (owner.objectType == ResourceBuildManager.BuildType.network)
 		{
 			targetThrottle = 1;
 		}

@@ -23,7 +23,7 @@ public class FXSpaceObjectDestroyHandler : MonoBehaviour
             return;
         }
 
-        FXController fx = Instantiate(shipExplosion, transform.position, transform.rotation) as FXController;
+        FXController fx = Instantiate(shipExplosion, transform.position, transform.rotation);
         fx.Play();
 
         // Explosion instance is removed after 5 seconds regardless of its own duration.

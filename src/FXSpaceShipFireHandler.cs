@@ -19,7 +19,7 @@ public class FXSpaceShipFireHandler : MonoBehaviour
     {
         if (fire)
         {
-            createdShipFire = Instantiate(shipFire, transform.position, transform.rotation) as FXController;
+            createdShipFire = Instantiate(shipFire, transform.position, transform.rotation);
             // Parenting to the ship makes the fire follow it instead of staying at the spawn
             // point.
             createdShipFire.transform.SetParent(owner.transform);

@@ -24,7 +24,7 @@ public class HUDControlCursorHelper : MonoBehaviour
 
         if (delta != Vector2.zero)
         {
-            rootPivot.rotation = Quaternion.LookRotation((Vector3)delta);
+            rootPivot.rotation = Quaternion.LookRotation(delta);
         }
 
         // Distance is a fraction of screen width so thresholds are resolution independent.

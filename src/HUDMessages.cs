@@ -227,7 +227,7 @@ public class HUDMessages : MonoBehaviour
 
     public UIKillLogText CreateMessage ( string message, MessageType msgType, float delay )
     {
-        UIKillLogText newMessage =  Instantiate(textTemplate) as UIKillLogText;
+        UIKillLogText newMessage =  Instantiate(textTemplate);
 
         newMessage.SetDelay(delay, true);
 
