@@ -2,17 +2,17 @@ using UnityEngine;
 
 public class FXExpFlare : FXFlareIntensity, IFX
 {
-	private float initBrgh;
+	private float flashStrength;
 	
     public override void Update()
     {
 		// Runs only while decaying. The frame that clamps to 0 still sends 0 to the flare, then
 		// this block goes idle.
-		if (initBrgh != 0)
+		if (flashStrength != 0)
 		{
-			initBrgh -= Time.deltaTime * 5f;
-			initBrgh = Mathf.Clamp(initBrgh, 0f, 1f);
-			SetEngineFlareStrength(initBrgh);
+			flashStrength -= Time.deltaTime * 5f;
+			flashStrength = Mathf.Clamp(flashStrength, 0f, 1f);
+			SetEngineFlareStrength(flashStrength);
 		}
 		
 		base.Update();
@@ -21,11 +21,11 @@ public class FXExpFlare : FXFlareIntensity, IFX
     public void Play(int inputModuleId)
     {
 		// Decays at 5 per second, so a flash lasts 0.2 s.
-		initBrgh = 1;
+		flashStrength = 1;
     }
 
     public void Stop()
     {
-		initBrgh = 0;
+		flashStrength = 0;
     }
 }
