@@ -26,7 +26,7 @@ public class HUDCircleProgress : HUDText {
 
 			currentValue = Mathf.Lerp(currentValue, value, 3 * Time.deltaTime);
 
-			float finalValue = Mathf.Lerp(startAngle, endAngle, currentValue);
+			float angle = Mathf.Lerp(startAngle, endAngle, currentValue);
 
 			if (nonPercentValue) {
 				float currentNonPercentValue = Mathf.Lerp (0, maxValue, currentValue);
@@ -37,7 +37,7 @@ public class HUDCircleProgress : HUDText {
 				SetText (prefix + Math.Ceiling (percentValue).ToString () + postfix);
 			}
 
-			transform.localRotation = Quaternion.Euler (new Vector3 (0, 0, finalValue));
+			transform.localRotation = Quaternion.Euler (new Vector3 (0, 0, angle));
 		}
 	}
 
