@@ -44,9 +44,9 @@ public class FXShortSplash : MonoBehaviour, IFX
         // Roll is added on top of the current rotation, so repeated plays keep accumulating random
         // spin.
         transform.localRotation = transform.localRotation * Quaternion.Euler(new Vector3(0, 0, Random.Range(0, 360f)));
-        var randomFrontIndex = UnityEngine.Random.Range(0, textures.Length);
+        var textureIndex = UnityEngine.Random.Range(0, textures.Length);
 
-        mRenderer.material.mainTexture = textures[randomFrontIndex];
+        mRenderer.material.mainTexture = textures[textureIndex];
 
         Show();
         yield return new WaitForSeconds(0.03f);
