@@ -24,8 +24,8 @@ public class HUDControlCursor : MonoBehaviour, IDragHandler
         cursorImage.transform.position = m_cursorTargetPosition;
 
         // Ray direction is a unit vector, so the anchor is one unit from the camera along the aim.
-        var direction = gameCamera.ScreenPointToRay(cursorImage.transform.position);
-        m_strobeAnchorPoint = direction.direction;
+        var ray = gameCamera.ScreenPointToRay(cursorImage.transform.position);
+        m_strobeAnchorPoint = ray.direction;
 
         sensivity = PlayerPrefs.GetFloat("control-sensivity", 0.5f);
     }
