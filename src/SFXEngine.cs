@@ -107,10 +107,10 @@ public class SFXEngine : MonoBehaviour
     {
         // The throttle is clamped to the range 0 to 1.5 before it is compared, so repeated
         // out-of-range values do not retrigger the sound.
-        var sendThrottle = Mathf.Clamp(throttle, 0, 1.5f);
-        if (m_throttle != sendThrottle)
+        var clampedThrottle = Mathf.Clamp(throttle, 0, 1.5f);
+        if (m_throttle != clampedThrottle)
         {
-            m_throttle = sendThrottle;
+            m_throttle = clampedThrottle;
             if (!m_throttleChanging)
             {
                 m_throttleChanging = true;
