@@ -12,7 +12,7 @@ public class FXGlobalNoiseIntensityController : MonoBehaviour
     /// its own fixed step.
     /// </summary>
     public static float noiseIntensity;
-    static float m_noiseIntensity = 0.1f;
+    static float m_baseNoiseIntensity = 0.1f;
 
     public static float throttle;
 
@@ -23,7 +23,7 @@ public class FXGlobalNoiseIntensityController : MonoBehaviour
 	{
         // Inside FixedUpdate, Time.deltaTime returns the fixed step. The target is 0.1 + throttle,
         // so throttle ≥ 0.9 saturates at 1.
-        noiseIntensity = Mathf.Lerp(noiseIntensity, m_noiseIntensity + throttle, smooth * Time.deltaTime);
+        noiseIntensity = Mathf.Lerp(noiseIntensity, m_baseNoiseIntensity + throttle, smooth * Time.deltaTime);
         noiseIntensity = Mathf.Clamp(noiseIntensity, 0f, 1f);
     }
 }
