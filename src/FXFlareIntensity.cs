@@ -35,8 +35,7 @@ public class FXFlareIntensity : MonoBehaviour
             // Eases at 10 per second toward the strength set by SetEngineFlareStrength.
             engineFlareStrength = Mathf.Lerp(engineFlareStrength, targetEngineStrength, 10 * Time.deltaTime);
 
-            float dist = 1;
-            dist = Vector3.Distance(transform.position, Camera.main.transform.position);
+            float dist = Vector3.Distance(transform.position, Camera.main.transform.position);
             // Brightness is curve(distance) × engineStrength × eased strength × a per-frame random
             // factor. With the defaults, that factor adds ±5 % flicker.
             lensFlare.brightness = flareIntensityCurve.Evaluate(dist) * engineStrength * engineFlareStrength * Random.Range(engineFlareStrengthMinRandom, engineFlareStrengthMaxRandom);

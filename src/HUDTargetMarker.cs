@@ -157,8 +157,7 @@ public class HUDTargetMarker : MonoBehaviour {
 		// Lerp with 10 * deltaTime smooths the helper's swing instead of snapping each frame.
 		helperPivot.localRotation = Quaternion.Lerp (helperPivot.localRotation, Quaternion.Euler (Vector3.forward * angle), 10 * Time.deltaTime);
 
-		Vector2 position = Vector2.zero;
-		position = HUDMarkersController.Instance.gameCamera.WorldToScreenPoint(target.transform.position);
+		Vector2 position = HUDMarkersController.Instance.gameCamera.WorldToScreenPoint(target.transform.position);
 		marker.position = position;
 
 		Vector2 dirPreemption = Vector2.zero;
