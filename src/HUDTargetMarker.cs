@@ -33,8 +33,8 @@ public class HUDTargetMarker : MonoBehaviour {
 		target = inputOwner;
 		m_radar = PlayerInput.Instance.spaceShip.GetRadar();
 		if (m_radar != null) {
-			m_radar.TargetLockingEvent += new System.Action<float>(SetLockingProgress);
-			m_radar.TargetLostEvent += new System.Action<SpaceShip>(SetLockingProgress);
+			m_radar.TargetLockingEvent += SetLockingProgress;
+			m_radar.TargetLostEvent += SetLockingProgress;
 		}
 		// Objects tagged "info" keep the template name; others are looked up by their
 		// NetworkIdentity asset id.
@@ -110,8 +110,8 @@ public class HUDTargetMarker : MonoBehaviour {
 
 	public void OnDestroy() {
 		if (m_radar != null) {
-			m_radar.TargetLockingEvent -= new System.Action<float>(SetLockingProgress);
-			m_radar.TargetLostEvent -= new System.Action<SpaceShip>(SetLockingProgress);			
+			m_radar.TargetLockingEvent -= SetLockingProgress;
+			m_radar.TargetLostEvent -= SetLockingProgress;			
 		}
 	}
 
@@ -157,8 +157,7 @@ public class HUDTargetMarker : MonoBehaviour {
 		// Lerp with 10 * deltaTime smooths the helper's swing instead of snapping each frame.
 		helperPivot.localRotation = Quaternion.Lerp (helperPivot.localRotation, Quaternion.Euler (Vector3.forward * angle), 10 * Time.deltaTime);
 
-		Vector2 position = Vector2.zero;
-		position = HUDMarkersController.Instance.gameCamera.WorldToScreenPoint(target.transform.position);
+		Vector2 position = HUDMarkersController.Instance.gameCamera.WorldToScreenPoint(target.transform.position);
 		marker.position = position;
 
 		Vector2 dirPreemption = Vector2.zero;
@@ -201,10 +200,10 @@ public class HUDTargetMarker : MonoBehaviour {
 			return;
 		}
 		RaycastHit hit;
-		Physics.Raycast (HUDMarkersController.Instance.gameCamera.transform.position, target.transform.position - HUDMarkersController.Instance.gameCamera.transform.position, out hit, 50000, ~(1 << 10));
+		Physics.Raycast (HUDMarkersController.Instance.gameCamera.transform.position, target.transform.position - HUDMarkersController.Instance.gameCamera.transform.position, out hit, 50000, ~(1 << (int)Layers.Weapon));
 		Debug.DrawRay (HUDMarkersController.Instance.gameCamera.transform.position, target.transform.position - HUDMarkersController.Instance.gameCamera.transform.position, Color.cyan);
 		if (hit.transform != null) {
-			if (hit.transform.gameObject.layer == 9 || hit.transform.gameObject.layer == 11) {
+			if (hit.transform.gameObject.layer == (int)Layers.Ship || hit.transform.gameObject.layer == 11) {
 				if (PlayerInput.Instance != null && hit.transform == PlayerInput.Instance.spaceShip.transform) {
 					return;
 				}
