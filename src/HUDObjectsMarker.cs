@@ -38,10 +38,6 @@ public class HUDObjectsMarker : MonoBehaviour {
 
 		owner = inputOwner;
 
-		bodyAnimation = body.GetComponent<Animation>();
-		arrowAnimation = arrow.GetComponent<Animation>();
-		progressAnimation = progress.GetComponent<Animation>();
-
 		bodyImage = body.GetComponent<Image> ();
 		progressImage = progress.GetComponent<Image> ();
 
