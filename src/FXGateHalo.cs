@@ -10,8 +10,6 @@ public class FXGateHalo : MonoBehaviour
 
 	public void Start()
 	{
-		m_renderer.GetComponent<MeshRenderer>();
-
 		// Reading .material gives this renderer its own material copy, so other renderers are not
 		// scrolled.
 		m_offset = m_renderer.material.GetTextureOffset("_MainTex");
