@@ -97,7 +97,7 @@ public class Charge : NetworkBehaviour {
         if (chargeIsActive) {
             // raycast to collision            
             RaycastHit info;
-            if (Physics.Raycast(transform.position, WorldSpeed.normalized, out info, WorldSpeed.magnitude * Time.deltaTime * 2.0f, (1 << 8) | (1 << 9))) {
+            if (Physics.Raycast(transform.position, WorldSpeed.normalized, out info, WorldSpeed.magnitude * Time.deltaTime * 2.0f, (1 << 8) | (1 << (int)Layers.Ship))) {
                 if (info.collider.material.name != "system (Instance)" && info.transform.tag != "Player") {
                     Hit(info);
                 }                

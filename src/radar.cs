@@ -85,10 +85,10 @@ public class Radar : Subsystem
                 RaycastHit hit;
                 // Layer 10 is masked out of the ray, yet hits on layer 9 or 10 are both accepted
                 // below.
-                Physics.Raycast(m_raycastPoint.position, target.transform.position - m_raycastPoint.position, out hit, lockingRange, ~(1 << 10));
+                Physics.Raycast(m_raycastPoint.position, target.transform.position - m_raycastPoint.position, out hit, lockingRange, ~(1 << (int)Layers.Weapon));
                 if (hit.transform != null)
                 {
-                    if (hit.transform.gameObject.layer == 9 || hit.transform.gameObject.layer == 10)
+                    if (hit.transform.gameObject.layer == (int)Layers.Ship || hit.transform.gameObject.layer == (int)Layers.Weapon)
                     {
                         //Forward check
                         if (localSpacePosition.z <= 0)
@@ -147,13 +147,13 @@ public class Radar : Subsystem
             RaycastHit hit;
             // The range is fixed at 50000 here, and only layer 9 counts as a clear line, unlike
             // the search which also accepts layer 10.
-            Physics.Raycast(m_raycastPoint.position, currentTarget.transform.position - m_raycastPoint.position, out hit, 50000, ~(1 << 10));
+            Physics.Raycast(m_raycastPoint.position, currentTarget.transform.position - m_raycastPoint.position, out hit, 50000, ~(1 << (int)Layers.Weapon));
             if (hit.transform == null)
             {
                 OnTargetLost(currentTarget);
                 return;
             }
-            if (hit.transform.gameObject.layer != 9)
+            if (hit.transform.gameObject.layer != (int)Layers.Ship)
             {
                 OnTargetLost(currentTarget);
                 return;
