@@ -63,8 +63,8 @@ public class Radar : Subsystem
         // most one ship at a time.
         if (processedTarget == null && currentTarget == null)
         {
-            SpaceShip tempTarget = null;
-            float temMag = 0;
+            SpaceShip bestTarget = null;
+            float bestOffset = 0;
             //Detect target
             foreach (DictionaryEntry entry in SpaceObject.spaceObjects)
             {
@@ -107,32 +107,32 @@ public class Radar : Subsystem
                             continue;
                         }
 
-                        if (tempTarget == null)
+                        if (bestTarget == null)
                         {
-                            tempTarget = target;
+                            bestTarget = target;
                             // The score is the off-axis offset, |x| + |y| of the normalised local
                             // direction; smaller means nearer the centre of view.
-                            temMag = Mathf.Abs(normalizedPosition.x) + Mathf.Abs(normalizedPosition.y);
+                            bestOffset = Mathf.Abs(normalizedPosition.x) + Mathf.Abs(normalizedPosition.y);
                         }
                         else
                         {
-                            float tempMag2 = Mathf.Abs(normalizedPosition.x) + Mathf.Abs(normalizedPosition.y);
-                            if (tempMag2 < temMag)
+                            float offset = Mathf.Abs(normalizedPosition.x) + Mathf.Abs(normalizedPosition.y);
+                            if (offset < bestOffset)
                             {
-                                tempTarget = target;
-                                temMag = tempMag2;
+                                bestTarget = target;
+                                bestOffset = offset;
                             }
                         }
                     }
                 }
             }
 
-            if (tempTarget != null)
+            if (bestTarget != null)
             {
-                OnTargetLockingProcessStart(tempTarget);
+                OnTargetLockingProcessStart(bestTarget);
                 // The held-target checks below run in the same frame, but currentTarget stays null
                 // until locking completes.
-                tempTarget = null;
+                bestTarget = null;
             }
         }
 
@@ -192,12 +192,12 @@ public class Radar : Subsystem
     /// </summary>
     private IEnumerator LockingProcess(float time, SpaceShip inputTarget)
     {
-        float start_time = Time.time;
-        while (Time.time < start_time + lockingSpeed)
+        float startTime = Time.time;
+        while (Time.time < startTime + lockingSpeed)
         {
             // Progress runs from 0 towards 1; with lockingSpeed 2, one second in it reads 0.5. It
             // is reported before the checks, so a loss frame still sends a progress value.
-            lockingProgress = (Time.time - start_time) / (lockingSpeed);
+            lockingProgress = (Time.time - startTime) / (lockingSpeed);
 
             if (TargetLockingEvent != null)
                 TargetLockingEvent(lockingProgress);
@@ -368,14 +368,14 @@ public class Radar : Subsystem
         {
             // Each weapon overwrites interceptPoint, so only the last non-null weapon's muzzle and
             // charge speed decide it.
-            foreach (var t_weapon in shooterShip.weapons)
+            foreach (var weapon in shooterShip.weapons)
             {
-                if (t_weapon == null) continue;
+                if (weapon == null) continue;
 
-                Vector3 distance = currentTarget.transform.position - t_weapon.projectileStartPoint.position;
+                Vector3 distance = currentTarget.transform.position - weapon.projectileStartPoint.position;
                 // Uses the target's world velocity, not one relative to the shooter.
-                float t_out = FirstOrderInterceptTime(t_weapon.charge.chargeSpeed, distance, currentTarget.velocity); // t_out - time when charge reachs the target
-                interceptPoint = currentTarget.transform.position + (t_out * currentTarget.velocity); // calculates intercept point
+                float interceptTime = FirstOrderInterceptTime(weapon.charge.chargeSpeed, distance, currentTarget.velocity); // interceptTime - time when charge reachs the target
+                interceptPoint = currentTarget.transform.position + (interceptTime * currentTarget.velocity); // calculates intercept point
             }
         }
 
