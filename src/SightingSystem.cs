@@ -49,13 +49,13 @@ public class SightingSystem : Subsystem
         // The point comes from the radar, not from the target held here.
         if (target != null && radar != null)
         {
-            foreach (var t_weapon in shooterShip.weapons)
+            foreach (var weapon in shooterShip.weapons)
             {
-                if (t_weapon == null) continue;
-                t_weapon.SetAttackPoint(radar.interceptPoint); // correct the attackpoint
+                if (weapon == null) continue;
+                weapon.SetAttackPoint(radar.interceptPoint); // correct the attackpoint
 
                 // draw debug line for target
-                Debug.DrawLine(t_weapon.projectileStartPoint.position, radar.interceptPoint, Color.green);
+                Debug.DrawLine(weapon.projectileStartPoint.position, radar.interceptPoint, Color.green);
             }
         }
         else
