@@ -123,7 +123,7 @@ public class LevelManager : NetworkBehaviour {
     
     [ServerCallback()]
     public void Update() {
-        int num;
+        int winnerGroup;
         int index;
         if (NetworkServer.active == false) {
             return;
@@ -140,18 +140,18 @@ public class LevelManager : NetworkBehaviour {
         // Time ran out: same winner rule and victory bonus as the kill-limit path, but the match
         // stops at once instead of after a delay.
         if (this.m_timer <= 0f) {
-            num = 0;
+            winnerGroup = 0;
             if (this.firstTeamKills > this.secondTeamKills) {
-                num = 1;
+                winnerGroup = 1;
             }
             if (this.secondTeamKills > this.firstTeamKills) {
-                num = 2;
+                winnerGroup = 2;
             }
             ClientInfo[] clientInfoArr = new ClientInfo[this.clientsInfo.Count];
             this.clientsInfo.Values.CopyTo(clientInfoArr, 0);
             for (index = 0; index < clientInfoArr.Length; index += 1) {
                 Debug.Log(((("Name " + this.clientsInfo[clientInfoArr[index].assetId].userName) + " | EXP ") + this.clientsInfo[clientInfoArr[index].assetId].exp) + " | CR " + this.clientsInfo[clientInfoArr[index].assetId].credits);
-                if (clientInfoArr[index].group == num) {
+                if (clientInfoArr[index].group == winnerGroup) {
                     clientInfoArr[index].win = true;
                     // ClientInfo is written back into the dictionary after editing because the
                     // copy in the array is assigned separately from the stored entry.
@@ -313,11 +313,11 @@ public class LevelManager : NetworkBehaviour {
     }
 
     [ServerCallback()]
-    public void OnDisableSpaceObject(SpaceObject disabledSDpaceObject) {
-        int num;
+    public void OnDisableSpaceObject(SpaceObject disabledSpaceObject) {
+        int winnerGroup;
         int index;
-        float num10;
-        float num11;
+        float expReward;
+        float creditsReward;
         if (NetworkServer.active == false) {
             return;
         }
@@ -326,123 +326,123 @@ public class LevelManager : NetworkBehaviour {
             return;
         }
         List<ClientInfo> source = new List<ClientInfo>();
-        AttackArgs lastAttackArgs = disabledSDpaceObject.GetLastAttackArgs();
-        NetworkHash128 assetId = disabledSDpaceObject.GetComponent<NetworkIdentity>().assetId;
+        AttackArgs lastAttackArgs = disabledSpaceObject.GetLastAttackArgs();
+        NetworkHash128 assetId = disabledSpaceObject.GetComponent<NetworkIdentity>().assetId;
         // Throws if the destroyed object's assetId is not registered, as does the attacker lookup
         // below.
-        ClientInfo value = this.clientsInfo[assetId];
-        value.deaths += 1;
-        this.clientsInfo[assetId] = value;
-        source.Add(value);
-        GameObject obj2 = ClientScene.FindLocalObject(lastAttackArgs.attacker);
-        if (obj2 != null) {
-            NetworkHash128 assetId2 = obj2.GetComponent<NetworkIdentity>().assetId;
-            ClientInfo info2 = this.clientsInfo[assetId2];
+        ClientInfo victimInfo = this.clientsInfo[assetId];
+        victimInfo.deaths += 1;
+        this.clientsInfo[assetId] = victimInfo;
+        source.Add(victimInfo);
+        GameObject killerObject = ClientScene.FindLocalObject(lastAttackArgs.attacker);
+        if (killerObject != null) {
+            NetworkHash128 killerAssetId = killerObject.GetComponent<NetworkIdentity>().assetId;
+            ClientInfo killerInfo = this.clientsInfo[killerAssetId];
             // A team kill takes one kill away from the attacker and from the victim's team
             // counter.
-            if (value.group == info2.group) {
-                info2.kills -= 1;
-                if (value.group == 1) {
+            if (victimInfo.group == killerInfo.group) {
+                killerInfo.kills -= 1;
+                if (victimInfo.group == 1) {
                     LevelManager.Instance.NetworkfirstTeamKills = LevelManager.Instance.firstTeamKills - 1;
                 }
-                if (value.group == 2) {
+                if (victimInfo.group == 2) {
                     LevelManager.Instance.NetworksecondTeamKills = LevelManager.Instance.secondTeamKills - 1;
                 }
             }
             else {
-                info2.kills += 1;
+                killerInfo.kills += 1;
                 // Team counters only change for groups 1 and 2; other groups leave both unchanged.
-                if (info2.group == 1) {
+                if (killerInfo.group == 1) {
                     LevelManager.Instance.NetworkfirstTeamKills = LevelManager.Instance.firstTeamKills + 1;
                 }
-                if (info2.group == 2) {
+                if (killerInfo.group == 2) {
                     LevelManager.Instance.NetworksecondTeamKills = LevelManager.Instance.secondTeamKills + 1;
                 }
             }
-            this.clientsInfo[assetId2] = info2;
-            source.Add(info2);
+            this.clientsInfo[killerAssetId] = killerInfo;
+            source.Add(killerInfo);
         }
         // Rank multiplier on all points, exp and credits from this kill; any rank outside 1-5
         // keeps 1.
-        float num5 = 1f;
+        float rankFactor = 1f;
         switch (ApplicationManager.Instance.rank) {
             case 1:
-                num5 = 12.64375f;
+                rankFactor = 12.64375f;
                 break;
             case 2:
-                num5 = 1.950750f;
+                rankFactor = 1.950750f;
                 break;
             case 3:
-                num5 = 0.614125f;
+                rankFactor = 0.614125f;
                 break;
             case 4:
-                num5 = 0.216750f;
+                rankFactor = 0.216750f;
                 break;
             case 5:
-                num5 = 0.0578f;
+                rankFactor = 0.0578f;
                 break;
         }
-        HttpShipset shipset = new HttpShipset(value.shipConfig);
+        HttpShipset shipset = new HttpShipset(victimInfo.shipConfig);
         HttpShip ship = BackendManager.GetShip(shipset.shipId);
         HttpShipFighter shipFighter = BackendManager.GetShipFighter(ship.shipFighterId);
         // Base reward rate scales with the victim ship's price per unit of shield plus armor, so
         // pricier ships per durability pay more.
-        float num7 = ((float)shipFighter.shieldCapacity + shipFighter.hullArmor);
-        // If shield plus armor is zero this divides by zero and num8 becomes infinite or NaN.
-        float num8 = (shipset.CalculateCRPrice(true) / num7) * 0.022f;
+        float durability = ((float)shipFighter.shieldCapacity + shipFighter.hullArmor);
+        // If shield plus armor is zero this divides by zero and rewardRate becomes infinite or NaN.
+        float rewardRate = (shipset.CalculateCRPrice(true) / durability) * 0.022f;
         // An attacker object that no longer exists on the server is skipped and gets no reward.
-        foreach (AttackArgs attackArgs in disabledSDpaceObject.lastAttack) {
-            bool flag = attackArgs.attacker == lastAttackArgs.attacker;
+        foreach (AttackArgs attackArgs in disabledSpaceObject.lastAttack) {
+            bool isKiller = attackArgs.attacker == lastAttackArgs.attacker;
             GameObject attackerObject = ClientScene.FindLocalObject(attackArgs.attacker);
             if (attackerObject == null) {
                 continue;
             }
             NetworkHash128 attackerAssetId = attackerObject.GetComponent<NetworkIdentity>().assetId;
-            ClientInfo info4 = this.clientsInfo[attackerAssetId];
+            ClientInfo attackerInfo = this.clientsInfo[attackerAssetId];
             // shipSetsInfo is keyed by connectionId as a string; a missing entry gives a default
             // ClientShip.
-            ClientShip clientShip = LevelManager.Instance.shipSetsInfo.ContainsKey(info4.connectionId.ToString()) ? LevelManager.Instance.shipSetsInfo[info4.connectionId.ToString()] : new ClientShip();
+            ClientShip clientShip = LevelManager.Instance.shipSetsInfo.ContainsKey(attackerInfo.connectionId.ToString()) ? LevelManager.Instance.shipSetsInfo[attackerInfo.connectionId.ToString()] : new ClientShip();
             // Per attacker: points base is 2% and credits base 3.5% of damage times rate, e.g.
-            // damage 200 with num8 0.5 gives 100, so 2 points and 3.5 credits before multipliers.
-            float num9 = attackArgs.damage * num8;
-            num10 = num9 * 0.02f;
-            num11 = num9 * 0.035f;
+            // damage 200 with rewardRate 0.5 gives 100, so 2 points and 3.5 credits before multipliers.
+            float reward = attackArgs.damage * rewardRate;
+            expReward = reward * 0.02f;
+            creditsReward = reward * 0.035f;
             // The attacker who landed the last hit earns 1.5x and is reported as the killer;
             // everyone else in lastAttack counts as an assist.
-            if (flag) {
-                num10 *= 1.5f;
-                num11 *= 1.5f;
+            if (isKiller) {
+                expReward *= 1.5f;
+                creditsReward *= 1.5f;
             }
             // Damaging a teammate turns the reward into a penalty of twice its size.
-            if (value.group == info4.group) {
-                num10 *= -2f;
-                num11 *= -2f;
+            if (victimInfo.group == attackerInfo.group) {
+                expReward *= -2f;
+                creditsReward *= -2f;
             }
-            num10 *= num5;
-            num11 *= num5;
+            expReward *= rankFactor;
+            creditsReward *= rankFactor;
             if (shipset.characterId == "bot") {
-                num10 *= 0.5f;
-                num11 *= 0.5f;
+                expReward *= 0.5f;
+                creditsReward *= 0.5f;
             }
             // Points are taken before the ship's expMod and crMod apply, so those mods change exp
             // and credits only.
-            info4.points += (int)num10;
-            num10 *= 1f + clientShip.expMod;
-            num11 *= 1f + clientShip.crMod;
-            info4.exp += (int)num10;
-            info4.credits += (int)num11;
-            this.clientsInfo[attackerAssetId] = info4;
-            source.Add(info4);
-            if (flag) {
-                this.CallRpcOnKill(attackArgs, (int)num10, (int)num11);
+            attackerInfo.points += (int)expReward;
+            expReward *= 1f + clientShip.expMod;
+            creditsReward *= 1f + clientShip.crMod;
+            attackerInfo.exp += (int)expReward;
+            attackerInfo.credits += (int)creditsReward;
+            this.clientsInfo[attackerAssetId] = attackerInfo;
+            source.Add(attackerInfo);
+            if (isKiller) {
+                this.CallRpcOnKill(attackArgs, (int)expReward, (int)creditsReward);
                 if (LevelManager.KillShipEvent != null) {
-                    LevelManager.KillShipEvent(attackArgs, (int)num10, (int)num11);
+                    LevelManager.KillShipEvent(attackArgs, (int)expReward, (int)creditsReward);
                 }
             }
             else {
-                this.CallRpcOnAssistKill(attackArgs, (int)num10, (int)num11);
+                this.CallRpcOnAssistKill(attackArgs, (int)expReward, (int)creditsReward);
                 if (LevelManager.AssistKillShipEvent != null) {
-                    LevelManager.AssistKillShipEvent(attackArgs, (int)num10, (int)num11);
+                    LevelManager.AssistKillShipEvent(attackArgs, (int)expReward, (int)creditsReward);
                 }
             }
         }
@@ -458,26 +458,26 @@ public class LevelManager : NetworkBehaviour {
         if (this.firstTeamKills >= ApplicationManager.Instance.maxKillsPerRound || this.secondTeamKills >= ApplicationManager.Instance.maxKillsPerRound) {
             // Winner group: 0 on a tie, so no player gets the victory bonus unless some ClientInfo
             // has group 0.
-            num = 0;
+            winnerGroup = 0;
             if (this.firstTeamKills > this.secondTeamKills) {
-                num = 1;
+                winnerGroup = 1;
             }
             if (this.secondTeamKills > this.firstTeamKills) {
-                num = 2;
+                winnerGroup = 2;
             }
-            ClientInfo[] clientInfoArr2 = new ClientInfo[this.clientsInfo.Count];
-            this.clientsInfo.Values.CopyTo(clientInfoArr2, 0);
-            for (index = 0; index < clientInfoArr2.Length; index += 1) {
-                Debug.Log(((("Name " + this.clientsInfo[clientInfoArr2[index].assetId].userName) + " | EXP ") + this.clientsInfo[clientInfoArr2[index].assetId].exp) + " | CR " + this.clientsInfo[clientInfoArr2[index].assetId].credits);
-                if (clientInfoArr2[index].group == num) {
-                    clientInfoArr2[index].win = true;
+            ClientInfo[] clientInfoArr = new ClientInfo[this.clientsInfo.Count];
+            this.clientsInfo.Values.CopyTo(clientInfoArr, 0);
+            for (index = 0; index < clientInfoArr.Length; index += 1) {
+                Debug.Log(((("Name " + this.clientsInfo[clientInfoArr[index].assetId].userName) + " | EXP ") + this.clientsInfo[clientInfoArr[index].assetId].exp) + " | CR " + this.clientsInfo[clientInfoArr[index].assetId].credits);
+                if (clientInfoArr[index].group == winnerGroup) {
+                    clientInfoArr[index].win = true;
                     // Bonus is added before the booster multiplies, e.g. exp 100 with
                     // victoryBooster 1.5 gives (100 + 250) * 1.5 = 525; credits 200 gives (200 +
                     // 500) * 1.5 = 1050.
-                    clientInfoArr2[index].exp = (int)(((float)clientInfoArr2[index].exp + 250f) * ApplicationManager.Instance.victoryBooster);
-                    clientInfoArr2[index].credits = (int)(((float)clientInfoArr2[index].credits + 500f) * ApplicationManager.Instance.victoryBooster);
-                    this.clientsInfo[clientInfoArr2[index].assetId] = clientInfoArr2[index];
-                    Debug.Log(((("Name " + this.clientsInfo[clientInfoArr2[index].assetId].userName) + " | EXP ") + this.clientsInfo[clientInfoArr2[index].assetId].exp) + " | CR " + this.clientsInfo[clientInfoArr2[index].assetId].credits);
+                    clientInfoArr[index].exp = (int)(((float)clientInfoArr[index].exp + 250f) * ApplicationManager.Instance.victoryBooster);
+                    clientInfoArr[index].credits = (int)(((float)clientInfoArr[index].credits + 500f) * ApplicationManager.Instance.victoryBooster);
+                    this.clientsInfo[clientInfoArr[index].assetId] = clientInfoArr[index];
+                    Debug.Log(((("Name " + this.clientsInfo[clientInfoArr[index].assetId].userName) + " | EXP ") + this.clientsInfo[clientInfoArr[index].assetId].exp) + " | CR " + this.clientsInfo[clientInfoArr[index].assetId].credits);
                 }
             }
             // Completion is delayed two seconds so the final kill and score update reach clients
@@ -740,47 +740,47 @@ public class LevelManager : NetworkBehaviour {
     }
     
     public override bool OnSerialize(NetworkWriter writer, bool forceAll) {
-        bool flag;
+        bool changed;
         if (forceAll) {
             writer.WritePackedUInt32((uint)this.firstTeamKills);
             writer.WritePackedUInt32((uint)this.secondTeamKills);
             writer.WritePackedUInt32((uint)this.timer);
             return true;
         }
-        flag = false;
+        changed = false;
         // A changed-bits header is written once before the first changed value; read order must
         // match OnDeserialize.
         if ((base.syncVarDirtyBits & 1u) != 0u) {
-            if (flag == false) {
+            if (changed == false) {
                 writer.WritePackedUInt32(base.syncVarDirtyBits);
-                flag = true;
+                changed = true;
             }
             writer.WritePackedUInt32((uint)this.firstTeamKills);
         }
         if ((base.syncVarDirtyBits & 2u) != 0u) {
-            if (flag == false) {
+            if (changed == false) {
                 writer.WritePackedUInt32(base.syncVarDirtyBits);
-                flag = true;
+                changed = true;
             }
             writer.WritePackedUInt32((uint)this.secondTeamKills);
         }
         if ((base.syncVarDirtyBits & 4u) != 0u) {
-            if (flag == false) {
+            if (changed == false) {
                 writer.WritePackedUInt32(base.syncVarDirtyBits);
-                flag = true;
+                changed = true;
             }
             writer.WritePackedUInt32((uint)this.timer);
         }
         // With nothing changed the header is still written so the reader finds its mask, but false
         // says no update is needed.
-        if (flag == false) {
+        if (changed == false) {
             writer.WritePackedUInt32(base.syncVarDirtyBits);
         }
-        return flag;
+        return changed;
     }
     
     public override void OnDeserialize(NetworkReader reader, bool initialState) {
-        int num;
+        int dirtyBits;
         // Initial state sends all three values with no mask, in the same order as forceAll.
         if (initialState) {
             this.firstTeamKills = (int)reader.ReadPackedUInt32();
@@ -788,14 +788,14 @@ public class LevelManager : NetworkBehaviour {
             this.timer = (int)reader.ReadPackedUInt32();
             return;
         }
-        num = (int)reader.ReadPackedUInt32();
-        if ((num & 1) != 0) {
+        dirtyBits = (int)reader.ReadPackedUInt32();
+        if ((dirtyBits & 1) != 0) {
             this.firstTeamKills = (int)reader.ReadPackedUInt32();
         }
-        if ((num & 2) != 0) {
+        if ((dirtyBits & 2) != 0) {
             this.secondTeamKills = (int)reader.ReadPackedUInt32();
         }
-        if ((num & 4) != 0) {
+        if ((dirtyBits & 4) != 0) {
             this.timer = (int)reader.ReadPackedUInt32();
         }
     }
