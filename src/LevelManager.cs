@@ -155,8 +155,8 @@ public class LevelManager : NetworkBehaviour {
                     clientInfoArr[index].win = true;
                     // ClientInfo is written back into the dictionary after editing because the
                     // copy in the array is assigned separately from the stored entry.
-                    clientInfoArr[index].exp = (int)(((float)clientInfoArr[index].exp + 250f) * ApplicationManager.Instance.victoryBooster);
-                    clientInfoArr[index].credits = (int)(((float)clientInfoArr[index].credits + 500f) * ApplicationManager.Instance.victoryBooster);
+                    clientInfoArr[index].exp = (int)((clientInfoArr[index].exp + 250f) * ApplicationManager.Instance.victoryBooster);
+                    clientInfoArr[index].credits = (int)((clientInfoArr[index].credits + 500f) * ApplicationManager.Instance.victoryBooster);
                     this.clientsInfo[clientInfoArr[index].assetId] = clientInfoArr[index];
                     Debug.Log(((("Name " + this.clientsInfo[clientInfoArr[index].assetId].userName) + " | EXP ") + this.clientsInfo[clientInfoArr[index].assetId].exp) + " | CR " + this.clientsInfo[clientInfoArr[index].assetId].credits);
                 }
@@ -169,7 +169,7 @@ public class LevelManager : NetworkBehaviour {
         }
         // The synced timer only moves down, and only when the whole-second value drops, so the
         // SyncVar is not dirtied every frame.
-        if ((float)this.timer > this.m_timer) {
+        if (this.timer > this.m_timer) {
             this.Networktimer = (int)this.m_timer;
         }
     }
@@ -474,8 +474,8 @@ public class LevelManager : NetworkBehaviour {
                     // Bonus is added before the booster multiplies, e.g. exp 100 with
                     // victoryBooster 1.5 gives (100 + 250) * 1.5 = 525; credits 200 gives (200 +
                     // 500) * 1.5 = 1050.
-                    clientInfoArr[index].exp = (int)(((float)clientInfoArr[index].exp + 250f) * ApplicationManager.Instance.victoryBooster);
-                    clientInfoArr[index].credits = (int)(((float)clientInfoArr[index].credits + 500f) * ApplicationManager.Instance.victoryBooster);
+                    clientInfoArr[index].exp = (int)((clientInfoArr[index].exp + 250f) * ApplicationManager.Instance.victoryBooster);
+                    clientInfoArr[index].credits = (int)((clientInfoArr[index].credits + 500f) * ApplicationManager.Instance.victoryBooster);
                     this.clientsInfo[clientInfoArr[index].assetId] = clientInfoArr[index];
                     Debug.Log(((("Name " + this.clientsInfo[clientInfoArr[index].assetId].userName) + " | EXP ") + this.clientsInfo[clientInfoArr[index].assetId].exp) + " | CR " + this.clientsInfo[clientInfoArr[index].assetId].credits);
                 }
@@ -571,7 +571,7 @@ public class LevelManager : NetworkBehaviour {
     
     protected static void InvokeRpcRpcAddClientInfo(NetworkBehaviour obj, NetworkReader reader) {
         if (NetworkClient.active == false) {
-            Debug.LogError((object)"RPC RpcAddClientInfo called on server.");
+            Debug.LogError("RPC RpcAddClientInfo called on server.");
             return;
         }
         ClientInfo clientInfo = Unity.GeneratedNetworkCode._ReadClientInfo_None(reader);
@@ -581,7 +581,7 @@ public class LevelManager : NetworkBehaviour {
     protected static void InvokeRpcRpcRemoveClientInfo(NetworkBehaviour obj, NetworkReader reader) {
         int connectionId;
         if (NetworkClient.active == false) {
-            Debug.LogError((object)"RPC RpcRemoveClientInfo called on server.");
+            Debug.LogError("RPC RpcRemoveClientInfo called on server.");
             return;
         }
         connectionId = (int)reader.ReadPackedUInt32();
@@ -590,7 +590,7 @@ public class LevelManager : NetworkBehaviour {
     
     protected static void InvokeRpcRpcOnClientsChange(NetworkBehaviour obj, NetworkReader reader) {
         if (NetworkClient.active == false) {
-            Debug.LogError((object)"RPC RpcOnClientsChange called on server.");
+            Debug.LogError("RPC RpcOnClientsChange called on server.");
             return;
         }
         ClientInfo[] updatedData = Unity.GeneratedNetworkCode._ReadArrayClientInfo_None(reader);
@@ -601,7 +601,7 @@ public class LevelManager : NetworkBehaviour {
         int exp;
         int cr;
         if (NetworkClient.active == false) {
-            Debug.LogError((object)"RPC RpcOnKill called on server.");
+            Debug.LogError("RPC RpcOnKill called on server.");
             return;
         }
         AttackArgs args = Unity.GeneratedNetworkCode._ReadAttackArgs_None(reader);
@@ -616,7 +616,7 @@ public class LevelManager : NetworkBehaviour {
         int exp;
         int cr;
         if (NetworkClient.active == false) {
-            Debug.LogError((object)"RPC RpcOnAssistKill called on server.");
+            Debug.LogError("RPC RpcOnAssistKill called on server.");
             return;
         }
         AttackArgs args = Unity.GeneratedNetworkCode._ReadAttackArgs_None(reader);
@@ -627,7 +627,7 @@ public class LevelManager : NetworkBehaviour {
     
     protected static void InvokeRpcRpcCompleteBattle(NetworkBehaviour obj, NetworkReader reader) {
         if (NetworkClient.active == false) {
-            Debug.LogError((object)"RPC RpcCompleteBattle called on server.");
+            Debug.LogError("RPC RpcCompleteBattle called on server.");
             return;
         }
         ((LevelManager)obj).RpcCompleteBattle();
@@ -635,7 +635,7 @@ public class LevelManager : NetworkBehaviour {
     
     public void CallRpcAddClientInfo(ClientInfo clientInfo) {
         if (!NetworkServer.active) {
-            Debug.LogError((object)"RPC Function RpcAddClientInfo called on client.");
+            Debug.LogError("RPC Function RpcAddClientInfo called on client.");
             return;
         }
         NetworkWriter writer = new NetworkWriter();
@@ -649,7 +649,7 @@ public class LevelManager : NetworkBehaviour {
     
     public void CallRpcRemoveClientInfo(int connectionId) {
         if (!NetworkServer.active) {
-            Debug.LogError((object)"RPC Function RpcRemoveClientInfo called on client.");
+            Debug.LogError("RPC Function RpcRemoveClientInfo called on client.");
             return;
         }
         NetworkWriter writer = new NetworkWriter();
@@ -663,7 +663,7 @@ public class LevelManager : NetworkBehaviour {
     
     public void CallRpcOnClientsChange(ClientInfo[] updatedData) {
         if (!NetworkServer.active) {
-            Debug.LogError((object)"RPC Function RpcOnClientsChange called on client.");
+            Debug.LogError("RPC Function RpcOnClientsChange called on client.");
             return;
         }
         NetworkWriter writer = new NetworkWriter();
@@ -677,7 +677,7 @@ public class LevelManager : NetworkBehaviour {
     
     public void CallRpcOnKill(AttackArgs args, int exp, int cr) {
         if (!NetworkServer.active) {
-            Debug.LogError((object)"RPC Function RpcOnKill called on client.");
+            Debug.LogError("RPC Function RpcOnKill called on client.");
             return;
         }
         NetworkWriter writer = new NetworkWriter();
@@ -693,7 +693,7 @@ public class LevelManager : NetworkBehaviour {
     
     public void CallRpcOnAssistKill(AttackArgs args, int exp, int cr) {
         if (!NetworkServer.active) {
-            Debug.LogError((object)"RPC Function RpcOnAssistKill called on client.");
+            Debug.LogError("RPC Function RpcOnAssistKill called on client.");
             return;
         }
         NetworkWriter writer = new NetworkWriter();
@@ -709,7 +709,7 @@ public class LevelManager : NetworkBehaviour {
     
     public void CallRpcCompleteBattle() {
         if (!NetworkServer.active) {
-            Debug.LogError((object)"RPC Function RpcCompleteBattle called on client.");
+            Debug.LogError("RPC Function RpcCompleteBattle called on client.");
             return;
         }
         NetworkWriter writer = new NetworkWriter();
