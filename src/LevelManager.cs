@@ -284,23 +284,23 @@ public class LevelManager : NetworkBehaviour {
         if (base.isServer)
             return;
         NetworkHash128 key = new NetworkHash128();
-        foreach (KeyValuePair<NetworkHash128, ClientInfo> key1 in this.clientsInfo)
+        foreach (KeyValuePair<NetworkHash128, ClientInfo> entry in this.clientsInfo)
         {
-            if (key1.Value.connectionId.Equals(connectionId))
+            if (entry.Value.connectionId.Equals(connectionId))
             {
-                if (this.disconnectedClients.ContainsKey(key1.Value.userId))
+                if (this.disconnectedClients.ContainsKey(entry.Value.userId))
                 {
-                    ClientInfo disconnectedClient = this.disconnectedClients[key1.Value.userId];
-                    disconnectedClient.credits = key1.Value.credits;
-                    disconnectedClient.deaths = key1.Value.deaths;
-                    disconnectedClient.points = key1.Value.points;
-                    disconnectedClient.exp = key1.Value.exp;
-                    disconnectedClient.kills = key1.Value.kills;
+                    ClientInfo disconnectedClient = this.disconnectedClients[entry.Value.userId];
+                    disconnectedClient.credits = entry.Value.credits;
+                    disconnectedClient.deaths = entry.Value.deaths;
+                    disconnectedClient.points = entry.Value.points;
+                    disconnectedClient.exp = entry.Value.exp;
+                    disconnectedClient.kills = entry.Value.kills;
                     this.disconnectedClients[disconnectedClient.userId] = disconnectedClient;
                 }
                 else
-                    this.disconnectedClients.Add(key1.Value.userId, key1.Value);
-                key = key1.Key;
+                    this.disconnectedClients.Add(entry.Value.userId, entry.Value);
+                key = entry.Key;
                 break;
             }
         }
