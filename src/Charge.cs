@@ -115,37 +115,37 @@ public class Charge : NetworkBehaviour {
         OnHit(hit);
 
         int index = 0;
-        FXController obj = null;
+        FXController hitFx = null;
         switch (hit.collider.material.name) {
             case "metal (Instance)":
                 // choose random fx
                 index = Random.Range(0, metalHitFxs.Length);            
-                obj = Instantiate(metalHitFxs[index], hit.point, Quaternion.LookRotation(hit.normal)) as FXController;
+                hitFx = Instantiate(metalHitFxs[index], hit.point, Quaternion.LookRotation(hit.normal)) as FXController;
                 break;
 
             case "ground (Instance)":
                 // choose random fx
                 index = Random.Range(0, groundHitFxs.Length);            
-                obj = Instantiate(groundHitFxs[index], hit.point, Quaternion.LookRotation(hit.normal)) as FXController;
+                hitFx = Instantiate(groundHitFxs[index], hit.point, Quaternion.LookRotation(hit.normal)) as FXController;
                 break;
 
             default:
                 // choose random fx
                 index = Random.Range(0, groundHitFxs.Length);            
-                obj = Instantiate(groundHitFxs[index], hit.point, Quaternion.LookRotation(hit.normal)) as FXController;
+                hitFx = Instantiate(groundHitFxs[index], hit.point, Quaternion.LookRotation(hit.normal)) as FXController;
                 break;
         }
 
-        obj.transform.parent = hit.transform;
-        obj.Play();
+        hitFx.transform.parent = hit.transform;
+        hitFx.Play();
 
 
-        NetworkIdentity iden = hit.transform.GetComponent<NetworkIdentity>();
-        if (iden != null) {
-            networkOwner.CmdHit(iden.netId, obj.transform.localPosition, obj.transform.localRotation, hit.collider.material.name, index, internalId);
+        NetworkIdentity identity = hit.transform.GetComponent<NetworkIdentity>();
+        if (identity != null) {
+            networkOwner.CmdHit(identity.netId, hitFx.transform.localPosition, hitFx.transform.localRotation, hit.collider.material.name, index, internalId);
         }
         else {
-            networkOwner.CmdHit(default(NetworkInstanceId), obj.transform.localPosition, obj.transform.localRotation, hit.collider.material.name, index, internalId);         
+            networkOwner.CmdHit(default(NetworkInstanceId), hitFx.transform.localPosition, hitFx.transform.localRotation, hit.collider.material.name, index, internalId);         
         }
         
         
@@ -155,7 +155,7 @@ public class Charge : NetworkBehaviour {
         }        
 
 
-        Destroy(obj.gameObject, 3f);
+        Destroy(hitFx.gameObject, 3f);
     }
 
     public virtual void OnHit(RaycastHit hit) {
@@ -171,7 +171,7 @@ public class Charge : NetworkBehaviour {
             return;
         }
 
-        if (((Charge)charges[internalId]).Equals(this)) {
+        if (charges[internalId].Equals(this)) {
             charges.Remove(internalId);
         }
     }
