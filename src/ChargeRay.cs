@@ -49,7 +49,7 @@ public class ChargeRay : Charge {
             lineRenderer.SetPosition(1, hit.point);
             Vector3 dir = hit.point - transform.position;
             dir.Normalize();
-            AttackArgs aa = new AttackArgs()
+            AttackArgs attackArgs = new AttackArgs()
             {
                 attackDirection = dir,
                 attackPoint = spaceObject.transform.InverseTransformPoint(hit.point),
@@ -57,7 +57,7 @@ public class ChargeRay : Charge {
                 receiver = spaceObject.GetComponent<NetworkIdentity>().netId,
                 attacker = owner.netId
             };
-            networkOwner.CmdDamage(aa);
+            networkOwner.CmdDamage(attackArgs);
 
             hitChecker = true;
         }

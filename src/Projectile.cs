@@ -30,7 +30,7 @@ public class Projectile : Charge {
 
             Vector3 dir = hit.point - transform.position;
             dir.Normalize();
-            AttackArgs aa = new AttackArgs()
+            AttackArgs attackArgs = new AttackArgs()
             {
                 attackDirection = dir,
                 attackPoint = spaceObject.transform.InverseTransformPoint(hit.point),
@@ -38,7 +38,7 @@ public class Projectile : Charge {
                 receiver = spaceObject.GetComponent<NetworkIdentity>().netId,
                 attacker = owner.netId
             };
-            networkOwner.CmdDamage(aa);
+            networkOwner.CmdDamage(attackArgs);
 
             hitChecker = true;
         }
