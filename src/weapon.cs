@@ -201,12 +201,12 @@ public class Weapon : SpaceShipModule
     {
         currentStatus = WeaponStatus.preparation;
 
-        float currentPreparationTime = Time.time + preparationTime;
+        float preparationEndTime = Time.time + preparationTime;
 
-        while (currentPreparationTime > Time.time)
+        while (preparationEndTime > Time.time)
         {
             // The 0.001 keeps a zero preparationTime from dividing by zero.
-            m_currentPreparationTime = 1 - ((currentPreparationTime - Time.time) / (preparationTime + 0.001f));
+            m_currentPreparationTime = 1 - ((preparationEndTime - Time.time) / (preparationTime + 0.001f));
             yield return null;
         }
 
