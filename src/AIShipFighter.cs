@@ -580,13 +580,13 @@ public class AIShipFighter : MonoBehaviour {
     public static int GetFreeBot(int connectionId) {
         if (connectionId > 5) {
             for (int i = 0; i < botEmployment.Length; i++) {
-                var check = false;
+                var sameParity = false;
                 if (connectionId % 2 == 0) {
-                    check = i % 2 == 0;
+                    sameParity = i % 2 == 0;
                 } else {
-                    check = !(i % 2 == 0);
+                    sameParity = !(i % 2 == 0);
                 }
-                if (check && botEmployment[i] == 0) {
+                if (sameParity && botEmployment[i] == 0) {
                     return i;
                 }
             }
