@@ -155,11 +155,11 @@ public class SpaceShip : SpaceObject
 	{
 		for (int i = 0; i < lastAttack.Count; i++) {
 			if (lastAttack [i].attacker == attackArgs.attacker) {
-				AttackArgs temp = lastAttack [i];
-				temp.damage += attackArgs.damage;
+				AttackArgs attackerArgs = lastAttack [i];
+				attackerArgs.damage += attackArgs.damage;
 				lastAttack.RemoveAt (i);
-				lastAttack.Add (temp);
-				return temp;
+				lastAttack.Add (attackerArgs);
+				return attackerArgs;
 			}
 		}
 		lastAttack.Add (attackArgs);
