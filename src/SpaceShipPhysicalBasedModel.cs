@@ -134,9 +134,9 @@ public class SpaceShipPhysicalBasedModel : MonoBehaviour
 		rigidBody.AddRelativeForce(new Vector3(0, 0, engiePower * throttle));
 
 		// For example, a local y speed of 250 adds 0.5 to the g effect.
-		float localVelocity = Mathf.Abs(GetLocalVelocity().y * 0.002f);
+		float overG = Mathf.Abs(GetLocalVelocity().y * 0.002f);
 
-		owner.AddOverGFX(localVelocity);
+		owner.AddOverGFX(overG);
 	}
 
 	public void LateUpdate()
