@@ -102,7 +102,7 @@ public class LevelManager : NetworkBehaviour {
     }
     
     /// <summary>
-    /// Unsubscribes only if this is the registered instance, matching the subscription in Init.
+    /// Unsubscribes only if this is the registered instance, matching the subscription in Start.
     /// </summary>
     public void OnDestroy() {
         if (Instance == this) {
