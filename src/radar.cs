@@ -63,8 +63,8 @@ public class Radar : Subsystem
         // most one ship at a time.
         if (processedTarget == null && currentTarget == null)
         {
-            SpaceShip tempTarget = null;
-            float temMag = 0;
+            SpaceShip bestTarget = null;
+            float bestOffset = 0;
             //Detect target
             foreach (DictionaryEntry entry in SpaceObject.spaceObjects)
             {
@@ -85,10 +85,10 @@ public class Radar : Subsystem
                 RaycastHit hit;
                 // Layer 10 is masked out of the ray, yet hits on layer 9 or 10 are both accepted
                 // below.
-                Physics.Raycast(m_raycastPoint.position, target.transform.position - m_raycastPoint.position, out hit, lockingRange, ~(1 << 10));
+                Physics.Raycast(m_raycastPoint.position, target.transform.position - m_raycastPoint.position, out hit, lockingRange, ~(1 << (int)Layers.Weapon));
                 if (hit.transform != null)
                 {
-                    if (hit.transform.gameObject.layer == 9 || hit.transform.gameObject.layer == 10)
+                    if (hit.transform.gameObject.layer == (int)Layers.Ship || hit.transform.gameObject.layer == (int)Layers.Weapon)
                     {
                         //Forward check
                         if (localSpacePosition.z <= 0)
@@ -107,32 +107,32 @@ public class Radar : Subsystem
                             continue;
                         }
 
-                        if (tempTarget == null)
+                        if (bestTarget == null)
                         {
-                            tempTarget = target;
+                            bestTarget = target;
                             // The score is the off-axis offset, |x| + |y| of the normalised local
                             // direction; smaller means nearer the centre of view.
-                            temMag = Mathf.Abs(normalizedPosition.x) + Mathf.Abs(normalizedPosition.y);
+                            bestOffset = Mathf.Abs(normalizedPosition.x) + Mathf.Abs(normalizedPosition.y);
                         }
                         else
                         {
-                            float tempMag2 = Mathf.Abs(normalizedPosition.x) + Mathf.Abs(normalizedPosition.y);
-                            if (tempMag2 < temMag)
+                            float offset = Mathf.Abs(normalizedPosition.x) + Mathf.Abs(normalizedPosition.y);
+                            if (offset < bestOffset)
                             {
-                                tempTarget = target;
-                                temMag = tempMag2;
+                                bestTarget = target;
+                                bestOffset = offset;
                             }
                         }
                     }
                 }
             }
 
-            if (tempTarget != null)
+            if (bestTarget != null)
             {
-                OnTargetLockingProcessStart(tempTarget);
+                OnTargetLockingProcessStart(bestTarget);
                 // The held-target checks below run in the same frame, but currentTarget stays null
                 // until locking completes.
-                tempTarget = null;
+                bestTarget = null;
             }
         }
 
@@ -147,13 +147,13 @@ public class Radar : Subsystem
             RaycastHit hit;
             // The range is fixed at 50000 here, and only layer 9 counts as a clear line, unlike
             // the search which also accepts layer 10.
-            Physics.Raycast(m_raycastPoint.position, currentTarget.transform.position - m_raycastPoint.position, out hit, 50000, ~(1 << 10));
+            Physics.Raycast(m_raycastPoint.position, currentTarget.transform.position - m_raycastPoint.position, out hit, 50000, ~(1 << (int)Layers.Weapon));
             if (hit.transform == null)
             {
                 OnTargetLost(currentTarget);
                 return;
             }
-            if (hit.transform.gameObject.layer != 9)
+            if (hit.transform.gameObject.layer != (int)Layers.Ship)
             {
                 OnTargetLost(currentTarget);
                 return;
@@ -192,12 +192,12 @@ public class Radar : Subsystem
     /// </summary>
     private IEnumerator LockingProcess(float time, SpaceShip inputTarget)
     {
-        float start_time = Time.time;
-        while (Time.time < start_time + lockingSpeed)
+        float startTime = Time.time;
+        while (Time.time < startTime + lockingSpeed)
         {
             // Progress runs from 0 towards 1; with lockingSpeed 2, one second in it reads 0.5. It
             // is reported before the checks, so a loss frame still sends a progress value.
-            lockingProgress = (Time.time - start_time) / (lockingSpeed);
+            lockingProgress = (Time.time - startTime) / (lockingSpeed);
 
             if (TargetLockingEvent != null)
                 TargetLockingEvent(lockingProgress);
@@ -368,14 +368,14 @@ public class Radar : Subsystem
         {
             // Each weapon overwrites interceptPoint, so only the last non-null weapon's muzzle and
             // charge speed decide it.
-            foreach (var t_weapon in shooterShip.weapons)
+            foreach (var weapon in shooterShip.weapons)
             {
-                if (t_weapon == null) continue;
+                if (weapon == null) continue;
 
-                Vector3 distance = currentTarget.transform.position - t_weapon.projectileStartPoint.position;
+                Vector3 distance = currentTarget.transform.position - weapon.projectileStartPoint.position;
                 // Uses the target's world velocity, not one relative to the shooter.
-                float t_out = FirstOrderInterceptTime(t_weapon.charge.chargeSpeed, distance, currentTarget.velocity); // t_out - time when charge reachs the target
-                interceptPoint = currentTarget.transform.position + (t_out * currentTarget.velocity); // calculates intercept point
+                float interceptTime = FirstOrderInterceptTime(weapon.charge.chargeSpeed, distance, currentTarget.velocity); // interceptTime - time when charge reachs the target
+                interceptPoint = currentTarget.transform.position + (interceptTime * currentTarget.velocity); // calculates intercept point
             }
         }
 
