@@ -18,7 +18,7 @@ public class UIGameSearchWindow : UIWindow
 
     public Text timerLabel;
 
-    private float timer;
+    private float startTime;
 
     public string color;
 
@@ -36,12 +36,12 @@ public class UIGameSearchWindow : UIWindow
     public void Start()
     {
         // Unsubscribed in OnDestroy so the static event does not keep calling a destroyed window.
-        BattlesClient.statusEvent += new Action<BattlesStatusMessage>(this.OnBattlesStatusMessage);
+        BattlesClient.statusEvent += this.OnBattlesStatusMessage;
     }
 
     public void OnDestroy()
     {
-        BattlesClient.statusEvent -= new Action<BattlesStatusMessage>(this.OnBattlesStatusMessage);
+        BattlesClient.statusEvent -= this.OnBattlesStatusMessage;
         if (UIGameSearchWindow.Instance == this)
         {
             UIGameSearchWindow.Instance = null;
@@ -51,26 +51,10 @@ public class UIGameSearchWindow : UIWindow
     public void OnBattlesStatusMessage(BattlesStatusMessage message)
     {
         // Each count is wrapped in a rich-text color tag using the inspector color string.
-        this.playersOnlineLabel.SetValue(string.Format("<color={0}>{1}</color>", new object[]
-        {
-            this.color,
-            message.playersOnline
-        }));
-        this.battlesOnlineLabel.SetValue(string.Format("<color={0}>{1}</color>", new object[]
-        {
-            this.color,
-            message.battlesOnline
-        }));
-        this.playersInBattlesLabel.SetValue(string.Format("<color={0}>{1}</color>", new object[]
-        {
-            this.color,
-            message.playersInBattles
-        }));
-        this.playersInQeueLabel.SetValue(string.Format("<color={0}>{1}</color>", new object[]
-        {
-            this.color,
-            message.playersInQueue
-        }));
+        this.playersOnlineLabel.SetValue(string.Format("<color={0}>{1}</color>", this.color, message.playersOnline));
+        this.battlesOnlineLabel.SetValue(string.Format("<color={0}>{1}</color>", this.color, message.battlesOnline));
+        this.playersInBattlesLabel.SetValue(string.Format("<color={0}>{1}</color>", this.color, message.playersInBattles));
+        this.playersInQeueLabel.SetValue(string.Format("<color={0}>{1}</color>", this.color, message.playersInQueue));
     }
 
     public void Search()
@@ -85,7 +69,7 @@ public class UIGameSearchWindow : UIWindow
         Corousync.StartTimer("gameSearching");
         this.rankLabel.SetValue(string.Format("<color={0}>{1}</color>", this.color, BackendManager.GetDescriptionByCode("rank").ToUpper() + " " + UserManager.Instance.userInfo.GetCurrentShipSet().GetRank().name));
         // Start time for the elapsed-time display in Update.
-        this.timer = Time.time;
+        this.startTime = Time.time;
         GameNetworking.Instance.StartNetworkGame();
         Show();
     }
@@ -113,9 +97,9 @@ public class UIGameSearchWindow : UIWindow
         if (isOpen)
         {
             // Elapsed seconds split into minutes and seconds, e.g. 125.4 s gives "2:05".
-            int num = (int)((Time.time - this.timer) / 60f);
-            int num2 = (int)((Time.time - this.timer) % 60f);
-            this.timerLabel.text = string.Format("{0}:{1}", num.ToString(), num2.ToString("D2"));
+            int minutes = (int)((Time.time - this.startTime) / 60f);
+            int seconds = (int)((Time.time - this.startTime) % 60f);
+            this.timerLabel.text = string.Format("{0}:{1}", minutes.ToString(), seconds.ToString("D2"));
             if (Input.GetKeyDown(KeyCode.Escape))
             {
                 this.Cancel();
