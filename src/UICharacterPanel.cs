@@ -15,7 +15,7 @@ public class UICharacterPanel : MonoBehaviour
     public float animationSpeed;
     public AnimationCurve animationCurve;
 
-    private Coroutine m_currnetAnimation;
+    private Coroutine m_currentAnimation;
 
     private int m_rank;
     private int m_curExp;
@@ -56,12 +56,12 @@ public class UICharacterPanel : MonoBehaviour
         m_cry = (int)character.crystallit;
 
         // A running animation is stopped so two coroutines never write to the labels at once.
-        if(m_currnetAnimation != null)
+        if(m_currentAnimation != null)
         {
-            StopCoroutine(m_currnetAnimation);
+            StopCoroutine(m_currentAnimation);
         }
 
-        m_currnetAnimation = StartCoroutine(Animate(animationSpeed));
+        m_currentAnimation = StartCoroutine(Animate(animationSpeed));
     }
 
     private IEnumerator Animate(float time)
@@ -85,16 +85,16 @@ public class UICharacterPanel : MonoBehaviour
     private void UpdateAnimation(float progress)
     {
         rankLabel.text = Mathf.Lerp(0f, m_rank, progress).ToString("N0", CultureInfo.CreateSpecificCulture("ru").NumberFormat);
-        string value1 = Mathf.Lerp(0f, m_curExp, progress).ToString("N0", CultureInfo.CreateSpecificCulture("ru").NumberFormat);
-        string value2 = m_maxExp.ToString("N0", CultureInfo.CreateSpecificCulture("ru").NumberFormat);
-        expLabel.SetValue(string.Format("{0} / {1}", value1, value2));
+        string curExpText = Mathf.Lerp(0f, m_curExp, progress).ToString("N0", CultureInfo.CreateSpecificCulture("ru").NumberFormat);
+        string maxExpText = m_maxExp.ToString("N0", CultureInfo.CreateSpecificCulture("ru").NumberFormat);
+        expLabel.SetValue(string.Format("{0} / {1}", curExpText, maxExpText));
         // If the next rank has the same threshold as the current one, m_maxExp is zero and this
         // divides by zero.
         expRadialLabel.fillAmount = Mathf.Lerp(0f, (float)m_curExp / m_maxExp, progress);
-        string value3 = Mathf.Lerp(0f, m_cr, progress).ToString("N0", CultureInfo.CreateSpecificCulture("ru").NumberFormat);
-        crLabel.SetValue(value3);
-        string value4 = Mathf.Lerp(0f, m_cry, progress).ToString("N0", CultureInfo.CreateSpecificCulture("ru").NumberFormat);
-        cryLabel.SetValue(value4);
+        string crText = Mathf.Lerp(0f, m_cr, progress).ToString("N0", CultureInfo.CreateSpecificCulture("ru").NumberFormat);
+        crLabel.SetValue(crText);
+        string cryText = Mathf.Lerp(0f, m_cry, progress).ToString("N0", CultureInfo.CreateSpecificCulture("ru").NumberFormat);
+        cryLabel.SetValue(cryText);
     }
 
     public void BuyCRAndCRY()
