@@ -75,7 +75,7 @@ public class HangarUIManager : MonoBehaviour
         uIShipList.Init(UserManager.Instance.userInfo.shipSets, null);
         // Statistics are redrawn only after the full character data has come back; an error goes
         // to ApplicationManager.OnError and leaves them as they were.
-        BackendManager.FetchFullCharacterData(ApplicationManager.OnError, (HttpFullCharacter) =>
+        BackendManager.FetchFullCharacterData(ApplicationManager.OnError, (character) =>
         {
             UpdateUIPlayerInfo();
         });
@@ -92,7 +92,7 @@ public class HangarUIManager : MonoBehaviour
     public void UpdateShipButtonsList(string id)
     {
         uIShipList.Init(UserManager.Instance.userInfo.shipSets, null);
-        BackendManager.FetchFullCharacterData(ApplicationManager.OnError, (HttpFullCharacter) =>
+        BackendManager.FetchFullCharacterData(ApplicationManager.OnError, (character) =>
         {
             UpdateUIPlayerInfo();
         });
@@ -299,8 +299,8 @@ public class HangarUIManager : MonoBehaviour
 
         string operation = BackendManager.GetDescriptionByCode("buy");
         HttpShip shipInfo = BackendManager.GetShip(shipSetInfo.shipId);
-        string obj = BackendManager.GetDescription(shipInfo.nameId);
-        string msg = string.Format("{0} {1}?", operation, obj);
+        string shipName = BackendManager.GetDescription(shipInfo.nameId);
+        string msg = string.Format("{0} {1}?", operation, shipName);
         // The prompt reads as the localized operation, then the ship name, then "?". The purchase
         // uses shipSetInfo.name, not shipSlotId.
         OpenSubmitWindow(msg, () =>
@@ -340,8 +340,8 @@ public class HangarUIManager : MonoBehaviour
 
         string operation = BackendManager.GetDescriptionByCode("sell");
         HttpShip shipInfo = BackendManager.GetShip(shipSetInfo.shipId);
-        string obj = BackendManager.GetDescription(shipInfo.nameId);
-        string msg = string.Format("{0} {1}?", operation, obj);
+        string shipName = BackendManager.GetDescription(shipInfo.nameId);
+        string msg = string.Format("{0} {1}?", operation, shipName);
         OpenSubmitWindow(msg, () =>
         {
             UserManager.Instance.SellShip(() =>
@@ -382,8 +382,8 @@ public class HangarUIManager : MonoBehaviour
         }
 
         string operation = BackendManager.GetDescriptionByCode("buy");
-        string obj = BackendManager.GetDescription(moduleInfo.nameId);
-        string msg = string.Format("{0} {1}?", operation, obj);
+        string moduleName = BackendManager.GetDescription(moduleInfo.nameId);
+        string msg = string.Format("{0} {1}?", operation, moduleName);
         OpenSubmitWindow(msg, () =>
         {
             UserManager.Instance.BuyModule(moduleInfo._id, moduleSlotId, () =>
@@ -403,8 +403,8 @@ public class HangarUIManager : MonoBehaviour
     public void SellModule(int moduleSlotId, HttpModule moduleInfo, UIModulesWindow.WindowType wType, Action submit)
     {
         string operation = BackendManager.GetDescriptionByCode("sell");
-        string obj = BackendManager.GetDescription(moduleInfo.nameId);
-        string msg = string.Format("{0} {1}?", operation, obj);
+        string moduleName = BackendManager.GetDescription(moduleInfo.nameId);
+        string msg = string.Format("{0} {1}?", operation, moduleName);
         OpenSubmitWindow(msg, () =>
         {
             UserManager.Instance.SellModule(moduleSlotId, wType == UIModulesWindow.WindowType.wepons, () =>
