@@ -179,7 +179,7 @@ public class UIMainMenuController : UIMenuController {
 			});
 	}
 
-	public void OnShipsBackButtonPressed(Hashtable inputButtonPatams) {
+	public void OnShipsBackButtonPressed(Hashtable inputButtonParams) {
 		// The first action runs after the later ones complete; it reloads the player's own ship
 		// set and refreshes its stats.
 		Corousync.WaitForComplete(() => {
@@ -315,24 +315,24 @@ public class UIMainMenuController : UIMenuController {
 	public void OnBackButtonPressed(Hashtable buttonParams) {
         // Restores nothing if no slot was ever selected.
         if (m_moduleSlotId != -1) {
-            string httpModule = string.Empty;
+            string savedModuleId = string.Empty;
             HttpModule module = moduleInfo.GetCurrentHttpModule();
 
             if (module != null) {
                 if (module.isWeapon) {
-                    httpModule = UserManager.Instance.GetCurrentShipSet().weapons[m_moduleSlotId].ToString();
+                    savedModuleId = UserManager.Instance.GetCurrentShipSet().weapons[m_moduleSlotId].ToString();
                 } else {
-                    httpModule = UserManager.Instance.GetCurrentShipSet().subsystems[m_moduleSlotId].ToString();
+                    savedModuleId = UserManager.Instance.GetCurrentShipSet().subsystems[m_moduleSlotId].ToString();
                 }
 			
 			
                 // If the saved slot is empty or a placeholder, the previewed module is removed;
                 // otherwise the saved module is put back.
-                if (string.IsNullOrEmpty(httpModule) || BackendManager.GetModule(httpModule).name == "empty-weapon" || BackendManager.GetModule(httpModule).name == "empty-subsystem") {
+                if (string.IsNullOrEmpty(savedModuleId) || BackendManager.GetModule(savedModuleId).name == "empty-weapon" || BackendManager.GetModule(savedModuleId).name == "empty-subsystem") {
                     HangarManager.Instance.hangarShipManager.RemoveModuleFormSlot(module, m_moduleSlotId);
                 } else {
-                    HttpModule ts = BackendManager.GetModule(httpModule);
-                    HangarManager.Instance.hangarShipManager.ResetModule(ts, m_moduleSlotId, null);
+                    HttpModule savedModule = BackendManager.GetModule(savedModuleId);
+                    HangarManager.Instance.hangarShipManager.ResetModule(savedModule, m_moduleSlotId, null);
                 }
             }
         }
@@ -358,7 +358,7 @@ public class UIMainMenuController : UIMenuController {
 						UserManager.Instance.userInfo.AddShipset((HttpShipset shipSet)=>{
 							// Full character data is reloaded before the UI refreshes and moves to
 							// the shipyard.
-							BackendManager.FetchFullCharacterData(ApplicationManager.OnError, (HttpFullCharacter fullCHaracterData)=> {
+							BackendManager.FetchFullCharacterData(ApplicationManager.OnError, (HttpFullCharacter fullCharacterData)=> {
 								Instance.OnShipUpdate(UserManager.Instance.GetCurrentShipSet());
 								Instance.OnUserInfoUpdate(UserManager.Instance.userInfo);
 								Instance.notification.Hide();
