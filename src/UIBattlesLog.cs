@@ -36,8 +36,8 @@ public class UIBattlesLog : UIObject
 
         // new DateTime() is DateTime.MinValue, so with no saved value every dated battle counts as
         // newer.
-        var now = new DateTime();
-        DateTime unreadDate = DateTime.Parse(PlayerPrefs.GetString(key, now.ToString()));
+        var minDate = new DateTime();
+        DateTime unreadDate = DateTime.Parse(PlayerPrefs.GetString(key, minDate.ToString()));
 
         foreach(var battle in battles.battles)
         {
@@ -58,7 +58,7 @@ public class UIBattlesLog : UIObject
                     if(DateTime.Compare(battleDate, unreadDate) > 0)
                     {
                         unreadDate = battleDate;
-                        PlayerPrefs.SetString("battles-log", battleDate.ToString());
+                        PlayerPrefs.SetString(key, battleDate.ToString());
                         unreaded = true;
                     }
                 }
