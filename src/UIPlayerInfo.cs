@@ -20,9 +20,9 @@ public class UIPlayerInfo : UIWidget
 	public Text losses;
 	public Text efficiency;
 
-	public void SetPlayerInfo(string inputPlayerName, string inputHttpRank, int inputCurrentExp, int inputMaxExp)
+	public void SetPlayerInfo(string inputPlayerName, string inputRank, int inputCurrentExp, int inputMaxExp)
 	{
-		playerHttpRank.text = inputHttpRank;
+		playerHttpRank.text = inputRank;
 		playerName.text = inputPlayerName;
 		// Grouping uses the "ru" culture's separators whatever the device locale is.
 		currentExp.text = inputCurrentExp.ToString("N0", CultureInfo.CreateSpecificCulture("ru").NumberFormat);

@@ -37,9 +37,9 @@ public class UIPushNotificationSettings : MonoBehaviour
         toggle.Configure(tags);
     }
 
-    public void ConfigureAcceptButton(string dysplayName, bool playAnimation, string inputParams, System.Action<Hashtable> actionCallback)
+    public void ConfigureAcceptButton(string displayName, bool playAnimation, string inputParams, System.Action<Hashtable> actionCallback)
     {
-        button.SetText(dysplayName);
+        button.SetText(displayName);
         button.SetPlayAnimation(playAnimation);
         button.SetParams(inputParams);
         button.SetCallback(actionCallback);

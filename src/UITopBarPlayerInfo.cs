@@ -22,8 +22,8 @@ public class UITopBarPlayerInfo : MonoBehaviour
     {
         creditsLabel.text = credits.ToString("N0", CultureInfo.CreateSpecificCulture("ru").NumberFormat);
     }
-    public void SetCrystallit(int credits)
+    public void SetCrystallit(int crystallit)
     {
-        crystallitLabel.text = credits.ToString("N0", CultureInfo.CreateSpecificCulture("ru").NumberFormat);
+        crystallitLabel.text = crystallit.ToString("N0", CultureInfo.CreateSpecificCulture("ru").NumberFormat);
     }
 }
