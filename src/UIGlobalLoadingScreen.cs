@@ -15,7 +15,7 @@ public class UIGlobalLoadingScreen : UIObject
 
     public UISplash[] splash;
 
-    private int m_splahsId;
+    private int m_splashId;
 
     public UITips uiTips;
 
@@ -57,18 +57,17 @@ public class UIGlobalLoadingScreen : UIObject
 
     public static void ShowScreen(int id, float speed, Action callback)
     {
-        UIGlobalLoadingScreen.m_instance.m_splahsId = id;
+        UIGlobalLoadingScreen.m_instance.m_splashId = id;
         // A new splash copy is made on every call and parented under this screen; HideScreen
         // destroys it, and a splash still shown from an earlier call is destroyed here.
         if (UIGlobalLoadingScreen.m_instance.m_currentSplash != null)
         {
             UnityEngine.Object.Destroy(UIGlobalLoadingScreen.m_instance.m_currentSplash.gameObject);
         }
-        UIGlobalLoadingScreen.m_instance.m_currentSplash = UnityEngine.Object.Instantiate<UISplash>(UIGlobalLoadingScreen.m_instance.splash[UIGlobalLoadingScreen.m_instance.m_splahsId]).GetComponent<UISplash>();
+        UIGlobalLoadingScreen.m_instance.m_currentSplash = UnityEngine.Object.Instantiate(UIGlobalLoadingScreen.m_instance.splash[UIGlobalLoadingScreen.m_instance.m_splashId]);
         UIGlobalLoadingScreen.m_instance.m_currentSplash.transform.SetParent(UIGlobalLoadingScreen.m_instance.transform);
         // The screen fades in first, then the splash; the callback runs after both finish.
-        Corousync.WaitForComplete(callback, new Action<Action>[]
-        {
+        Corousync.WaitForComplete(callback,
             delegate(Action next)
             {
                 UIGlobalLoadingScreen.m_instance.uiTips.UpdateTip();
@@ -78,7 +77,7 @@ public class UIGlobalLoadingScreen : UIObject
             {
                 UIGlobalLoadingScreen.m_instance.m_currentSplash.Show(1f, speed, next);
             }
-        });
+        );
     }
 
     public static void HideScreen()
@@ -101,8 +100,7 @@ public class UIGlobalLoadingScreen : UIObject
             {
                 callback();
             }
-        }, new Action<Action>[]
-        {
+        },
             delegate(Action next)
             {
                 UIGlobalLoadingScreen.m_instance.Show(0f, speed, next);
@@ -125,7 +123,7 @@ public class UIGlobalLoadingScreen : UIObject
                     next();
                 }
             }
-        });
+        );
     }
 
     public static void SetLabel(string labelString)

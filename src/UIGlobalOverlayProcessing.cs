@@ -20,12 +20,7 @@ public class UIGlobalOverlayProcessing : UIObject
             this.label = base.transform.GetChild(0).GetComponent<Text>();
             if (this.label == null)
             {
-                Debug.LogErrorFormat("{0} {1} - {2}: can't get Text component", new object[]
-                {
-                    System.DateTime.Now.ToString("MM/dd/yy H:mm:ss zzz"),
-                    base.GetType().Name,
-                    base.name
-                });
+                Debug.LogErrorFormat("{0} {1} - {2}: can't get Text component", System.DateTime.Now.ToString("MM/dd/yy H:mm:ss zzz"), base.GetType().Name, base.name);
             }
             UIGlobalOverlayProcessing.m_instance = this;
         }

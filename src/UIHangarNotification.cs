@@ -57,12 +57,12 @@ public class UIHangarNotification : UIObject
         this.label.text = labelString;
         this.content.text = contentString;
         this.Show(1f, 0.2f, null);
-        this.m_wait = Corousync.Wait(5f, new Action(delegate
+        this.m_wait = Corousync.Wait(5f, delegate
         {
             // Cleared before hiding so Hide does not stop a finished coroutine.
             this.m_wait = null;
             this.Show(0f, 0.2f, null);
-        }));
+        });
     }
 
     public void Hide()
