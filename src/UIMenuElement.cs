@@ -85,8 +85,8 @@ public class UIMenuElement : UIElement {
 					m_layoutElement.preferredWidth = width;
 					break;
 				case MenuType.vertical:
-					float transition = m_buttonRectTransform.sizeDelta.y + offset + (scalleableOffset + height) * m_openProgress;
-					m_layoutElement.preferredHeight = transition;
+					float preferredHeight = m_buttonRectTransform.sizeDelta.y + offset + (scalleableOffset + height) * m_openProgress;
+					m_layoutElement.preferredHeight = preferredHeight;
 				break;
 			}
 		}
