@@ -19,20 +19,6 @@ public class HangarShipBuilder : MonoBehaviour
     private static int m_shipHash = 0;
     private static int m_moduleHash = 0;
 
-    /// <summary>
-    /// Maps slot names to zero-based slot indices, for example "weaponSlot2" gives 1.
-    /// </summary>
-    private static Dictionary<string, int> m_weaponWorkspace = new Dictionary<string, int>()
-    {
-        { "weaponSlot1", 0 },
-        { "weaponSlot2", 1 }
-    };
-    private static Dictionary<string, int> m_subsystemWorkspace = new Dictionary<string, int>()
-    {
-        { "subsystemSlot1", 0 },
-        { "subsystemSlot2", 1 }
-    };
-
     // Use this for initialization
     void Awake()
     {

@@ -8,10 +8,6 @@ using UnityEngine;
 public class UIModuleInfo : UIObject {
     public UIRadialInfo[] radialsInfo;
 
-	private static Dictionary<string, int> bsm;
-
-	private static Dictionary<string, int> bsn;
-
 	#region Public methods
 
     public void ShowModule(HttpModule baseModule)

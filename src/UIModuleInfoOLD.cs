@@ -58,12 +58,6 @@ public class UIModuleInfoOLD : UIWidget {
     private Coroutine               m_disableProcess;
 
     /// <summary>
-    /// Not read or written anywhere in this class.
-    /// </summary>
-    private static Dictionary<string, int> s_messageCount;
-    private static Dictionary<string, int> s_mailMessageCount;
-
-    /// <summary>
     /// Shows placeholder text immediately, then hides every stat icon over several frames, so the
     /// text fields never wait on the coroutine.
     /// </summary>
