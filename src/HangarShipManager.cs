@@ -99,13 +99,13 @@ public class HangarShipManager : MonoBehaviour
                 break;
 
             case "sightingSystem":
-                var sigh = ResourceBuildManager.Instance.BuildSightingSystem(moduleInfo, ResourceBuildManager.BuildType.dummy);
-                ResourceBuildManager.Instance.ConnectSubsystem(loadedShip, sigh, slotId);
+                var sightingSystem = ResourceBuildManager.Instance.BuildSightingSystem(moduleInfo, ResourceBuildManager.BuildType.dummy);
+                ResourceBuildManager.Instance.ConnectSubsystem(loadedShip, sightingSystem, slotId);
                 break;
 
             case "afterburnerinjector":
-                var after = ResourceBuildManager.Instance.BuildAfterburnerInjector(moduleInfo, ResourceBuildManager.BuildType.dummy);
-                ResourceBuildManager.Instance.ConnectSubsystem(loadedShip, after, slotId);
+                var afterburnerInjector = ResourceBuildManager.Instance.BuildAfterburnerInjector(moduleInfo, ResourceBuildManager.BuildType.dummy);
+                ResourceBuildManager.Instance.ConnectSubsystem(loadedShip, afterburnerInjector, slotId);
                 break;
 
             case "engineinjector":
@@ -123,13 +123,13 @@ public class HangarShipManager : MonoBehaviour
                 break;
 
             case "shieldextender":
-                var exten = ResourceBuildManager.Instance.BuildShieldExtender(moduleInfo, ResourceBuildManager.BuildType.dummy);
-                ResourceBuildManager.Instance.ConnectSubsystem(loadedShip, exten, slotId);
+                var shieldExtender = ResourceBuildManager.Instance.BuildShieldExtender(moduleInfo, ResourceBuildManager.BuildType.dummy);
+                ResourceBuildManager.Instance.ConnectSubsystem(loadedShip, shieldExtender, slotId);
                 break;
 
             case "shieldrecharger":
-                var start = ResourceBuildManager.Instance.BuildShieldRecharger(moduleInfo, ResourceBuildManager.BuildType.dummy);
-                ResourceBuildManager.Instance.ConnectSubsystem(loadedShip, start, slotId);
+                var shieldRecharger = ResourceBuildManager.Instance.BuildShieldRecharger(moduleInfo, ResourceBuildManager.BuildType.dummy);
+                ResourceBuildManager.Instance.ConnectSubsystem(loadedShip, shieldRecharger, slotId);
                 break;
 
         }
