@@ -72,11 +72,11 @@ public class UIShipInfoOld : UIWidget {
 			// The rank lock is checked against the ship of the shipset passed in; with nothing
 			// loaded in the hangar the action button always shows.
 			if (HangarManager.Instance.hangarShipManager.loadedHttpShip != null) {
-				HttpShip tempIp = BackendManager.GetShip(shipset.shipId);
-				HttpRank tempRank = BackendManager.GetRank(tempIp.rankId);
+				HttpShip ship = BackendManager.GetShip(shipset.shipId);
+				HttpRank shipRank = BackendManager.GetRank(ship.rankId);
 
 				// Hiding the parent removes the whole button row, not just the button.
-				if (UserManager.Instance.userInfo.exp >= tempRank.exp) {
+				if (UserManager.Instance.userInfo.exp >= shipRank.exp) {
 					actionButton.transform.parent.gameObject.SetActive(true);
 				} else {
 					actionButton.transform.parent.gameObject.SetActive(false);
@@ -126,13 +126,13 @@ public class UIShipInfoOld : UIWidget {
 		// Forward speed is engine power over mass, divided by 0.8; power 400 and mass 100 give 5.
 		float shipForwardSpeed = shipFighter.spaceShipPhysicalBasedModel.engiePower / shipMass / 0.8f;
 		// The shown speed is 1.6% below forward speed, so 5 becomes 4.92.
-		float shipSlash = shipForwardSpeed - shipForwardSpeed * 0.016f;
+		float shipShownSpeed = shipForwardSpeed - shipForwardSpeed * 0.016f;
 
 		SetWeapons(shipFighter.weaponSlots);
 		SetSubsystems(shipFighter.subsystemSlots);
 		SetMass(shipMass);
 		SetAgility(shipAgility);
-		SetSpeed(shipSlash);
+		SetSpeed(shipShownSpeed);
 		// A forsage power of 1.25 is shown as 25%; a power of 1 shows 0%.
 		SetForsage(shipFighter.spaceShipPhysicalBasedModel.forsagePower * 100f - 100f);
 		SetShield(shipFighter.shieldCapacity);
@@ -199,13 +199,13 @@ public class UIShipInfoOld : UIWidget {
 
 		float agility = ((mobilePower + maxMobilePower) / (mass - 40f)) * 0.33f;
 		float forwardSpeed = (float)shipPhysicalModel.enginePower / mass / 0.8f;
-		float slash = forwardSpeed - forwardSpeed * 0.016f;
+		float shownSpeed = forwardSpeed - forwardSpeed * 0.016f;
 
 		SetWeapons(shipFighter.weaponSlots);
 		SetSubsystems(shipFighter.subsystemSlots);
 		SetMass(mass);
 		SetAgility(agility);
-		SetSpeed(slash);
+		SetSpeed(shownSpeed);
 		SetForsage((float)shipPhysicalModel.forsagePower * 100f - 100f);
 		SetShield(shipFighter.shieldCapacity);
 		SetHull(shipFighter.hullArmor);

@@ -62,7 +62,7 @@ public class UIShipShortInfo : UIWidget {
 		}
 		
 		string shipName = BackendManager.GetDescription(m_shipInfo.nameId);
-		string shipDcsc = BackendManager.GetDescription(m_shipInfo.descriptionId);
+		string shipDesc = BackendManager.GetDescription(m_shipInfo.descriptionId);
 		// Every ship is labelled with the federation faction.
 		string shipFaction = BackendManager.GetDescriptionByCode("federation");
 		HttpRank rank = BackendManager.GetRank(m_shipInfo.rankId);
@@ -70,7 +70,7 @@ public class UIShipShortInfo : UIWidget {
 		SetIcon(UISpriteIconCollection.Instance.GetShipSprite(m_shipInfo.name));
 		SetName(shipName);
 		SetFaction(shipFaction);
-		SetDescription(shipDcsc);
+		SetDescription(shipDesc);
 		SetBattleRating(GetBattleRating());
 		SetGeneration(rank.name);
 	}

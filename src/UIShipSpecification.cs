@@ -39,8 +39,8 @@ public class UIShipSpecification : MonoBehaviour
 			return;
 		}
 
-		HttpShip serverMode = BackendManager.GetShip(shipSet.shipId);
-		HttpShipFighter shipFighter = BackendManager.GetShipFighter(serverMode.shipFighterId);
+		HttpShip shipInfo = BackendManager.GetShip(shipSet.shipId);
+		HttpShipFighter shipFighter = BackendManager.GetShipFighter(shipInfo.shipFighterId);
 		StringBuilder sb = new StringBuilder();
 
 		sb.AppendLine();
@@ -60,8 +60,8 @@ public class UIShipSpecification : MonoBehaviour
 			}
 			else
 			{
-				HttpModule mode = BackendManager.GetModule(shipSet.weapons[i]);
-				switch (BackendManager.GetModuleType(mode.moduleTypeId).name)
+				HttpModule weapon = BackendManager.GetModule(shipSet.weapons[i]);
+				switch (BackendManager.GetModuleType(weapon.moduleTypeId).name)
 				{
 					case "projectile":
 						break;
@@ -90,8 +90,8 @@ public class UIShipSpecification : MonoBehaviour
 				sb.AppendLine(BackendManager.GetDescriptionByCode("empty"));
 			}
 			else {
-				var shipMode = BackendManager.GetModule (shipSet.subsystems [i]);
-				switch (BackendManager.GetModuleType(shipMode.moduleTypeId).name)
+				var subsystem = BackendManager.GetModule (shipSet.subsystems [i]);
+				switch (BackendManager.GetModuleType(subsystem.moduleTypeId).name)
 				{
 					case "radar":
 						break;

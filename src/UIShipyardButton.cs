@@ -7,7 +7,7 @@ public class UIShipyardButton : UIButton {
 	public override void Init(string[] inputButtonParams, UIModulesWindow.WindowType wType, System.Action<string[], UIModulesWindow.WindowType> inputCallback)
 	{
 		base.Init(inputButtonParams, wType, inputCallback);
-		var shipMode = BackendManager.GetShip (inputButtonParams [0]); 
-		text.text = BackendManager.GetDescription(shipMode.nameId);
+		var ship = BackendManager.GetShip (inputButtonParams [0]); 
+		text.text = BackendManager.GetDescription(ship.nameId);
 	}
 }

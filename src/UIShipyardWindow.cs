@@ -43,7 +43,7 @@ public class UIShipyardWindow : UIWindowOld2
 		viewButton.transform.SetParent(shipButtonsContainer);
 		viewButton.transform.localScale = new Vector3(1f, 1f, 1f);
 		viewButton.gameObject.SetActive(true);
-		shipButtons.Add(viewButton as UIButton);
+		shipButtons.Add(viewButton);
 	}
 
 	public void RemoveAllButtons()
@@ -59,10 +59,9 @@ public class UIShipyardWindow : UIWindowOld2
 
 	public void OnButtonPressed(string[] inputParams, UIModulesWindow.WindowType wType)
 	{
-        var shipmode = BackendManager.GetShip(inputParams[0]);
-        string name = shipmode.name;
+        var ship = BackendManager.GetShip(inputParams[0]);
 
-        HttpShipset shipset = new HttpShipset(shipmode);
+        HttpShipset shipset = new HttpShipset(ship);
 
         HangarUIManager.Instance.OpenOutfittingWindow(shipset, false);
     }
