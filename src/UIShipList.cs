@@ -52,7 +52,7 @@ public class UIShipList : MonoBehaviour
 		shipButton.transform.SetParent(myShipsContainer);
 		shipButton.transform.localScale = new Vector3(1f, 1f, 1f);
 		shipButton.gameObject.SetActive(enableButton);
-		userShipButtons.Add(shipButton as UIButton);
+		userShipButtons.Add(shipButton);
 		addNewSlotButton.transform.SetAsLastSibling();
 	}
 

@@ -64,7 +64,7 @@ public class UIShipsMenu : UIModulesMenu {
 			m_buttons[i] = CreateButton(sprite, container, buttonTemplate, moduleName, 
 			                            string.Format("{0}: {1}\n{2}: {3}", 
 				                              BackendManager.GetDescriptionByCode("generation"), moduleHttpRank, 
-				                              BackendManager.GetDescriptionByCode("price"), (float)price * (1f - UserManager.Instance.userInfo.sellTax)), 
+				                              BackendManager.GetDescriptionByCode("price"), price * (1f - UserManager.Instance.userInfo.sellTax)), 
 				             UserManager.Instance.userInfo.shipSets[i]._id.ToString(), buttonCallback);
 			// The slot index lets the callback find the shipset.
 			m_buttons[i].AddParams("slot", i.ToString());
