@@ -176,16 +176,16 @@ public class UIItemInfo : UIObject {
         else {
             sellButton.SetActive(isCurrentShip);
 
-            bool isCR = false;
+            bool canAfford = false;
 
             if (cur.name == "CR") {
-                isCR = UserManager.Instance.userInfo.credits >= ship.price;
+                canAfford = UserManager.Instance.userInfo.credits >= ship.price;
             }
             else {
-                isCR = UserManager.Instance.userInfo.crystallit >= ship.price;
+                canAfford = UserManager.Instance.userInfo.crystallit >= ship.price;
             }
 
-            buyButton.SetActive(isCR ? !isCurrentShip : false);
+            buyButton.SetActive(canAfford ? !isCurrentShip : false);
             crButton.SetActive(cur.name == "CR" ? (UserManager.Instance.userInfo.credits < ship.price ? !isCurrentShip : false) : false);
             cryButton.SetActive(cur.name == "CRY" ? (UserManager.Instance.userInfo.crystallit < ship.price ? !isCurrentShip : false) : false);
         }
@@ -243,7 +243,7 @@ public class UIItemInfo : UIObject {
     }
 
     string m_moduleType;
-    int m_currentModuleId;
+    int m_currentSlotId;
 
     public void LoadModule(int slotId, HttpModule module) {
         LoadModule(slotId, module, null);
@@ -251,7 +251,7 @@ public class UIItemInfo : UIObject {
 
     public void LoadModule(int slotId, HttpModule module, Action callback) {
         m_compareItemHash = module.GetHashCode();
-        m_currentModuleId = slotId;
+        m_currentSlotId = slotId;
 
         if (module.name != "empty-weapon" && module.name != "empty-subsystem") {
             m_moduleType = module.moduleTypeId;
@@ -280,16 +280,16 @@ public class UIItemInfo : UIObject {
         else {
             sellButton.SetActive(isCurrentModule);
 
-            bool isCR = false;
+            bool canAfford = false;
 
             if (cur.name == "CR") {
-                isCR = UserManager.Instance.userInfo.credits >= module.price;
+                canAfford = UserManager.Instance.userInfo.credits >= module.price;
             }
             else {
-                isCR = UserManager.Instance.userInfo.crystallit >= module.price;
+                canAfford = UserManager.Instance.userInfo.crystallit >= module.price;
             }
 
-            buyButton.SetActive(isCR ? !isCurrentModule : false);
+            buyButton.SetActive(canAfford ? !isCurrentModule : false);
             crButton.SetActive(cur.name == "CR" ? (UserManager.Instance.userInfo.credits < module.price ? !isCurrentModule : false) : false);
             cryButton.SetActive(cur.name == "CRY" ? (UserManager.Instance.userInfo.crystallit < module.price ? !isCurrentModule : false) : false);
         }
@@ -445,16 +445,16 @@ public class UIItemInfo : UIObject {
         else {
             sellButton.SetActive(isCurrentShip);
 
-            bool isCR = false;
+            bool canAfford = false;
 
             if (cur.name == "CR") {
-                isCR = UserManager.Instance.userInfo.credits >= ship.price;
+                canAfford = UserManager.Instance.userInfo.credits >= ship.price;
             }
             else {
-                isCR = UserManager.Instance.userInfo.crystallit >= ship.price;
+                canAfford = UserManager.Instance.userInfo.crystallit >= ship.price;
             }
 
-            buyButton.SetActive(isCR ? !isCurrentShip : false);
+            buyButton.SetActive(canAfford ? !isCurrentShip : false);
             crButton.SetActive(cur.name == "CR" ? (UserManager.Instance.userInfo.credits < ship.price ? !isCurrentShip : false) : false);
             cryButton.SetActive(cur.name == "CRY" ? (UserManager.Instance.userInfo.crystallit < ship.price ? !isCurrentShip : false) : false);
         }
@@ -513,7 +513,7 @@ public class UIItemInfo : UIObject {
         applyButton.SetActive(false);
 
         HttpShipset currentShipset = UserManager.Instance.GetCurrentShipSet();
-        bool isCurrentModule = module.isWeapon ? currentShipset.weapons[m_currentModuleId] == module._id : currentShipset.subsystems[m_currentModuleId] == module._id;
+        bool isCurrentModule = module.isWeapon ? currentShipset.weapons[m_currentSlotId] == module._id : currentShipset.subsystems[m_currentSlotId] == module._id;
 
         var cur = BackendManager.GetCurrency(module.currencyId);
 
@@ -526,16 +526,16 @@ public class UIItemInfo : UIObject {
         else {
             sellButton.SetActive(isCurrentModule);
 
-            bool isCR = false;
+            bool canAfford = false;
 
             if (cur.name == "CR") {
-                isCR = UserManager.Instance.userInfo.credits >= module.price;
+                canAfford = UserManager.Instance.userInfo.credits >= module.price;
             }
             else {
-                isCR = UserManager.Instance.userInfo.crystallit >= module.price;
+                canAfford = UserManager.Instance.userInfo.crystallit >= module.price;
             }
 
-            buyButton.SetActive(isCR ? !isCurrentModule : false);
+            buyButton.SetActive(canAfford ? !isCurrentModule : false);
             crButton.SetActive(cur.name == "CR" ? (UserManager.Instance.userInfo.credits < module.price ? !isCurrentModule : false) : false);
             cryButton.SetActive(cur.name == "CRY" ? (UserManager.Instance.userInfo.crystallit < module.price ? !isCurrentModule : false) : false);
         }
@@ -578,10 +578,10 @@ public class UIItemInfo : UIObject {
             HttpShipset set = SupportMethods.DeepClone(UserManager.Instance.GetCurrentShipSet());
 
             if (module.isWeapon) {
-                set.weapons[m_currentModuleId] = module._id;
+                set.weapons[m_currentSlotId] = module._id;
             }
             else {
-                set.subsystems[m_currentModuleId] = module._id;
+                set.subsystems[m_currentSlotId] = module._id;
             }
 
             shipsetInfo.Compare(set);
