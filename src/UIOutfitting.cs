@@ -824,17 +824,17 @@ public class UIOutfitting : UIWindow {
 
         bool sellOperationRequire = false;
         if (currentModule.name != "empty-weapon" && currentModule.name != "empty-subsystem") {
-            HttpCurrency currencys = BackendManager.GetCurrency(currentModule.currencyId);
+            HttpCurrency currentModuleCurrency = BackendManager.GetCurrency(currentModule.currencyId);
             sellOperationRequire = true;
             body += "\n" + BackendManager.GetDescriptionByCode("buy-module-note") + "\n";
             body += "\n" + BackendManager.GetDescriptionByCode("specification").ToUpper();
-            body += "\n" + BackendManager.GetDescription(currentModule.nameId) + " +" + ((currentModule.price) * (1f - UserManager.Instance.userInfo.sellTax)).ToString("N0", CultureInfo.CreateSpecificCulture("ru").NumberFormat) + " " + (currencys.name);
+            body += "\n" + BackendManager.GetDescription(currentModule.nameId) + " +" + ((currentModule.price) * (1f - UserManager.Instance.userInfo.sellTax)).ToString("N0", CultureInfo.CreateSpecificCulture("ru").NumberFormat) + " " + (currentModuleCurrency.name);
             body += "\n" + BackendManager.GetDescription(module.nameId) + " -" + (module.price).ToString("N0", CultureInfo.CreateSpecificCulture("ru").NumberFormat) + " " + currency.name;
 
             // The refund is truncated to an int here, matching what SellModuleProcess credits. For
             // example, 1500 at tax 0.3 gives 1050. Buying a 2000 CR module then shows "-950 CR".
-            int sellCashOfCurrent = (int)((currencys.name == "CR") ? (currentModule.price * (1f - UserManager.Instance.userInfo.sellTax)) : 0f);
-            int sellCrystallitOfCurrent = (int)((currencys.name == "CRY") ? (currentModule.price * (1f - UserManager.Instance.userInfo.sellTax)) : 0f);
+            int sellCashOfCurrent = (int)((currentModuleCurrency.name == "CR") ? (currentModule.price * (1f - UserManager.Instance.userInfo.sellTax)) : 0f);
+            int sellCrystallitOfCurrent = (int)((currentModuleCurrency.name == "CRY") ? (currentModule.price * (1f - UserManager.Instance.userInfo.sellTax)) : 0f);
 
             sellCashOfCurrent -= ((currency.name == "CR") ? module.price : 0);
             sellCrystallitOfCurrent -= ((currency.name == "CRY") ? module.price : 0);

@@ -113,7 +113,7 @@ public class UIOutfittingOld : UIWindow
                 {
                     ShipsetApplyProcess(shipset, callback);
                 });
-        }, delegate (HttpShipset shipset1)
+        }, delegate (HttpShipset selectedShipset)
         {
             callback(true);
         });
@@ -585,9 +585,9 @@ public class UIOutfittingOld : UIWindow
     {
     }
 
-    public void Viewer(int moduleId, bool show)
+    public void Viewer(int slotId, bool show)
     {
-        Viewer(moduleId, show, null);
+        Viewer(slotId, show, null);
     }
 
     /// <summary>
@@ -595,7 +595,7 @@ public class UIOutfittingOld : UIWindow
     /// marks the window open so Escape still works; the camera then orbits the subject for the
     /// current mode.
     /// </summary>
-    public void Viewer(int moduleId, bool show, Action callback)
+    public void Viewer(int slotId, bool show, Action callback)
     {
         m_viewer = show;
         if (m_viewer)
@@ -653,13 +653,13 @@ public class UIOutfittingOld : UIWindow
             case Mode.module:
                 if (m_viewer)
                 {
-                    // moduleId is -1 when called from ConfigureShip or OnBack, so in module mode
+                    // slotId is -1 when called from ConfigureShip or OnBack, so in module mode
                     // the camera gets that value.
-                    hangarCamera.ActiveWeaponCameraOrbit(moduleId, -5f);
+                    hangarCamera.ActiveWeaponCameraOrbit(slotId, -5f);
                 }
                 else
                 {
-                    hangarCamera.OnWeaponSelect(moduleId);
+                    hangarCamera.OnWeaponSelect(slotId);
                 }
                 break;
         }

@@ -105,12 +105,12 @@ public class UIOutfittingWindow : UIWindowOld2
         }
     }
 
-    private void AddButton(GameObject loadedObjectTemplate, RectTransform container, System.Action<string[], UIModulesWindow.WindowType> callback, string inputParams, UIModulesWindow.WindowType wType, int weaponModuleSlotId)
+    private void AddButton(GameObject loadedObjectTemplate, RectTransform container, System.Action<string[], UIModulesWindow.WindowType> callback, string inputParams, UIModulesWindow.WindowType wType, int slotId)
     {
         Debug.LogFormat("{0} {1} - {2}: add new button, inputParams - {3}", System.DateTime.Now.ToString("MM/dd/yy H:mm:ss zzz"), GetType().Name, name, inputParams);
 
         var thisButton = Instantiate(loadedObjectTemplate).GetComponent<UIModuleButton>();
-        thisButton.Init(new string[] { inputParams, weaponModuleSlotId.ToString() }, wType, callback);
+        thisButton.Init(new string[] { inputParams, slotId.ToString() }, wType, callback);
         thisButton.transform.SetParent(container);
         thisButton.transform.localScale = new Vector3(1, 1, 1);
         // Slot buttons are interactive only when showSellButton is set.
