@@ -64,14 +64,14 @@ public class UIShipsList : UIModulesMenu {
 				continue;
 			}
 
-			string moduleName = BackendManager.GetDescription(ships[i].nameId);
-			int moduleHttpRank = int.Parse(BackendManager.GetRank(ships[i].rankId).name);
+			string shipName = BackendManager.GetDescription(ships[i].nameId);
+			int shipRank = int.Parse(BackendManager.GetRank(ships[i].rankId).name);
 			Sprite sprite = UISpriteIconCollection.Instance.GetShipSprite(ships[i].name);
 
-			m_buttons[i] = CreateButton(sprite, federtaion, buttonTemplate, moduleName, string.Format("{0}: {1}\n{2}: {3}", BackendManager.GetDescriptionByCode("generation"), moduleHttpRank, BackendManager.GetDescriptionByCode("price"), ships[i].price), ships[i]._id, buttonCallback);
+			m_buttons[i] = CreateButton(sprite, federtaion, buttonTemplate, shipName, string.Format("{0}: {1}\n{2}: {3}", BackendManager.GetDescriptionByCode("generation"), shipRank, BackendManager.GetDescriptionByCode("price"), ships[i].price), ships[i]._id, buttonCallback);
 
 			// A ship is locked only when its rank is above the player's.
-			if (rank < moduleHttpRank) {
+			if (rank < shipRank) {
 				m_buttons[i].LockButton(true);
 			} else {
 				m_buttons[i].LockButton(false);

@@ -49,27 +49,27 @@ public class UIShipsMenu : UIModulesMenu {
 		
 		for (int i = 0; i < ships.Count; i++) {
 
-			string moduleName = BackendManager.GetDescriptionByCode("empty");
+			string shipName = BackendManager.GetDescriptionByCode("empty");
 			Sprite sprite = UISpriteIconCollection.Instance.GetShipSprite("empty-ship");
-			int moduleHttpRank = 0;
+			int shipRank = 0;
 			// The price is computed even for empty sets and shown after sellTax.
 			float price = UserManager.Instance.userInfo.shipSets[i].CalculateCRPrice();
 
 			if (ships[i] != null) {
-				moduleName = BackendManager.GetDescription(ships[i].nameId);
-				moduleHttpRank = int.Parse(BackendManager.GetRank(ships[i].rankId).name);
+				shipName = BackendManager.GetDescription(ships[i].nameId);
+				shipRank = int.Parse(BackendManager.GetRank(ships[i].rankId).name);
 				sprite = UISpriteIconCollection.Instance.GetShipSprite(ships[i].name);
 			}
 			
-			m_buttons[i] = CreateButton(sprite, container, buttonTemplate, moduleName, 
+			m_buttons[i] = CreateButton(sprite, container, buttonTemplate, shipName, 
 			                            string.Format("{0}: {1}\n{2}: {3}", 
-				                              BackendManager.GetDescriptionByCode("generation"), moduleHttpRank, 
+				                              BackendManager.GetDescriptionByCode("generation"), shipRank, 
 				                              BackendManager.GetDescriptionByCode("price"), price * (1f - UserManager.Instance.userInfo.sellTax)), 
 				             UserManager.Instance.userInfo.shipSets[i]._id.ToString(), buttonCallback);
 			// The slot index lets the callback find the shipset.
 			m_buttons[i].AddParams("slot", i.ToString());
 
-			if (moduleHttpRank > rank) {
+			if (shipRank > rank) {
 				m_buttons[i].LockButton(true);
 			} else {
 				m_buttons[i].LockButton(false);
