@@ -158,6 +158,8 @@ public static class Scenes
 		GameObject root = new GameObject("hangar");
 		root.tag = "hangarui";
 		root.SetActive(false);
+		// The UI's root is a canvas, whose size the item info reads.
+		root.AddComponent<RectTransform>();
 		HangarShipBuilder builder = Add<HangarShipBuilder>(root.transform);
 		builder.shipMountingPoint = Add<Transform>(root.transform);
 

@@ -42,6 +42,10 @@ public partial class HangarTests
 		// The info panel's item and shipset toggles start off, not pressed.
 		Assert.False(outfitting.itemInfo.toggles.itemButton.GetBool("Pressed"));
 		Assert.False(outfitting.itemInfo.toggles.shipsetButton.GetBool("Pressed"));
+		// The shipset toggle shows the shipset's panel once the info panel has taken the window's size.
+		outfitting.itemInfo.toggles.OnShipButton();
+		Engine.Run(0.6f);
+		Assert.Equal(1f, outfitting.itemInfo.shipsetInfo.GetComponent<CanvasGroup>().alpha);
 
 		UIShipItemButton[] sets = Listed<UIShipItemButton>();
 		Assert.Equal(2, sets.Length);
